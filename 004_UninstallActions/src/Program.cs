@@ -1,0 +1,177 @@
+using System;
+using System.ServiceProcess;
+using System.IO;
+using System.Diagnostics;
+
+namespace UninstallActions
+{
+    /// <summary>
+    /// Stops the suite's services and programs, then copies its settings, mappings, database and
+    /// templates to CommonApplicationData\DALVONEX\HL7Backup so they outlast removal.
+    /// </summary>
+    class Program
+    {
+        private static string _CurrentFolder;
+        private static string _BackupFolder;
+        static void Main(string[] args)
+        {
+            try
+            {
+                _CurrentFolder = AppDomain.CurrentDomain.BaseDirectory;
+                _BackupFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+                _BackupFolder = Path.Combine(_BackupFolder, "DALVONEX");
+                if (!Directory.Exists(_BackupFolder))
+                {
+                    Directory.CreateDirectory(_BackupFolder);
+                }
+                _BackupFolder = Path.Combine(_BackupFolder, "HL7Backup");
+                if (!Directory.Exists(_BackupFolder))
+                {
+                    Directory.CreateDirectory(_BackupFolder);
+                }
+
+                // Services and programs are stopped before copying so that files such as
+                // DicomServer.db are not held open while being copied.
+                StopService("HL7Service");
+                StopService("DALVONEX ZiKiT DICOM Service");
+                StopProcesses("DicomServer");
+                StopProcesses("ZiKiTService");
+                StopProcesses("ZiKiTServiceConfiguration");
+                StopProcesses("ZiKiTMapper");
+                StopProcesses("ZiKiTReceiver");
+                StopProcesses("ZiKiTSender");
+                StopProcesses("ZiKiTWorklistManager");
+
+                if (Directory.Exists(_BackupFolder))
+                {
+                    CopyFileToBackup("ZiKiTMapper.exe.config");
+                    CopyFileToBackup("ZiKiTReceiver.exe.config");
+                    CopyFileToBackup("ZiKiTSender.exe.config");
+                    CopyFileToBackup("ZiKiTService.exe.config");
+                    CopyFileToBackup("ZiKiTWorklistManager.exe.config");
+                    CopyFileToBackup("DICOMMapper.exe.config");
+                    CopyFileToBackup("DicomServer.ini");
+                    CopyFileToBackup("hl7types.xml");
+                    CopyFileToBackup("ModalityCodes.txt");
+                    CopyFileToBackup("ProcedureDescription.txt");
+                    CopyFileToBackup("built_in_mapping.HL7KIT");
+                    CopyFileToBackup("DicomServer.db");
+                    CopyFileToBackup("DICOMDefinitions.xml");
+                    string[] TxtFiles;
+                    TxtFiles = Directory.GetFiles(_CurrentFolder, "msgRules.*");
+                    foreach (string FileName in TxtFiles)
+                    {
+                        // Only the name is passed, because CopyFileToBackup joins it with the
+                        // current folder again. The pattern matches every extension of msgRules.
+                        CopyFileToBackup(new FileInfo(FileName).Name);
+                    }
+                    TxtFiles = Directory.GetFiles(_CurrentFolder, "segDefs.*");
+                    foreach (string FileName in TxtFiles)
+                    {
+                        CopyFileToBackup(new FileInfo(FileName).Name);
+                    }
+                    // Both static folders are moved into DICOMTemplates here, and CopyFileToBackup
+                    // reads them. So every top-level copy must come before this point, or it would
+                    // look in the subfolder.
+                    _CurrentFolder = Path.Combine(_CurrentFolder, "DICOMTemplates");
+                    if (Directory.Exists(_CurrentFolder))
+                    {
+                        // Changed only when the source subfolder exists, so templates never land
+                        // in the top backup folder.
+                        _BackupFolder = Path.Combine(_BackupFolder, "DICOMTemplates");
+                        if (!Directory.Exists(_BackupFolder))
+                        {
+                            Directory.CreateDirectory(_BackupFolder);
+                        }
+                        TxtFiles = Directory.GetFiles(_CurrentFolder, "*.*");
+                        foreach (string FileName in TxtFiles)
+                        {
+                            CopyFileToBackup(new FileInfo(FileName).Name);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any error that escapes ends the run early and is only written to stderr. Main
+                // returns void, so the exit code is still 0.
+                Console.Error.WriteLine(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// FileName is relative to both folders. Missing files are skipped and an existing backup
+        /// is overwritten. Any error is swallowed so one bad file does not stop the remaining
+        /// copies.
+        /// </summary>
+        private static void CopyFileToBackup(string FileName)
+        {
+            try
+            {
+                string OrigFile = Path.Combine(_CurrentFolder, FileName);
+                if (File.Exists(OrigFile))
+                {
+                    File.Copy(OrigFile, Path.Combine(_BackupFolder, FileName), true);
+                }
+            }
+            catch { }
+        }
+
+        private static void StopService(string ServiceName)
+        {
+            ServiceController _ServiceController = null;
+            try
+            {
+                // An ArgumentException here means the service name itself is invalid, so there is
+                // nothing to stop.
+                _ServiceController = new ServiceController(ServiceName);
+            }
+            catch (ArgumentException ex)
+            {
+                Console.Error.WriteLine(ex.Message);
+                return;
+            }
+            if (_ServiceController != null)
+            {
+                try
+                {
+                    // Reading Status on a service that is not installed throws
+                    // InvalidOperationException, which is logged below instead of ending the run.
+                    if (_ServiceController.Status != ServiceControllerStatus.Stopped)
+                    {
+                        _ServiceController.Stop();
+                    }
+                }
+                catch (InvalidOperationException ex)
+                {
+                    Console.Error.WriteLine(ex.Message);
+                }
+                catch (System.ComponentModel.Win32Exception ex)
+                {
+                    Console.Error.WriteLine(ex.Message);
+                }
+            }
+        }
+
+        private static void StopProcesses(string ProcessName)
+        {
+            try
+            {
+                Process[] _Processes = System.Diagnostics.Process.GetProcessesByName(ProcessName);
+                if (_Processes.Length > 0)
+                {
+                    // Every process with this name is killed, not only the first. An empty result
+                    // does nothing.
+                    for (int i = _Processes.Length - 1; i >= 0; i--)
+                    {
+                        _Processes[i].Kill();
+                    }
+                }
+            }
+            catch (System.ComponentModel.Win32Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message);
+            }
+        }
+    }
+}
