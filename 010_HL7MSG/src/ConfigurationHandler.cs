@@ -21,11 +21,14 @@ namespace HL7MSG
             bool ret = false;
 
             //1.3 - additional settings for hot folders mode
-            if (config.AppSettings.Settings["IsHotFolder"] == null)
+            if (config.AppSettings.Settings["IsIncomingHotFolder"] == null)
             {
-                // IsHotFolder is added here, but the properties below read IsIncomingHotFolder and
-                // IsOutgoingHotFolder; a file with only this key makes both of those return false.
-                config.AppSettings.Settings.Add("IsHotFolder", "false");
+                config.AppSettings.Settings.Add("IsIncomingHotFolder", "false");
+                ret = true;
+            }
+            if (config.AppSettings.Settings["IsOutgoingHotFolder"] == null)
+            {
+                config.AppSettings.Settings.Add("IsOutgoingHotFolder", "false");
                 ret = true;
             }
             if (config.AppSettings.Settings["IncomingHotFolderPath"] == null)
