@@ -62,7 +62,7 @@ namespace DICOMHandler
 
             // The iterator is released right away and not left for the garbage collector; this
             // happens only when loading raised no exception.
-            if (elIt != null)
+            if (elIt != null && System.Runtime.InteropServices.Marshal.IsComObject(elIt))
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(elIt);
             return doc;
         }
@@ -142,9 +142,9 @@ namespace DICOMHandler
                     if (!MainLevelOnly)
                     {
                         Alias.AppendChild(tagNode);
-                        LoadSequence(el, doc, tagNode, StructureOnly);
                         if (InsertIndex == -1)
                             InsertIndex = Alias.ChildNodes.Count - 1;
+                        LoadSequence(el, doc, tagNode, StructureOnly);
                     }
                 }
                 elIt.Next();
@@ -184,7 +184,7 @@ namespace DICOMHandler
                 rzdcxLib.DCXELMIterator elIt = obIt.Get().iterator();
                 LoadFromIterator(elIt, doc, newAlias, StructureOnly, false);
 
-                if (elIt != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(elIt);
+                if (elIt != null && System.Runtime.InteropServices.Marshal.IsComObject(elIt)) System.Runtime.InteropServices.Marshal.ReleaseComObject(elIt);
                 if (!isFirst)
                 {
                     // With full structure every further item is added; with StructureOnly an item
