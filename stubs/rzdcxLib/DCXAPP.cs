@@ -9,11 +9,11 @@ namespace rzdcxLib
 {
     public class DCXAPP
     {
-        public static string LogFile { get; private set; }
+        private static string logFile;
 
         public void StartLogging(string fileName)
         {
-            LogFile = fileName;
+            logFile = fileName;
         }
     }
 
