@@ -64,6 +64,7 @@ namespace HL7Library
 
         public void Read(string messageText)
         {
+            _allSegments.Clear();
             // The event type is taken from MSH-9 as it stands, for example "ADT^A01" or
             // "ADT^A01^ADT_A01", and the separators found there replace the defaults for the rest
             // of this message.
@@ -196,13 +197,12 @@ namespace HL7Library
         public string ReadComponentValue(int FieldNum, int RepNum, int CompNum,
             int StructOnly)
         {
-            // Empty repetitions and components are removed by the split, so empty positions shift
-            // later values left, as in "a^^c", whose component 2 reads "c". RepNum and CompNum are
-            // 1-based, and values below 1 are not guarded.
-            string[] Reps = ReadFieldValue(FieldNum).Split(new string[] { RepetitionSeparator }, StringSplitOptions.RemoveEmptyEntries);
+            // Empty repetitions and components keep their places, as in "a^^c", whose component 2
+            // reads "". RepNum and CompNum are 1-based, and values below 1 are not guarded.
+            string[] Reps = ReadFieldValue(FieldNum).Split(new string[] { RepetitionSeparator }, StringSplitOptions.None);
             if (RepNum <= Reps.Length)
             {
-                string[] comps = Reps[RepNum - 1].Split(new string[] { ComponentSeparator }, StringSplitOptions.RemoveEmptyEntries);
+                string[] comps = Reps[RepNum - 1].Split(new string[] { ComponentSeparator }, StringSplitOptions.None);
                 if (CompNum <= comps.Length)
                     return comps[CompNum - 1];
             }
@@ -307,12 +307,10 @@ namespace HL7Library
         {
             string MessageText = ToString();
             byte[] newData = isUTF8 ? Encoding.UTF8.GetBytes(MessageText) : Encoding.Default.GetBytes(MessageText);
-            // The loop copies MessageText.Length bytes, not the byte count, so with UTF-8 a
-            // multi-byte character shortens the copy. The data buffer must hold at least that many
-            // bytes, and the length argument is not checked.
-            for (int i = 0; i < MessageText.Length; i++)
+            // The data buffer must hold all the bytes, and the length argument is not checked.
+            for (int i = 0; i < newData.Length; i++)
                 data[i] = newData[i];
-            return MessageText.Length;
+            return newData.Length;
         }
 
         public byte[] GetBytes(bool isUTF8)
