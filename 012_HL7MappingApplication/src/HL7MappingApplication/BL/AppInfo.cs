@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Configuration;
 using HL7MSG;
 using HL7Library;
+using MessagesListHandler;
 using DAL;
 using System.Data;
 
