@@ -1202,10 +1202,8 @@ namespace DAL
             {
                 mss = mss.Substring(pos + TableName.Length);
                 pos = mss.IndexOf("may not be null");
-                if (pos >= 0)
-                {
-                    res = mss.Substring(0, pos);
-                }
+                // newer SQLite says "not null constraint failed: table.column", the column last
+                res = pos >= 0 ? mss.Substring(0, pos) : mss;
             }
             if (res[0] == '.') res = res.Substring(1);
             return res;

@@ -296,7 +296,10 @@ namespace DAL
                 if (trans != null)
                     cmd.Transaction = trans;
             cmd.CommandText = SQLText;
-            object o = cmd.ExecuteScalar();
+            object o;
+            // disposed at once: a batch whose insert failed, left to the finalizer, hangs Mono's exit in the ODBC driver
+            using (cmd)
+                o = cmd.ExecuteScalar();
             if (!UseTransaction || trans == null)
             {
                 CloseConnection();
@@ -549,9 +552,7 @@ namespace DAL
             sql.AppendLine("SELECT * FROM " + QueueTableName);
             sql.AppendLine("WHERE (que_status = 2) OR (que_status = 6) AND ");
             sql.AppendLine("(que_retry_count < " + MaximumRetries.ToString() + ") AND ");
-            float f = RetryFrequency / 60f / 60f / 24f;
-
-            sql.AppendLine("(que_update_date < -" + f.ToString(new System.Globalization.CultureInfo("en-US").NumberFormat) + " + NOW()) ");
+            sql.AppendLine("(que_update_date < NOW() - INTERVAL " + RetryFrequency.ToString() + " SECOND) ");
             sql.AppendLine("ORDER BY que_id");
             return GetTable(QueueTableName, sql.ToString());
         }

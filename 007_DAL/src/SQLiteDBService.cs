@@ -210,9 +210,9 @@ namespace DAL
         {
             if(_connection != null)
             {
+                // closed only: GetTable, GetOneDataRow and StartTransaction open it again
                 _connection.Close();
                 SQLiteConnection.ClearPool(_connection);
-                _connection.Dispose();
             }
         }
 
@@ -527,7 +527,7 @@ namespace DAL
                 catch (Exception Ex)
                 {
                     string s = Ex.Message.ToLower();
-                    if(s.Contains("may not be null"))
+                    if(s.Contains("may not be null") || s.Contains("not null constraint failed"))
                     {
                         throw new HL7DBNULLException(s, HL7DBType.SQLite,TableName);
                     }
@@ -750,12 +750,12 @@ namespace DAL
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("SELECT * FROM " + QueueTableName);
-            sb.AppendLine("WHERE ((que_status = " + ((int)QueueStatus.New).ToString() + ") OR (que_status = " + ((int)QueueStatus.Error).ToString() + ")) AND ");
+            // as on MSSQL and MySQL: new rows at once, failed rows after RetryFrequency seconds while under MaximumRetries
+            sb.AppendLine("WHERE (que_status = " + ((int)QueueStatus.New).ToString() + ") OR (que_status = " + ((int)QueueStatus.Error).ToString() + ") AND ");
             sb.AppendLine("(que_retry_count < " + MaximumRetries.ToString() + ") AND ");
 
 
-            float SqlRetryFrequency = RetryFrequency / 60.0f / 60.0f / 24.0f;
-            sb.AppendLine("(CAST(strftime('%s', que_update_date) AS INT) < -" + SqlRetryFrequency.ToString(new CultureInfo("en-US").NumberFormat) + " + CAST(strftime('%s', datetime('now','localtime')) AS INT)) ");
+            sb.AppendLine("(CAST(strftime('%s', que_update_date) AS INT) < -" + RetryFrequency.ToString() + " + CAST(strftime('%s', datetime('now','localtime')) AS INT)) ");
             sb.AppendLine("ORDER BY que_id");
             return GetTable(QueueTableName, sb.ToString());
         }
