@@ -52,6 +52,7 @@ namespace CopyFromBackup
                     {
                         CopyFileToCleanDefinitions(new FileInfo(item).Name);
                     }
+                    UpdateViews();
                 }
             }
         }

@@ -33,22 +33,22 @@ namespace UninstallActions
                 // Services and programs are stopped before copying so that files such as
                 // DicomServer.db are not held open while being copied.
                 StopService("HL7Service");
-                StopService("DALVONEX ZiKiT DICOM Service");
+                StopService("DALVONEX ObtaTor DICOM Service");
                 StopProcesses("DicomServer");
-                StopProcesses("ZiKiTService");
+                StopProcesses("ObtaTorService");
                 StopProcesses("ZiKiTServiceConfiguration");
-                StopProcesses("ZiKiTMapper");
-                StopProcesses("ZiKiTReceiver");
-                StopProcesses("ZiKiTSender");
-                StopProcesses("ZiKiTWorklistManager");
+                StopProcesses("ObtaTorMapper");
+                StopProcesses("ObtaTorReceiver");
+                StopProcesses("ObtaTorSender");
+                StopProcesses("ObtaTorWorklistManager");
 
                 if (Directory.Exists(_BackupFolder))
                 {
-                    CopyFileToBackup("ZiKiTMapper.exe.config");
-                    CopyFileToBackup("ZiKiTReceiver.exe.config");
-                    CopyFileToBackup("ZiKiTSender.exe.config");
-                    CopyFileToBackup("ZiKiTService.exe.config");
-                    CopyFileToBackup("ZiKiTWorklistManager.exe.config");
+                    CopyFileToBackup("ObtaTorMapper.exe.config");
+                    CopyFileToBackup("ObtaTorReceiver.exe.config");
+                    CopyFileToBackup("ObtaTorSender.exe.config");
+                    CopyFileToBackup("ObtaTorService.exe.config");
+                    CopyFileToBackup("ObtaTorWorklistManager.exe.config");
                     CopyFileToBackup("DICOMMapper.exe.config");
                     CopyFileToBackup("DicomServer.ini");
                     CopyFileToBackup("hl7types.xml");
