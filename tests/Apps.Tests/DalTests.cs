@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using DAL;
 using IHL7;
@@ -28,6 +29,8 @@ public abstract class DalTestBase : IDisposable
     {
         if (_UsedMySql)
             TestDb.DropMySql(MySqlDb);
+        else if (ConnStr != null)
+            File.Delete(ConnStr.Split('=', ';')[1]);
     }
 
     protected static DataRow[] Rows(DataTable dt)
