@@ -20,6 +20,17 @@ namespace RZ.LicenseLib {
         EXEFolder,
         Registry
     }
+    /// <summary>
+    /// Outcome of an activation: License.Activate gives the first two, Register the others when
+    /// the activation service refuses or cannot be reached.
+    /// </summary>
+    public enum ACTIVATION_ERROR_CODES
+    {
+        ACTIVATED,
+        INVALID_SERIAL,
+        REFUSED,
+        SERVICE_UNAVAILABLE
+    }
 	/// <summary>
 	/// license representation
 	/// </summary>
