@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using SOLVINIX.LicenseLib;
+using RZ.LicenseLib;
 using Microsoft.Win32;
 using HL7MSG;
 

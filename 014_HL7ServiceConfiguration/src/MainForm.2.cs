@@ -16,10 +16,9 @@ namespace HL7ServiceConfiguration
 	using System.Windows.Forms;
     using System.Data;
     using CommonControls;
-    using SOLVINIX.LicenseLib;
+    using RZ.LicenseLib;
     using System.Security.Principal;
     using DAL;
-    using BrateNia;
 
     #endregion
 
@@ -715,7 +714,7 @@ namespace HL7ServiceConfiguration
             {
                 // A fresh License object is checked after activation so the register controls
                 // reflect the new state.
-                Program._license = new License();
+                Program._license = new RZ.LicenseLib.License();
 				if (Program._license.Check())
                 {
 					btnRegister.Visible = false;

@@ -11,6 +11,7 @@ using HL7MAPPING;
 using HL7MappingApplication.Components;
 using HL7MappingApplication.BL;
 using CommonControls;
+using RZ.LicenseLib;
 
 namespace HL7MappingApplication
 {
@@ -1310,7 +1311,7 @@ namespace HL7MappingApplication
                     }
 
                 // The license object is recreated and checked after every accepted configuration.
-                Program._license = new SOLVINIX.LicenseLib.License();
+                Program._license = new RZ.LicenseLib.License();
                 if (Program._license.Check())
                 {
                     registerToolStripMenuItem.Visible = false;
@@ -1474,7 +1475,7 @@ namespace HL7MappingApplication
             reg.ShowDialog();
             if (reg.WasActivated)
             {
-                Program._license = new SOLVINIX.LicenseLib.License();
+                Program._license = new RZ.LicenseLib.License();
                 if (Program._license.Check())
                 {
                     registerToolStripMenuItem.Visible = false;

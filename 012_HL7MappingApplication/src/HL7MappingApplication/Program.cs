@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using HL7MSG;
+using RZ.LicenseLib;
 
 namespace HL7MappingApplication
 {
