@@ -198,7 +198,7 @@ namespace HL7ServiceConfiguration
                     MessageBox.Show("Your license Hardware Data is not valid for that computer", "HL7 Service Configuration error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;                
                 }
-                else if(!_license.LicenseFileExists || _license.ActivationCode == null)
+                else if(!_license.LicenseFileExists || _license.ActivationCode == null || _license.ExpirationDate == DateTime.MinValue)
                         return false;
                 else
                 { 
