@@ -97,7 +97,7 @@ namespace CommonControls
 
         public static bool RestoreConfigsAndDefinitions(string DestinationFolder, string zipPath, StorageType storType)
         {
-            using (ZipArchive archive = ZipFile.Open(zipPath, ZipArchiveMode.Update))
+            using (ZipArchive archive = ZipFile.OpenRead(zipPath))
             {
                 if (CheckFileList(archive, storType) == false)
                     return false;
@@ -352,7 +352,7 @@ namespace CommonControls
             {
                 string[] filePaths = Directory.GetFiles(SourcefolderName, "*.*");
                 foreach (string path in filePaths)
-                    archive.CreateEntryFromFile(path, "DICOMTemplates\\" + (new FileInfo(path)).Name);
+                    archive.CreateEntryFromFile(path, "DICOMTemplates/" + (new FileInfo(path)).Name);
             }
         }
 
