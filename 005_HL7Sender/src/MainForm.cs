@@ -107,7 +107,7 @@ namespace HL7Sender
 
         private void MainForm_Load(object sender, EventArgs e)
         {
-            messageEditor.SetViewMode(MessageViewType.Parsed);
+            messageEditor.SetViewMode(MessageViewType.Sender);
             Logger.LogEvent += logToTextLog;
             _RISList = new RISSimulatorInfoList();
 

@@ -223,7 +223,7 @@ namespace ModalityWorklistViewer
             {
                 try
                 {
-                    StorageType storage_type = StorageType.Local;
+                    StorageType storage_type = StorageType.MWL;
 
                     ConfigStorageHandler.ZipConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, sfdZip.FileName, storage_type);
                 }
@@ -268,7 +268,7 @@ namespace ModalityWorklistViewer
             {
                 try
                 {
-                    StorageType storage_type = StorageType.Local;
+                    StorageType storage_type = StorageType.MWL;
 
                     // The application restarts only after a successful restore, so the restored
                     // configuration is loaded at startup.

@@ -153,7 +153,7 @@ namespace HL7MappingApplication
             }
             // The inbound view is put in source mode before LoadMainForm initializes it for
             // mapping.
-            fromMessageStructure.SetViewMode(MessageViewType.Source);
+            fromMessageStructure.SetViewMode(MessageViewType.Mapper);
             LoadMainForm(true);
             int msgRulesSize = messageRulesList.Width;
             messageRulesList.ResizeAll(msgRulesSize);
@@ -286,7 +286,7 @@ namespace HL7MappingApplication
                     if (AppInfo.config.AppSettings.Settings["LastType"].Value != null)
                     {
                         AppInfo.CurrentEventType = AppInfo.config.AppSettings.Settings["LastType"].Value;
-                        if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+                        if (MessageHandling.CurrentSource == StructureSource.HL7)
                         {
                             AppInfo.SetCurrentTypes();
                         }
@@ -335,9 +335,9 @@ namespace HL7MappingApplication
                     AppInfo.eveTypesParser.MsgNames);
                 
                 if (AppInfo.CurrentDirection == RulesDirection.Outbound)		
-                    SetStructureViewType(StructureViewType.Outbound);
+                    SetStructureViewType(StructureViewType.StructureOnlyView);
                 else
-                    SetStructureViewType(StructureViewType.Inbound);
+                    SetStructureViewType(StructureViewType.MessageAndStructureView);
 
                 // With an empty path, LoadFile still clears the rules and rebuilds the structure
                 // view.
@@ -365,7 +365,7 @@ namespace HL7MappingApplication
         private void LoadEventTypeRules(string EvType)
         {
             AppInfo.CurrentEventType = EvType;
-            if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+            if (MessageHandling.CurrentSource == StructureSource.HL7)
             {
                 AppInfo.SetCurrentTypes();
             }
@@ -536,7 +536,7 @@ namespace HL7MappingApplication
         /// </summary>
         public void UpdateOutputAfterAddDeleteTable(string TableName, bool Deleted)
         {
-            if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+            if (MessageHandling.CurrentSource == StructureSource.HL7)
                 if (AppInfo.CurrentDirection == RulesDirection.Outbound)
                     messageStructure.ReloadOutput(Deleted && AppInfo.CurrentRules.StartTable == TableName);
         }
@@ -586,14 +586,14 @@ namespace HL7MappingApplication
         /// </summary>
         public void SelectRulesInTheList(MsgRule rule, SelectionSource ByWhat)
         {
-            if (ByWhat == SelectionSource.MessageRuleList || ByWhat == SelectionSource.MessageStructure)
+            if (ByWhat == SelectionSource.Rules || ByWhat == SelectionSource.Structure)
                 messageRulesList.SelectRulesInTheList(rule, ByWhat);
 
-            if (ByWhat == SelectionSource.MessageRuleList || ByWhat == SelectionSource.DBStructure)
+            if (ByWhat == SelectionSource.Rules || ByWhat == SelectionSource.DB)
                 DBStructure.SelectRulesInTheList(rule);
 
-            if ((ByWhat == SelectionSource.MessageStructure && AppInfo.CurrentDirection == RulesDirection.Inbound) ||
-                ByWhat == SelectionSource.MessageView || ByWhat == SelectionSource.DBStructure)
+            if ((ByWhat == SelectionSource.Structure && AppInfo.CurrentDirection == RulesDirection.Inbound) ||
+                ByWhat == SelectionSource.DBRight || ByWhat == SelectionSource.DB)
                 _CurrentStructureView.SelectRulesInTheList(rule);
         }
 
@@ -963,17 +963,17 @@ namespace HL7MappingApplication
             {
                 AppInfo.CurrentDirection = RulesDirection.Outbound;
                 messageStructure.SetResponseInfo("");
-                SetStructureViewType(StructureViewType.Outbound);
+                SetStructureViewType(StructureViewType.StructureOnlyView);
             }
             else
             {
                 AppInfo.CurrentDirection = RulesDirection.Inbound;
-                SetStructureViewType(StructureViewType.Inbound);
+                SetStructureViewType(StructureViewType.MessageAndStructureView);
             }
             DisplayCurrentDirection();
             long saveStart = AppInfo.CurrentInteractiveStartValue;
             string saveType = AppInfo.CurrentInteractiveEvType;
-            if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+            if (MessageHandling.CurrentSource == StructureSource.HL7)
             {
                 if (AppInfo.CurrentDirection == RulesDirection.Inbound && AppInfo.CurrentInbound != "")
                     AppInfo.CurrentEventType = AppInfo.CurrentInbound;
@@ -987,7 +987,7 @@ namespace HL7MappingApplication
             if (!AppInfo.CurrentRules.IsRulesDefined())
             {
                 bool fromSourceSwitch = false;
-                if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+                if (MessageHandling.CurrentSource == StructureSource.HL7)
                 {
                     AppInfo.CurrentEventType = _CurrentStructureView.LoadFirstRuleFromFile(AppInfo.CurrentRules, AppInfo.CurrentEventType, AppInfo.CurrentDirection, MessageHandling.CurrentSource, out fromSourceSwitch);
                     AppInfo.SetCurrentTypes();
@@ -1057,7 +1057,7 @@ namespace HL7MappingApplication
             DisplayCurrentDirection();
             AppInfo.CurrentEventType = ResponseEvType;
             AppInfo.CurrentInbound = AppInfo.CurrentEventType;
-            SetStructureViewType(StructureViewType.Inbound);
+            SetStructureViewType(StructureViewType.MessageAndStructureView);
             _CurrentStructureView.LoadStructure(AppInfo.CurrentEventType, null, true, false, true, false);
             _CurrentStructureView.SetResponseInfo(SourceEvType);
         }
@@ -1072,7 +1072,7 @@ namespace HL7MappingApplication
             AppInfo.CurrentOutbound = AppInfo.CurrentEventType;
             DisplayCurrentDirection();
             AppInfo.CurrentEventType = SourceEvType;
-            SetStructureViewType(StructureViewType.Outbound);
+            SetStructureViewType(StructureViewType.StructureOnlyView);
 
             messageStructure.LoadStructure(AppInfo.CurrentEventType, null, true, false, true, false);
             messageStructure.SetResponseInfo("");
@@ -1134,7 +1134,7 @@ namespace HL7MappingApplication
             fromMessageStructure.UpdateEventTypesList(AppInfo.CurrentRules.Events);
             
             AppInfo.CurrentEventType = CurEvType;
-            if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+            if (MessageHandling.CurrentSource == StructureSource.HL7)
             {
                 AppInfo.SetCurrentTypes();
             }
@@ -1277,7 +1277,7 @@ namespace HL7MappingApplication
                             AppInfo.config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ProviderName))
                         {
                             // In DICOM mode the reload goes through a source switch to HL7.
-                            if (MessageHandling.CurrentSource == StructureSource.DicomDefinition)
+                            if (MessageHandling.CurrentSource == StructureSource.DICOM)
                             {
                                 SwitchMappingSource();
                             }
@@ -1502,7 +1502,7 @@ namespace HL7MappingApplication
         /// </summary>
         private void SetStructureViewType(StructureViewType viewType)
         {
-            if (viewType == StructureViewType.Outbound)
+            if (viewType == StructureViewType.StructureOnlyView)
             {
                 if (fromMessageStructureSpitterPosition != -1)
                 {
@@ -1551,27 +1551,27 @@ namespace HL7MappingApplication
             ClearRules();
             SetEditedSavedValues(false);
             messageStructure.SwitchSource();
-            if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+            if (MessageHandling.CurrentSource == StructureSource.HL7)
             {
                 switchSourceStripMenuItem.Text = "HL7 Mapping";
-                MessageHandling.CurrentSource = StructureSource.DicomDefinition;
+                MessageHandling.CurrentSource = StructureSource.DICOM;
                 if (AppInfo.CurrentDirection == RulesDirection.Outbound)
                     SwitchDirection();
                 changeDirectionToolStripMenuItem.Enabled = false;                
-                SetStructureViewType(StructureViewType.Outbound);
+                SetStructureViewType(StructureViewType.StructureOnlyView);
             }
             else
             {
                 switchSourceStripMenuItem.Text = "DICOM Mapping";
                 changeDirectionToolStripMenuItem.Enabled = true;
-                SetStructureViewType(StructureViewType.Inbound);                
-                MessageHandling.CurrentSource = StructureSource.HL7Definition;
+                SetStructureViewType(StructureViewType.MessageAndStructureView);                
+                MessageHandling.CurrentSource = StructureSource.HL7;
             }
             _CurrentStructureView.LoadSelectedType(true, true, false);
             if (!AppInfo.CurrentRules.IsRulesDefined())
             {
                 bool fromSourceSwitch = false;
-                if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+                if (MessageHandling.CurrentSource == StructureSource.HL7)
                 {
                     AppInfo.SetCurrentTypes();
                 }
@@ -1580,7 +1580,7 @@ namespace HL7MappingApplication
                 if (AppInfo.CurrentEventType == "")
                 {
                     AppInfo.CurrentEventType = _CurrentStructureView.LoadFirstRuleFromFile(AppInfo.CurrentRules, AppInfo.CurrentEventType, AppInfo.CurrentDirection, MessageHandling.CurrentSource, out fromSourceSwitch);
-                    if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+                    if (MessageHandling.CurrentSource == StructureSource.HL7)
                         AppInfo.SetCurrentTypes();
                 }
                 else
@@ -1590,7 +1590,7 @@ namespace HL7MappingApplication
                     DBStructure.ResetDbStructure();
                 }
             }
-            if (MessageHandling.CurrentSource == StructureSource.DicomDefinition && AppInfo.CurrentEventType == "")
+            if (MessageHandling.CurrentSource == StructureSource.DICOM && AppInfo.CurrentEventType == "")
             {                
                 messageRulesList.RestructureMessageControls();
                 int msgRulesSize = messageRulesList.Width;
@@ -1805,7 +1805,7 @@ namespace HL7MappingApplication
                 try
                 {
                     SaveLastSettings();
-                    ConfigStorageHandler.ZipConfigsAndDefinitions(System.AppDomain.CurrentDomain.BaseDirectory, sfdZip.FileName, StorageType.Mapper);
+                    ConfigStorageHandler.ZipConfigsAndDefinitions(System.AppDomain.CurrentDomain.BaseDirectory, sfdZip.FileName, StorageType.HL7Mapper);
                 }
                 catch (Exception ex)
                 {
@@ -1825,7 +1825,7 @@ namespace HL7MappingApplication
             {
                 AppInfo.ResetOneSettingValue("LastXMLPath", AppInfo.CurrentRules.PathToXMLs);
                 AppInfo.ResetOneSettingValue("LastDirection", ((int)AppInfo.CurrentDirection).ToString());
-                if (MessageHandling.CurrentSource == StructureSource.HL7Definition)
+                if (MessageHandling.CurrentSource == StructureSource.HL7)
                 {
                     AppInfo.ResetOneSettingValue("LastType", AppInfo.CurrentEventType);
                 }
@@ -1866,7 +1866,7 @@ namespace HL7MappingApplication
                 try
                 {
                     SaveLastSettings();
-                    if (ConfigStorageHandler.RestoreConfigsAndDefinitions(System.AppDomain.CurrentDomain.BaseDirectory, ofdZip.FileName, StorageType.Mapper))
+                    if (ConfigStorageHandler.RestoreConfigsAndDefinitions(System.AppDomain.CurrentDomain.BaseDirectory, ofdZip.FileName, StorageType.HL7Mapper))
                     {
                         Application.Restart();
                     }

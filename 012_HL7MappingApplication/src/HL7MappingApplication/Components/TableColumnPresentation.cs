@@ -91,7 +91,7 @@ namespace HL7MappingApplication.Components
                 // The parent is told only when the column becomes selected and holds a rule.
                 if (_msgNodeInfo != null)
                     if (_parent.SelectRulesInTheListParent != null)
-                        _parent.SelectRulesInTheListParent.Invoke(_msgNodeInfo.RuleInfo, FromRightButton ? SelectionSource.RulesRightClick : SelectionSource.Columns);
+                        _parent.SelectRulesInTheListParent.Invoke(_msgNodeInfo.RuleInfo, FromRightButton ? SelectionSource.DBRight : SelectionSource.DB);
             }
             // The flag flips after the colour change, so the branch above acts on the state before
             // the toggle.
@@ -259,7 +259,7 @@ namespace HL7MappingApplication.Components
             {
                 txt = TV.Tag as MessageNodeInfo;
 
-                if (MessageHandling.CurrentSource == StructureSource.w302)
+                if (MessageHandling.CurrentSource == StructureSource.DICOM)
                     if (txt != null && txt.RuleInfo.MessageField == "DICOM")
                         return;
             }
@@ -313,7 +313,7 @@ namespace HL7MappingApplication.Components
             else
                 if (_msgNodeInfo != null)
                 if (_parent.SelectRulesInTheListParent != null)
-                    _parent.SelectRulesInTheListParent.Invoke(_msgNodeInfo.RuleInfo, e.Button == MouseButtons.Right?SelectionSource.RulesRightClick:SelectionSource.Columns);
+                    _parent.SelectRulesInTheListParent.Invoke(_msgNodeInfo.RuleInfo, e.Button == MouseButtons.Right?SelectionSource.DBRight:SelectionSource.DB);
 
             if (e.Button != MouseButtons.Right) //not for right button because it's select the column only
             {
