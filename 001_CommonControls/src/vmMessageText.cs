@@ -32,6 +32,9 @@ namespace CommonControls
         /// </summary>
         public event Action ReparseAfterEdit;
 
+        /// <summary>
+        /// The mediator hands the definitions to every view; the text needs none of them.
+        /// </summary>
         public void InitDefinitions(string PathToFlavor, string MsgVersion, string SegmentSeparator, bool isUTF8)
         {
         }
