@@ -135,7 +135,7 @@ namespace HL7MAPPING
                     // given.
                     if ((type == "datetime" || type == "smalldatetime" || type == "date" || type == "time"))
                     {
-                        if (dir == RulesDirection.inbound)
+                        if (dir == RulesDirection.Inbound)
                             tmp_value = FormatInboundDate(tmp_value);
                         else
                             tmp_value = FormatOutboundDate(tmp_value, MonthBeforeDay, type);
@@ -144,7 +144,7 @@ namespace HL7MAPPING
                     // Inbound writes go to the value used for inserts, outbound writes go to the
                     // value read back by GetFieldValue, so the two directions never overwrite each
                     // other.
-                    if (dir == RulesDirection.inbound)
+                    if (dir == RulesDirection.Inbound)
                     {
                         c.ColumnValueForInboundMessage = tmp_value;
                     }

@@ -305,7 +305,7 @@ namespace DICOMMapperLib
                         {
                             // Rules are reloaded for each file because the definition depends on
                             // the file's own identifying tags.
-                            CurrentRules.ReadRulesFromLoadedXML(RulesDirection.HL7ToDB, definition.ID);
+                            CurrentRules.ReadRulesFromLoadedXML(RulesDirection.Inbound, definition.ID);
                             if (!CurrentRules.IsRulesDefined())
                             {
                                 state = MappingState.RuleNotExists;

@@ -193,7 +193,7 @@ namespace HL7MappingApplication.BL
                 AppInfo.ShowMessageForm(Properties.Resources.RulesNotExistenceError, "Error", MessageMode.Error);
                 return false;
             }
-            if (AppInfo.CurrentDirection == RulesDirection.OUT)
+            if (AppInfo.CurrentDirection == RulesDirection.Outbound)
             {
                 if (AppInfo.CurrentRules.StartTable == "")
                 {

@@ -159,7 +159,7 @@ namespace HL7MappingApplication.Components
         {
             // In the In direction a column holds at most one rule, so a second rule is ignored
             // while one is assigned.
-            if (AppInfo.CurrentDirection == RulesDirection.In && _msgNodeInfo != null)
+            if (AppInfo.CurrentDirection == RulesDirection.Inbound && _msgNodeInfo != null)
                 return;
 
             _msgNodeInfo = nodInfo;
@@ -241,7 +241,7 @@ namespace HL7MappingApplication.Components
         {
             // Drops are accepted in the In direction, and in the Out direction only for ACK
             // mappings. Identity, child-FK and "mapping_state" columns never take rules.
-            if (AppInfo.CurrentDirection == RulesDirection.Out && !_parent.IsACKMapping)
+            if (AppInfo.CurrentDirection == RulesDirection.Outbound && !_parent.IsACKMapping)
                 return;
 
             if (_TC.IsIdentity)
@@ -317,7 +317,7 @@ namespace HL7MappingApplication.Components
 
             if (e.Button != MouseButtons.Right) //not for right button because it's select the column only
             {
-                if ((AppInfo.CurrentDirection == RulesDirection.In && !_TC.IsIdentity && _PKPnl.Text != ">") || (AppInfo.CurrentDirection == RulesDirection.Out))
+                if ((AppInfo.CurrentDirection == RulesDirection.Inbound && !_TC.IsIdentity && _PKPnl.Text != ">") || (AppInfo.CurrentDirection == RulesDirection.Outbound))
                 {
                     MessageNodeInfo ni = _msgNodeInfo;
                     // A column without a rule drags a placeholder carrying only the table and
