@@ -217,11 +217,9 @@ namespace HL7MAPPING
             }
             else if (MsgDate.Length == 9)
             {
-                // A 9-character value is taken as yyyyMMdd plus a one-digit hour after the 6-char
-                // year-month, so a zero is inserted before the last three digits and "00"
-                // seconds-free minutes appended; for example "202403151" style input becomes 12
-                // characters.
-                MsgDate = MsgDate.Substring(0, 6) + "0" + MsgDate.Substring(6, 3) + "00";
+                // A 9-character value is yyyyMMdd plus a one-digit hour, so a zero goes before the
+                // hour and "00" minutes are appended; "202403159" becomes "202403150900".
+                MsgDate = MsgDate.Substring(0, 8) + "0" + MsgDate.Substring(8, 1) + "00";
             }
             else if (MsgDate.Length == 10)
             {

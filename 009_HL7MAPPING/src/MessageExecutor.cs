@@ -145,8 +145,7 @@ namespace HL7MAPPING
                                     // "*2" selects the third row of the parent table, and that
                                     // row's PK value is copied into this row's FK field.
                                     string stNum = tr.GetFieldValue(FK.FK_field).Replace("*", "");
-                                    parentRowNum = Convert.ToInt32(stNum);
-                                    if (stNum != "" || parentTable.ProceededRows.Count <= parentRowNum)
+                                    if (stNum != "" && parentTable.ProceededRows.Count > (parentRowNum = Convert.ToInt32(stNum)))
                                     {
                                         IDFromParent = parentTable.ProceededRows[parentRowNum].GetFieldValue(FK.PK_field);
                                         tr.SetFieldValue(FK.FK_field, IDFromParent);
@@ -178,6 +177,7 @@ namespace HL7MAPPING
                             }
                             if (!FKValid)
                                 AddErrorAboutMissingParent(te.TableInfo.TableName, ref ErrInfo, ref result);
+                            else
                             {
                                 Object Identity = tr.InsertRow(te.TableInfo.TableName, InsertNULLs, _IsUTF8, ref SQLText);
                                 ErrInfo.SQLText = SQLText;
@@ -643,7 +643,7 @@ namespace HL7MAPPING
             {
                 newPrTbl = FindTableInProceedList(ent.TableName);
                 if (newPrTbl == null)
-                    return;
+                    continue;
                 AddRowToProceedTableIfNeed(newPrTbl, ent);
                 // When no component, repetition or subcomponent is set, the whole field is stored.
                 // An entire-message rule stores the raw message text instead of the node value.
