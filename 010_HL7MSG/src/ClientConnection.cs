@@ -138,7 +138,7 @@ namespace HL7MSG
             return data;
         }
 
-        private static int IndexOf(List<byte> data, byte[] pattern, int from)
+        public static int IndexOf(List<byte> data, byte[] pattern, int from)
         {
             for (int i = from; i <= data.Count - pattern.Length; i++)
             {
