@@ -63,42 +63,33 @@ public class LicenseTests : IDisposable
     {
         string message = null, activateStatus = null, evaluateStatus = null;
         bool activated = true, evaluated = true;
-        Exception error = null;
-        // The window runs on a thread of its own so that the service's answers come back to it;
-        // the service listens at the client's default address (no appSettings key here).
+        // The window runs on the window thread, to which the service's answers come back; the
+        // service listens at the client's default address (no appSettings key here).
         var service = ActivationService.Program.Start("http://127.0.0.1:8731/");
         try
         {
-            var ui = new Thread(() =>
+            WindowThread.Run(() =>
             {
-                try
+                var form = new Register(new License(), "Your evaluation period has expired.");
+                form.Show();
+                T Find<T>(string name) where T : Control => (T)form.Controls.Find(name, true)[0];
+                string Click(string button)
                 {
-                    var form = new Register(new License(), "Your evaluation period has expired.");
-                    form.Show();
-                    T Find<T>(string name) where T : Control => (T)form.Controls.Find(name, true)[0];
-                    string Click(string button)
-                    {
-                        Find<Button>(button).PerformClick();
-                        for (int i = 0; i < 600 && !Find<Button>("btnActivate").Enabled; i++) { Application.DoEvents(); Thread.Sleep(50); }
-                        return Find<Label>("lblStatus").Text;
-                    }
-                    message = Find<Label>("lblMessage").Text;
-                    Find<TextBox>("txtSerial").Text = "SN-1";
-                    Find<TextBox>("txtEmail").Text = "user@example.com";
-                    activateStatus = Click("btnActivate");
-                    evaluateStatus = Click("btnEvaluate");
-                    activated = form.WasActivated;
-                    evaluated = form.WasEvaluated;
-                    form.Close();
+                    Find<Button>(button).PerformClick();
+                    for (int i = 0; i < 600 && !Find<Button>("btnActivate").Enabled; i++) { Application.DoEvents(); Thread.Sleep(50); }
+                    return Find<Label>("lblStatus").Text;
                 }
-                catch (Exception e) { error = e; }
+                message = Find<Label>("lblMessage").Text;
+                Find<TextBox>("txtSerial").Text = "SN-1";
+                Find<TextBox>("txtEmail").Text = "user@example.com";
+                activateStatus = Click("btnActivate");
+                evaluateStatus = Click("btnEvaluate");
+                activated = form.WasActivated;
+                evaluated = form.WasEvaluated;
+                form.Close();
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            ui.Join();
         }
         finally { service.Stop(); }
-        Assert.Null(error);
         Assert.Equal("Your evaluation period has expired.", message);
         Assert.StartsWith("The activation service refused the activation: Activate refused", activateStatus);
         Assert.StartsWith("The activation service refused the activation: ActivateEvaluationLicense refused", evaluateStatus);
