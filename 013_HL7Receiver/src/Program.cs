@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using SOLVINIX.LicenseLib;
+using RZ.LicenseLib;
 using Microsoft.Win32;
 using HL7MSG;
 
@@ -101,7 +101,7 @@ namespace HL7Receiver
                         , MessageBoxIcon.Information);
                     return false;
                 }
-                else if (!_license.LicenseFileExists || _license.ActivationCode == null)
+                else if (!_license.LicenseFileExists || _license.ActivationCode == null || _license.ExpirationDate == DateTime.MinValue)
                 {
 
                     return false;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using HL7MSG;
+using RZ.LicenseLib;
 
 namespace HL7MappingApplication
 {
@@ -81,7 +82,7 @@ namespace HL7MappingApplication
                        MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
-                if (_license.LicenseFileExists && _license.ActivationCode != null)
+                if (_license.LicenseFileExists && _license.ActivationCode != null && _license.ExpirationDate != DateTime.MinValue)
                 {
                     if (EvaluationFunctions.IsLicenseExpired(_license.ExpirationDate, ref EvalMessage))
                     {
@@ -89,8 +90,9 @@ namespace HL7MappingApplication
                     }
                     else
                     {
-                        // The licence file exists with a code but failed the check, so this
-                        // succeeds only if the expiry check sets no message.
+                        // The licence file exists with a dated code but failed the check, so this
+                        // succeeds only if the expiry check sets no message; an undated code that
+                        // fails the check never passes.
                         return EvalMessage == "";
                     }
                 }
