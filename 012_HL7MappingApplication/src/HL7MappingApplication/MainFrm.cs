@@ -142,10 +142,10 @@ namespace HL7MappingApplication
 
                 // ConfPath becomes the executable's directory with its trailing backslash, e.g.
                 // "C:\App\Mapper.exe" gives "C:\App\". The configuration is then opened for
-                // ZiKiTMapper.exe in that directory.
+                // ObtaTorMapper.exe in that directory.
                 AppInfo.ConfPath = Environment.GetCommandLineArgs()[0];
                 AppInfo.ConfPath = AppInfo.ConfPath.Remove(AppInfo.ConfPath.LastIndexOf(@"\") + 1);
-                AppInfo.config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.IO.Path.Combine(AppInfo.ConfPath, "ZiKiTMapper.exe"));
+                AppInfo.config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.IO.Path.Combine(AppInfo.ConfPath, "ObtaTorMapper.exe"));
             }
             catch (Exception ex)
             {
@@ -1829,7 +1829,8 @@ namespace HL7MappingApplication
                 {
                     AppInfo.ResetOneSettingValue("LastType", AppInfo.CurrentEventType);
                 }
-                AppInfo.config.Save(ConfigurationSaveMode.Modified);
+                // Full: Mono's Modified mode writes an unchanged configuration without its sections
+                AppInfo.config.Save(ConfigurationSaveMode.Full);
             }
             catch
             {

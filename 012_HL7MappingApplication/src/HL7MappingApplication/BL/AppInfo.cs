@@ -8,6 +8,7 @@ using HL7Library;
 using MessagesListHandler;
 using DAL;
 using System.Data;
+using DicomMappingConfig;
 
 namespace HL7MappingApplication.BL
 {
@@ -176,7 +177,7 @@ namespace HL7MappingApplication.BL
            QueueTableStatus = 0;
        }
 
-       public static System.Windows.Forms.DialogResult ShowMessageForm(string Mssage, string Caption, MessageMode MesMode, bool IsQuest, bool IsCancel)
+       public static System.Windows.Forms.DialogResult ShowMessageForm(string Mssage, string Caption, MessageMode MesMode, bool IsQuest = false, bool IsCancel = false)
        {
            MessageForm Msf = new MessageForm(Caption, Mssage, MesMode, IsQuest, IsCancel);
            return Msf.ShowDialog();

@@ -8,6 +8,7 @@ using CommonControls;
 using HL7Library;
 using HL7MSG;
 using IHL7;
+using DicomMappingConfig;
 
 namespace HL7MappingApplication.BL
 {
