@@ -76,6 +76,8 @@ namespace HL7MappingApplication
         private System.Windows.Forms.FolderBrowserDialog fbd;
 
         private string NewOpenedFile = "";
+        // The program's folder with its separator, where the definitions are
+        private static readonly string AppFolder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
         private System.Windows.Forms.ToolStripMenuItem userManualToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem supportPortalToolStripMenuItem;
         private System.Windows.Forms.SaveFileDialog sfdZip;
@@ -206,7 +208,7 @@ namespace HL7MappingApplication
 
             try
             {
-                AppInfo.InitAppInfo(System.Windows.Forms.Application.StartupPath + "\\");
+                AppInfo.InitAppInfo(AppFolder);
                 
                 bool insNulls = false;
                 // A missing InsertNULLs key throws on .Value and counts as false. Only the exact
@@ -586,10 +588,10 @@ namespace HL7MappingApplication
         /// </summary>
         public void SelectRulesInTheList(MsgRule rule, SelectionSource ByWhat)
         {
-            if (ByWhat == SelectionSource.Rules || ByWhat == SelectionSource.Structure)
+            if (ByWhat == SelectionSource.Rules || ByWhat == SelectionSource.Structure || ByWhat == SelectionSource.DB)
                 messageRulesList.SelectRulesInTheList(rule, ByWhat);
 
-            if (ByWhat == SelectionSource.Rules || ByWhat == SelectionSource.DB)
+            if (ByWhat == SelectionSource.Rules)
                 DBStructure.SelectRulesInTheList(rule);
 
             if ((ByWhat == SelectionSource.Structure && AppInfo.CurrentDirection == RulesDirection.Inbound) ||
@@ -1238,7 +1240,7 @@ namespace HL7MappingApplication
                 {
                     try
                     {
-                        AppInfo.InitAppInfo(Application.StartupPath + @"\");
+                        AppInfo.InitAppInfo(AppFolder);
                         messageRulesList.Init(this, false, new SelectRulesInTheListHandler(this.SelectRulesInTheList), new DeleteRuleHandler(this.DeleteRule),
                                               new UpdateRuleHandler(this.UpdateRule));
                         try
@@ -1328,7 +1330,7 @@ namespace HL7MappingApplication
                 {
                     messageRulesList.Init(this, false, new SelectRulesInTheListHandler(this.SelectRulesInTheList), new DeleteRuleHandler(this.DeleteRule),
                                           new UpdateRuleHandler(this.UpdateRule));
-                    AppInfo.InitMsgVersionAndFlavorDefinitions(Application.StartupPath + @"\");
+                    AppInfo.InitMsgVersionAndFlavorDefinitions(AppFolder);
                     SetAllControlsEnabledState(false);
                 }
             }

@@ -101,7 +101,7 @@ namespace HL7MappingApplication.Components
         {
             _listSource = MessageHandling.CurrentSource;
             cbEventTypes.Items.Clear();
-            string templates = Path.Combine(Application.StartupPath, "DICOMTemplates");
+            string templates = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DICOMTemplates");
             if (MessageHandling.CurrentSource == StructureSource.DICOM && Directory.Exists(templates))
                 cbEventTypes.Items.AddRange(Directory.GetFiles(templates).Select(f => AppInfo.dICOMDefinitionsHandler.FindIDByPath(f))
                     .Where(id => id != "").Distinct().OrderBy(id => id).ToArray());
