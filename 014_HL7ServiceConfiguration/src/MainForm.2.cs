@@ -162,15 +162,15 @@ namespace HL7ServiceConfiguration
                 {
                     config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString = Hl7ConnStr;
                     config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ProviderName = this.GetProviderName();
-                    config.Save(ConfigurationSaveMode.Modified);
+                    SaveServiceConfiguration();
                 }
                 catch (System.Exception)
                 {
                 }
             }
             SaveDICOMConnectionString();
-            SetConnectionStringInConfig(@"\ZiKiTMapper.exe");
-            SetConnectionStringInConfig(@"\ZiKiTWorklistManager.exe");
+            SetConnectionStringInConfig(@"\ObtaTorMapper.exe");
+            SetConnectionStringInConfig(@"\ObtaTorWorklistManager.exe");
             SetConnectionStringInConfig(@"\DICOMMapper.exe");
 
 
@@ -572,9 +572,8 @@ namespace HL7ServiceConfiguration
 
             try
             {
-                // The port passes through Int16, so values above 32767 throw before the cast to
-                // ushort. The 10 is passed straight through to SendEcho.
-                string echoResult = DICOMHandler.Echo.SendEcho(logPath, "HL7", this.txtAppAETitle.Text.Trim(), this.txtAppHost.Text.Trim(), (ushort)Convert.ToInt16(this.txtAppPort.Text.Trim()), 10, this.chbSecureEcho.Checked, certType);
+                // The 10 is passed straight through to SendEcho.
+                string echoResult = DICOMHandler.Echo.SendEcho(logPath, "HL7", this.txtAppAETitle.Text.Trim(), this.txtAppHost.Text.Trim(), Convert.ToUInt16(this.txtAppPort.Text.Trim()), 10, this.chbSecureEcho.Checked, certType);
                 if (echoResult != string.Empty)
                 {
                     // An empty result string from SendEcho means success; anything else is the
@@ -836,6 +835,7 @@ namespace HL7ServiceConfiguration
 
         private void btnGetMappingFiles_Click(object sender, EventArgs e)
         {
+            BrowseMappingFile(txtDICOMMappingFile);
         }
         #endregion
 

@@ -11,21 +11,21 @@ namespace HL7ServiceConfiguration
     {
         private void allConfigurationsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SaveConfigurationFiles(StorageType.All, "all applications");
+            SaveConfigurationFiles(StorageType.AllConfigurations, "all applications");
         }
 
         private void hL7ServiceConfigurationToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // When DICOM mapping is checked, the HL7 save also covers the DICOM Mapper, and the
             // caption says so.
-            StorageType storType = cbRunDICOMMapping.Checked ? StorageType.DalvonexObtatorHl7 : StorageType.JustHL7;
+            StorageType storType = cbRunDICOMMapping.Checked ? StorageType.Hl7ServiceAndDICOMMapper : StorageType.HL7Service;
             string MessCaption = (cbRunDICOMMapping.Checked ? "DALVONEX ObtaTor HL7 Service and DICOM Mapper" : "HL7 Service");
             SaveConfigurationFiles(storType, MessCaption);
         }
 
         private void dICOMServiceConfigurationsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SaveConfigurationFiles(StorageType.DICOMService, "DICOM Service");
+            SaveConfigurationFiles(StorageType.DSRSVC, "DICOM Service");
         }
 
         private void dICOMMapperConfigurationToolStripMenuItem_Click(object sender, EventArgs e)
@@ -56,12 +56,12 @@ namespace HL7ServiceConfiguration
 
         private void restoreAllConfigurationsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            RestoreConfigurationFiles(StorageType.All, "all applications");
+            RestoreConfigurationFiles(StorageType.AllConfigurations, "all applications");
         }
 
         private void restoreHL7ServiceConfigurationToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            StorageType storType = cbRunDICOMMapping.Checked ? StorageType.DalvonexObtatorHl7 : StorageType.JustHL7;
+            StorageType storType = cbRunDICOMMapping.Checked ? StorageType.Hl7ServiceAndDICOMMapper : StorageType.HL7Service;
             string MessCaption = (cbRunDICOMMapping.Checked ? "DALVONEX ObtaTor HL7 Service and DICOM Mapper" : "HL7 Service");
 
             RestoreConfigurationFiles(storType, MessCaption);
@@ -69,7 +69,7 @@ namespace HL7ServiceConfiguration
 
         private void restoreDICOMServiceConfigurationToolStripMenuIte_Click(object sender, EventArgs e)
         {
-            RestoreConfigurationFiles(StorageType.DICOMService, "DICOM Service");
+            RestoreConfigurationFiles(StorageType.DSRSVC, "DICOM Service");
         }
 
         private void restoreDICOMMapperConfigurationToolStripMenuItem_Click(object sender, EventArgs e)
@@ -86,9 +86,9 @@ namespace HL7ServiceConfiguration
                     // The HL7 service is counted as running only when its menu item text contains
                     // "Stop"; it is paused for a restore of everything, of HL7 alone, or of the
                     // DICOM Mapper while mapping runs alongside HL7.
-                    bool RestartHL7ServiceIfRunning = (storType.Equals(StorageType.All) || storType.Equals(StorageType.JustHL7)
+                    bool RestartHL7ServiceIfRunning = (storType.Equals(StorageType.AllConfigurations) || storType.Equals(StorageType.HL7Service)
                         || (storType.Equals(StorageType.DICOMMapper) && cbRunDICOMMapping.Checked)) ? startHL7ToolStripMenuItem.Text.Contains("Stop") : false;
-                    bool RestartDICOMServiceIfRunning = ((storType.Equals(StorageType.All) || storType.Equals(StorageType.DICOMService)) && (startDICOMToolStripMenuItem.Text.Contains("Stop")));
+                    bool RestartDICOMServiceIfRunning = ((storType.Equals(StorageType.AllConfigurations) || storType.Equals(StorageType.DSRSVC)) && (startDICOMToolStripMenuItem.Text.Contains("Stop")));
                     // Each handler is called once here to stop its service and again after the
                     // restore to start it, so the two calls must stay paired and keep this order.
                     if (RestartHL7ServiceIfRunning) ServiceHandlingClicked();

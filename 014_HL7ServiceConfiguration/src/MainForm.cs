@@ -5,6 +5,8 @@ using System.ComponentModel;
 using System.Configuration;
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
+using System.Linq;
 using System.Management;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -674,11 +676,11 @@ namespace HL7ServiceConfiguration
             {
                 _notifyicon.Text = "DALVONEX ObtaTor HL7 Service is not installed";
                 _notifyicon.Icon = Properties.Resources.settings;
-                startDICOMToolStripMenuItem.Text = "DALVONEX ObtaTor HL7 Service is not installed";
-                startDICOMToolStripMenuItem.Image = null;
+                startHL7ToolStripMenuItem.Text = "DALVONEX ObtaTor HL7 Service is not installed";
+                startHL7ToolStripMenuItem.Image = null;
                 toolStripMenuItemStart.Enabled = false;
                 toolStripMenuItemStop.Enabled = false;
-                startDICOMToolStripMenuItem.Enabled = false;
+                startHL7ToolStripMenuItem.Enabled = false;
             }
 
             //DICOM
@@ -761,5 +763,550 @@ namespace HL7ServiceConfiguration
             _FirstRun = false;
         }
 
+        #region HL7 service settings
+
+        private Dictionary<string, string> _SavedSettings;
+        private string _SavedDICOMMapperSettings;
+        private bool _RemoteApplicationsChanged;
+
+        private static Configuration OpenConfiguration(string FileName)
+        {
+            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
+            fileMap.ExeConfigFilename = Path.Combine(Application.StartupPath, FileName);
+            return ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
+        }
+
+        /// <summary>
+        /// Saves the HL7 service's config. Mono's Configuration leaves out of the file each section
+        /// that was read and not changed, so the sections this form reads are marked changed first.
+        /// </summary>
+        private void SaveServiceConfiguration()
+        {
+            foreach (KeyValueConfigurationElement setting in config.AppSettings.Settings)
+                setting.Value = setting.Value;
+            ConnectionStringSettings connStr = config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"];
+            connStr.ConnectionString = connStr.ConnectionString;
+            if (config.Sections["RemoteApplications"] is RemoteApplicationsConfigurationHandler section)
+                foreach (RemoteApplicationElement rae in section.RemoteApplications)
+                    rae.IsActive = rae.IsActive;
+            config.Save(ConfigurationSaveMode.Modified);
+        }
+
+        /// <summary>
+        /// Opens the HL7 service's settings (ObtaTorService.exe.config beside this program), brings
+        /// them to the current version and shows them, with the DICOM mapper's settings, the
+        /// connection strings and the DICOM server's tables.
+        /// </summary>
+        private void LoadConfiguration()
+        {
+            try
+            {
+                config = OpenConfiguration("ObtaTorService.exe.config");
+                // Non-short-circuit | so that every upgrade runs; one save writes them all.
+                if (ConfigurationHandler.UpgradeConfigFileToVersion1_3(ref config, false) | ConfigurationHandler.UpgradeConfigFileToVersion1_4(ref config, false)
+                    | ConfigurationHandler.UpgradeConfigFileToVersion2_2(ref config, false) | ConfigurationHandler.UpgradeConfigFileToVersion2_3(ref config, false))
+                    SaveServiceConfiguration();
+                ConfigurationHandler ch = new ConfigurationHandler(config);
+
+                // The message versions are the msgRules.<version> definition files beside this program.
+                cbMessageConfiguratuionVersions.Items.Clear();
+                cbAppMessageConfiguratuionVersions.Items.Clear();
+                foreach (string path in Directory.GetFiles(Application.StartupPath, "msgRules.*"))
+                {
+                    cbMessageConfiguratuionVersions.Items.Add(Path.GetExtension(path));
+                    cbAppMessageConfiguratuionVersions.Items.Add(Path.GetExtension(path));
+                }
+                cbMessageConfiguratuionVersions.Text = ch.MessagesVersion;
+
+                txtThisApplicationName.Text = ch.ApplicationName;
+                txtThisApplicationFacility.Text = ch.Facility;
+                txtListenerPort.Text = ch.ListenerPort.ToString();
+                txtReceiveConnectionTimeout.Text = ch.ReceiveTimeout.ToString();
+                txtSendConnectionTimeout.Text = ch.SendTimeout.ToString();
+                txtMLPEnvelopePrefix.Text = ch.MLPEnvelopePrefix;
+                txtMLPEnvelopeSuffix.Text = ch.MLPEnvelopeSuffix;
+                txtMaxMessageLength.Text = ch.MaxMessageLength.ToString();
+                txtInterconnectionPause.Text = ch.InterconnectionPause.ToString();
+                txtOutPollSeconds.Text = ch.OutPollSeconds.ToString();
+                txtMaxRetries.Text = ch.MaximumRetries.ToString();
+                txtRetryFreq.Text = ch.RetryFrequency.ToString();
+                cmbBasicSecurity.SelectedIndex = ch.BasicSecurity;
+                chbInboundEnabled.Checked = ch.InboundEnabled;
+                chbOutboundEnabled.Checked = ch.OutboundEnabled;
+                chbSendAcknowledge.Checked = ch.SendAcknowledge;
+                chbReceiveAcknowledge.Checked = ch.ReceiveAcknowledge;
+                chbUnmapped.Checked = ch.UnmappedMessagesACK;
+                chbGetSendingFromIncomingMessage.Checked = ch.GetSendingFromIncomingMessage;
+                chbConnOpened.Checked = ch.LeaveConnectionOpened;
+                chbMultipleDestinations.Checked = ch.MultipleDestinations;
+                chbLogFullText.Checked = ch.LogFullText;
+                chbUTF8.Checked = ch.IsUTF8;
+                chbSaveMess.Checked = ch.SaveMessages;
+                txtPathToSaveFiles.Text = ch.PathToSaveFiles;
+                cbIsIncomingHotFolder.Checked = ch.IsIncomingHotFolder;
+                txtIncomingHotFolderPath.Text = ch.IncomingHotFolderPath;
+                txtIncomingHotFolderFilter.Text = ch.IncomingHotFolderFilter;
+                cbIsOutgoingHotFolder.Checked = ch.IsOutgoingHotFolder;
+                txtOutgoingFolderPath.Text = ch.OutgoingHotFolderPath;
+                chbUseTLS.Checked = ch.UseTLS;
+                _CurrentCertStore = ch.CertificatesStore;
+                rbCurrentUser.Checked = _CurrentCertStore == Convert.ToInt32(rbCurrentUser.Tag);
+                rbLocalMachine.Checked = !rbCurrentUser.Checked;
+                txtServerCertificate.Text = ch.HL7CertificateName;
+                chbVerifyClientCertificate.Checked = ch.VerifyClientCertificate;
+                txtMappingFile.Text = ch.MappingXMLName;
+                txtSegmentSeparator.Text = config.AppSettings.Settings["SegmentSeparator"].Value;
+                chbXMLV2.Checked = ch.IsXMLV2;
+                chbInsertNULLs.Checked = ch.InsertNULLs;
+                cbRunDICOMMapping.Checked = ch.RunDICOMMApping;
+                txtQueueTableName.Text = ch.QueueTableName;
+
+                ShowRemoteApplications();
+                ClearRemoteApplication();
+                LoadConnectionStringToView(config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ProviderName);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Load HL7 Service configuration", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            try
+            {
+                FillConfigurations();
+                FillSTORAGE_ROOTS();
+                FillDICOMApplications();
+            }
+            catch (Exception)
+            {
+                // The connection check that follows the load tells what is wrong with the database.
+            }
+            LoadDICOMMapperConfiguration();
+            _SavedSettings = CollectSettings();
+            _RemoteApplicationsChanged = false;
+        }
+
+        /// <summary>
+        /// The DICOM mapper's mapping file and configuration id, from DICOMMapper.exe.config when
+        /// it is installed beside this program.
+        /// </summary>
+        private void LoadDICOMMapperConfiguration()
+        {
+            cbDICOMapperConfId.Items.Clear();
+            foreach (object confId in cbConfId.Items)
+                cbDICOMapperConfId.Items.Add(confId);
+            pnlDICOMMapping.Enabled = File.Exists(Path.Combine(Application.StartupPath, "DICOMMapper.exe.config"));
+            if (pnlDICOMMapping.Enabled)
+            {
+                Configuration mapperConfig = OpenConfiguration("DICOMMapper.exe.config");
+                txtDICOMMappingFile.Text = mapperConfig.AppSettings.Settings["MappingXMLName"]?.Value ?? "";
+                cbDICOMapperConfId.Text = mapperConfig.AppSettings.Settings["ConfId"]?.Value ?? "1";
+            }
+            _SavedDICOMMapperSettings = txtDICOMMappingFile.Text + "|" + cbDICOMapperConfId.Text;
+        }
+
+        /// <summary>
+        /// The HL7 service's settings as the controls show them, by their key in the service's appSettings.
+        /// </summary>
+        private Dictionary<string, string> CollectSettings()
+        {
+            Func<CheckBox, string> flag = chb => chb.Checked ? "true" : "false";
+            return new Dictionary<string, string>
+            {
+                { "ApplicationName", txtThisApplicationName.Text },
+                { "Facility", txtThisApplicationFacility.Text },
+                { "ListenerPort", txtListenerPort.Text },
+                { "ReceiveConnectionTimeout", txtReceiveConnectionTimeout.Text },
+                { "SendConnectionTimeout", txtSendConnectionTimeout.Text },
+                { "MLPEnvelopePrefix", txtMLPEnvelopePrefix.Text },
+                { "MLPEnvelopeSuffix", txtMLPEnvelopeSuffix.Text },
+                { "MaxMessageLength", txtMaxMessageLength.Text },
+                { "InterConnection", txtInterconnectionPause.Text },
+                { "OutPollSeconds", txtOutPollSeconds.Text },
+                { "MaxRetries", txtMaxRetries.Text },
+                { "RetryFreq", txtRetryFreq.Text },
+                { "BasicSecurity", cmbBasicSecurity.SelectedIndex.ToString() },
+                { "InboundEnabled", flag(chbInboundEnabled) },
+                { "OutboundEnabled", flag(chbOutboundEnabled) },
+                { "SendAcknowledge", flag(chbSendAcknowledge) },
+                { "ReceiveAcknowledge", flag(chbReceiveAcknowledge) },
+                { "UnmappedACK", flag(chbUnmapped) },
+                { "GetSendingFromIncomingMessage", flag(chbGetSendingFromIncomingMessage) },
+                { "ConnOpened", flag(chbConnOpened) },
+                { "MultipleDestinations", flag(chbMultipleDestinations) },
+                { "LogFullText", flag(chbLogFullText) },
+                { "IsUTF8", flag(chbUTF8) },
+                { "SaveMessages", flag(chbSaveMess) },
+                { "PathToSaveFiles", txtPathToSaveFiles.Text },
+                { "IsIncomingHotFolder", flag(cbIsIncomingHotFolder) },
+                { "IncomingHotFolderPath", txtIncomingHotFolderPath.Text },
+                { "IncomingHotFolderFilter", txtIncomingHotFolderFilter.Text },
+                { "IsOutgoingHotFolder", flag(cbIsOutgoingHotFolder) },
+                { "OutgoingHotFolderPath", txtOutgoingFolderPath.Text },
+                { "UseTLS", flag(chbUseTLS) },
+                { "CertificatesStore", _CurrentCertStore.ToString() },
+                { "HL7CertificateName", txtServerCertificate.Text },
+                { "VerifyClientCertificate", flag(chbVerifyClientCertificate) },
+                { "MsgConfigVersion", cbMessageConfiguratuionVersions.Text },
+                { "MappingXMLName", txtMappingFile.Text },
+                { "SegmentSeparator", txtSegmentSeparator.Text },
+                { "XMLV2", flag(chbXMLV2) },
+                { "InsertNULLs", flag(chbInsertNULLs) },
+                { "RunDICOMMApping", flag(cbRunDICOMMapping) },
+                { "QueueTableName", txtQueueTableName.Text },
+            };
+        }
+
+        private static void SetSetting(Configuration Config, string Key, string Value)
+        {
+            if (Config.AppSettings.Settings[Key] == null)
+                Config.AppSettings.Settings.Add(Key, Value);
+            else
+                Config.AppSettings.Settings[Key].Value = Value;
+        }
+
+        /// <summary>
+        /// Writes the settings and the remote applications into the HL7 service's config, and the
+        /// DICOM mapping settings into DICOMMapper.exe.config when it is there.
+        /// </summary>
+        private bool SaveConfiguration(bool ShowMessage)
+        {
+            try
+            {
+                foreach (KeyValuePair<string, string> setting in CollectSettings())
+                    SetSetting(config, setting.Key, setting.Value);
+                SaveServiceConfiguration();
+                if (File.Exists(Path.Combine(Application.StartupPath, "DICOMMapper.exe.config")))
+                {
+                    Configuration mapperConfig = OpenConfiguration("DICOMMapper.exe.config");
+                    SetSetting(mapperConfig, "MappingXMLName", txtDICOMMappingFile.Text);
+                    SetSetting(mapperConfig, "ConfId", cbDICOMapperConfId.Text);
+                    mapperConfig.Save(ConfigurationSaveMode.Modified);
+                }
+                _SavedSettings = CollectSettings();
+                _SavedDICOMMapperSettings = txtDICOMMappingFile.Text + "|" + cbDICOMapperConfId.Text;
+                _RemoteApplicationsChanged = false;
+                toolSaveStripMenuItem.ForeColor = Color.White;
+                if (ShowMessage)
+                    MessageBox.Show("The configuration was saved.", "Save configuration", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Save configuration", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
+        private void SaveConfigClick()
+        {
+            SaveConfiguration(true);
+        }
+
+        /// <summary>
+        /// Tells whether the settings differ from the saved ones and marks the Save item so; on
+        /// exit it offers to save them.
+        /// </summary>
+        private bool CheckTotalChanged(bool onExit)
+        {
+            bool changed = _SavedSettings != null && (_RemoteApplicationsChanged || CollectSettings().Except(_SavedSettings).Any()
+                || _SavedDICOMMapperSettings != txtDICOMMappingFile.Text + "|" + cbDICOMapperConfId.Text);
+            toolSaveStripMenuItem.ForeColor = changed ? Color.Orange : Color.White;
+            if (changed && onExit && MessageBox.Show("The configuration was changed. Do you want to save it?", "Exit HL7 Service Configuration",
+                MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            {
+                SaveConfiguration(false);
+            }
+            return changed;
+        }
+
+        private void BrowseMappingFile(TextBox MappingFileBox)
+        {
+            openXMLDialog.FileName = MappingFileBox.Text;
+            if (openXMLDialog.ShowDialog() == DialogResult.OK)
+                MappingFileBox.Text = openXMLDialog.FileName;
+        }
+
+        private void btnBrowseMappingFile_Click(object sender, EventArgs e)
+        {
+            BrowseMappingFile(txtMappingFile);
+        }
+
+        private void btnBrowseIncomingHotFolderPath_Click(object sender, EventArgs e)
+        {
+            if (fbdBrowseIncomingHotFolder.ShowDialog() == DialogResult.OK)
+                txtIncomingHotFolderPath.Text = fbdBrowseIncomingHotFolder.SelectedPath;
+        }
+
+        private void btnBrowseOutgoingFolderPath_Click(object sender, EventArgs e)
+        {
+            if (fbdBrowseOutgoungHotFolder.ShowDialog() == DialogResult.OK)
+                txtOutgoingFolderPath.Text = fbdBrowseOutgoungHotFolder.SelectedPath;
+        }
+
+        /// <summary>
+        /// The HL7 service writes its log into Windows' event log.
+        /// </summary>
+        private void btnShowEventLog_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Process.Start("eventvwr.msc");
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Event log", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Checks that the queue table exists and holds the queue's columns; lblQueue offers to
+        /// create or repair it.
+        /// </summary>
+        private void CheckQueueTable(bool showResult)
+        {
+            System.Data.DataTable dt = DAL.DBService.IfQueueTableExists(Hl7ConnStr, GetProviderName(), txtQueueTableName.Text);
+            if (dt == null)
+                lblQueue.Text = "Queue table " + txtQueueTableName.Text + " doesn't exist. Click here to create it.";
+            else if (!DAL.DBService.IsQueueTableValid(dt))
+                lblQueue.Text = "Queue table " + txtQueueTableName.Text + " structure is not valid. Click here to repair it.";
+            else
+                lblQueue.Text = "";
+            lblQueue.Visible = lblQueue.Text != "";
+            if (showResult)
+                MessageBox.Show(lblQueue.Visible ? lblQueue.Text : "Queue table " + txtQueueTableName.Text + " is valid.", "Check queue table");
+        }
+        #endregion
+
+        #region Remote applications
+
+        private void ShowRemoteApplications()
+        {
+            int DefaultIndex;
+            dgwRemoteApplicationsList.DataSource = ConfigurationHandler.Load_Remote_Applications_List(config, out RemoteApplicationsConfigurationSection, out DefaultIndex);
+        }
+
+        private void ClearRemoteApplication()
+        {
+            CurrentSelectedRemoteApplicationIdx = -1;
+            ShowRemoteApplication(new RemoteApplicationElement());
+            lblCurrentRemAppName.Text = "New remote application";
+            btnSaveRemoteApplication.Text = "Add";
+        }
+
+        private void ShowRemoteApplication(RemoteApplicationElement rae)
+        {
+            txtOneRemoteApplicationName.Text = rae.RemoteApplicationName;
+            txtOneRemoteApplicationFacility.Text = rae.RemoteApplicationFacility;
+            txtOneRemoteApplicationHost.Text = rae.RemoteApplicationHostName;
+            txtOneRemoteApplicationPort.Text = rae.RemoteApplicationPort;
+            chbIsApplicationActive.Checked = rae.IsActive;
+            chbIsApplicationDefault.Checked = rae.IsDefault;
+            chbIsSend.Checked = rae.Send;
+            chbIsReceive.Checked = rae.Receive;
+            chbOneRemoteApplicationSendAck.Checked = rae.SendAcknowledge;
+            chbOneRemoteApplicationReceiveAck.Checked = rae.ReceiveAcknowledge;
+            chbOneRemoteApplicationXMLV2.Checked = rae.IsXMLV2;
+            chbOneRemoteApplicationUTF8.Checked = rae.IsUTF8;
+            chbAppUseTLS.Checked = rae.UseTLS;
+            chbAppVerifyCertificate.Checked = rae.VerifyRemoteCertificate;
+            txtAppMappingFile.Text = rae.AppMappingFile;
+            cbAppMessageConfiguratuionVersions.Text = rae.AppConfigurationVersion;
+            chbUseDefault.Checked = rae.UseDefaultWhenRuleNotFound;
+            txtRemApplOutgoingFolderPath.Text = rae.OutputFolder;
+            chbEnableAppXML.Checked = rae.UseSpecificXML;
+            chbEnableAppXML_CheckedChanged(chbEnableAppXML, EventArgs.Empty);
+        }
+
+        private void dgwRemoteApplicationsList_CellClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex == -1 || dgwRemoteApplicationsList.Columns[e.ColumnIndex].Name == "clmDelete")
+                return;
+            CurrentSelectedRemoteApplicationIdx = e.RowIndex;
+            RemoteApplicationElement rae = RemoteApplicationsConfigurationSection.RemoteApplications[e.RowIndex];
+            ShowRemoteApplication(rae);
+            lblCurrentRemAppName.Text = rae.RemoteApplicationName + " / " + rae.RemoteApplicationFacility;
+            btnSaveRemoteApplication.Text = "Update";
+        }
+
+        private void dgwRemoteApplicationsList_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex == -1 || dgwRemoteApplicationsList.Columns[e.ColumnIndex].Name != "clmDelete")
+                return;
+            if (MessageBox.Show("Are you sure you want to delete '" + dgwRemoteApplicationsList.Rows[e.RowIndex].Cells["clmApplicationName"].Value
+                + "' remote application?", "Delete Remote Application", MessageBoxButtons.YesNo) == DialogResult.Yes)
+            {
+                RemoteApplicationsConfigurationSection.RemoteApplications.RemoveAt(e.RowIndex);
+                _RemoteApplicationsChanged = true;
+                ShowRemoteApplications();
+                ClearRemoteApplication();
+            }
+        }
+
+        private void btnClearData_Click(object sender, EventArgs e)
+        {
+            ClearRemoteApplication();
+        }
+
+        /// <summary>
+        /// Adds the remote application in the editor, or updates the one chosen in the list; the
+        /// Save menu writes them into the service's config.
+        /// </summary>
+        private void btnSaveRemoteApplication_Click(object sender, EventArgs e)
+        {
+            if (txtOneRemoteApplicationName.Text.Trim() == "" || txtOneRemoteApplicationFacility.Text.Trim() == ""
+                || txtOneRemoteApplicationHost.Text.Trim() == "" || txtOneRemoteApplicationPort.Text.Trim() == "")
+            {
+                MessageBox.Show("Please enter name, facility, host and port of the remote application");
+                return;
+            }
+            RemoteApplicationsCollection apps = RemoteApplicationsConfigurationSection.RemoteApplications;
+            RemoteApplicationElement rae = CurrentSelectedRemoteApplicationIdx == -1 ? new RemoteApplicationElement() : apps[CurrentSelectedRemoteApplicationIdx];
+            rae.RemoteApplicationName = txtOneRemoteApplicationName.Text.Trim();
+            rae.RemoteApplicationFacility = txtOneRemoteApplicationFacility.Text.Trim();
+            rae.RemoteApplicationHostName = txtOneRemoteApplicationHost.Text.Trim();
+            rae.RemoteApplicationPort = txtOneRemoteApplicationPort.Text.Trim();
+            rae.IsActive = chbIsApplicationActive.Checked;
+            rae.IsDefault = chbIsApplicationDefault.Checked;
+            rae.Send = chbIsSend.Checked;
+            rae.Receive = chbIsReceive.Checked;
+            rae.SendAcknowledge = chbOneRemoteApplicationSendAck.Checked;
+            rae.ReceiveAcknowledge = chbOneRemoteApplicationReceiveAck.Checked;
+            rae.IsXMLV2 = chbOneRemoteApplicationXMLV2.Checked;
+            rae.IsUTF8 = chbOneRemoteApplicationUTF8.Checked;
+            rae.UseTLS = chbAppUseTLS.Checked;
+            rae.VerifyRemoteCertificate = chbAppVerifyCertificate.Checked;
+            rae.UseSpecificXML = chbEnableAppXML.Checked;
+            rae.AppMappingFile = txtAppMappingFile.Text;
+            // The 2.3 upgrade rewrites the entries that have no version yet, so a new entry carries both.
+            rae.AppConfigurationVersion = cbAppMessageConfiguratuionVersions.Text != "" ? cbAppMessageConfiguratuionVersions.Text : cbMessageConfiguratuionVersions.Text;
+            rae.Version = "2.3";
+            rae.UseDefaultWhenRuleNotFound = chbUseDefault.Checked;
+            rae.OutputFolder = txtRemApplOutgoingFolderPath.Text;
+            try
+            {
+                if (CurrentSelectedRemoteApplicationIdx == -1)
+                    apps.Add(rae);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Add Remote Application", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            // One default application: the one just marked.
+            if (rae.IsDefault)
+            {
+                for (int i = 0; i < apps.Count; i++)
+                    if (apps[i] != rae)
+                        apps[i].IsDefault = false;
+            }
+            _RemoteApplicationsChanged = true;
+            ShowRemoteApplications();
+            ClearRemoteApplication();
+        }
+        #endregion
+
+        #region Services and tray
+
+        /// <summary>
+        /// Starts a stopped service or stops a running one and waits until it has done so.
+        /// </summary>
+        private void ToggleService(ServiceController service, string Caption)
+        {
+            Cursor = Cursors.WaitCursor;
+            try
+            {
+                service.Refresh();
+                if (service.Status == ServiceControllerStatus.Running)
+                {
+                    service.Stop();
+                    service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
+                }
+                else if (service.Status == ServiceControllerStatus.Stopped)
+                {
+                    service.Start();
+                    service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, Caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            finally
+            {
+                Cursor = Cursors.Default;
+            }
+        }
+
+        private void ServiceHandlingClicked()
+        {
+            if (controller == null)
+                controller = new ServiceController("HL7Service");
+            ToggleService(controller, "DALVONEX ObtaTor HL7 Service");
+            CheckServiceStatus();
+        }
+
+        private void DICOMServiceHandlingClicked()
+        {
+            if (DICOMController == null)
+                DICOMController = new ServiceController("DALVONEX ObtaTor DICOM Service");
+            ToggleService(DICOMController, "DICOM Service");
+            CheckDICOMServiceStatus();
+        }
+
+        private void StopDICOMService()
+        {
+            try
+            {
+                DICOMController.Stop();
+                DICOMController.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "DICOM Service", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Refreshes both services' states and shows them in the tray icon's text.
+        /// </summary>
+        private void tmrMain_Tick(object sender, EventArgs e)
+        {
+            CheckServiceStatus();
+            CheckDICOMServiceStatus();
+            string NotifyText = (HL7NotifyText + "\n" + DICOMNotifyText).Trim();
+            // A tray icon's text holds at most 63 characters.
+            if (NotifyText != "")
+                _notifyicon.Text = NotifyText.Length > 63 ? NotifyText.Substring(0, 63) : NotifyText;
+            CheckTotalChanged(false);
+        }
+
+        /// <summary>
+        /// The window leaves the task bar and the tray icon takes its place.
+        /// </summary>
+        private void MinimizeToTray()
+        {
+            _notifyicon.Visible = true;
+            WindowState = FormWindowState.Minimized;
+            // Posted: Mono makes the window anew for ShowInTaskbar, which hangs while the window is first shown (-m).
+            BeginInvoke(new MethodInvoker(() => ShowInTaskbar = false));
+        }
+
+        private void OnMinimized()
+        {
+            if (!_notifyicon.Visible)
+                MinimizeToTray();
+        }
+
+        /// <summary>
+        /// Opens the window again from the tray.
+        /// </summary>
+        private void IconClick(object sender, EventArgs e)
+        {
+            ShowInTaskbar = true;
+            Show();
+            WindowState = FormWindowState.Normal;
+            Activate();
+            _notifyicon.Visible = false;
+        }
+        #endregion
     }
 }

@@ -7,6 +7,7 @@ using Utilities;
 using System.Threading;
 using System.ServiceProcess;
 using System.Diagnostics;
+using RZ.LicenseLib;
 
 namespace HL7ServiceConfiguration
 {
@@ -106,7 +107,7 @@ namespace HL7ServiceConfiguration
             ServiceController dicomsvc = null;
             try
             {
-                dicomsvc = new ServiceController(@"DALVONEX ZiKiT DICOM Service");
+                dicomsvc = new ServiceController(@"DALVONEX ObtaTor DICOM Service");
                 if (dicomsvc.Status == ServiceControllerStatus.Running)
                 {
                     dicomsvc.Stop();
@@ -140,7 +141,7 @@ namespace HL7ServiceConfiguration
             if (opt.Length > 0 && opt[0] == "-f")
             {
                 ServiceController dicomsvc = null;
-                dicomsvc = new ServiceController(@"DALVONEX ZiKiT DICOM Service");
+                dicomsvc = new ServiceController(@"DALVONEX ObtaTor DICOM Service");
                 // Status is read before the licence-request file check, so a missing service
                 // throws here even when a pending licence request would have skipped the stop.
                 ServiceControllerStatus status = dicomsvc.Status;

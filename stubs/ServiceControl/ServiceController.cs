@@ -63,6 +63,26 @@ namespace System.ServiceProcess
             _Status = null;
         }
 
+        public void Start()
+        {
+            File.WriteAllText(StateFile, ServiceControllerStatus.Running.ToString());
+            _Status = null;
+        }
+
+        /// <summary>
+        /// Reads the state file again until it holds the state asked for, or the time is up
+        /// </summary>
+        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
+        {
+            DateTime end = DateTime.Now + timeout;
+            for (Refresh(); Status != desiredStatus; Refresh())
+            {
+                if (DateTime.Now >= end)
+                    throw new TimeoutException("Time out has expired and the operation has not been completed.");
+                System.Threading.Thread.Sleep(250);
+            }
+        }
+
         /// <summary>
         /// A custom command reaches only a running service; there is no service here to act on it
         /// </summary>

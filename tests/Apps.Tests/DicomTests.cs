@@ -122,7 +122,7 @@ public class DicomTests : IDisposable
             Assert.Equal("Not valid DICOM file", Assert.ThrowsAny<Exception>(() => DICOMStructure.LoadStructure(file, false, false, "")).Message);
     }
 
-    private static ushort FreePort()
+    internal static ushort FreePort()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -132,7 +132,7 @@ public class DicomTests : IDisposable
     }
 
     // Starts a dcmtk peer and waits until it listens on port.
-    private static Process Peer(string tool, string args, ushort port)
+    internal static Process Peer(string tool, string args, ushort port)
     {
         Process peer = Process.Start(new ProcessStartInfo(tool, args + " " + port) { UseShellExecute = false });
         for (int i = 0; i < 100; i++, Thread.Sleep(100))
