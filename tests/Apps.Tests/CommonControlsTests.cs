@@ -12,8 +12,8 @@ using HL7MAPPING;
 using HL7MSG;
 using Xunit;
 
-// The shared controls in windows under Xvfb: each window test runs on a UI thread of its own, and
-// the controls' message boxes are answered by a timer as a user would.
+// The shared controls in windows under Xvfb, made on the tests' window thread; the controls' message
+// boxes are answered by a timer as a user would.
 public class CommonControlsTests
 {
     // The build copies msgRules.251, segDefs.251 and hl7types.xml next to the assemblies, as into bin/.
@@ -23,21 +23,6 @@ public class CommonControlsTests
         + "EVN|A01|20240101120000\r"
         + "PID|1||12345^^^HOSP^MR||Doe^John^^^Mr||19800101|M\r"
         + "PV1|1|I|W1^101^1\r";
-
-    static void OnUIThread(Action test)
-    {
-        Exception error = null;
-        Thread ui = new Thread(() =>
-        {
-            try { test(); }
-            catch (Exception e) { error = e; }
-        });
-        ui.SetApartmentState(ApartmentState.STA);
-        ui.Start();
-        ui.Join();
-        if (error != null)
-            throw new Exception(error.ToString());
-    }
 
     /// <summary>
     /// Runs action while each message box it shows is answered with the button answer;
@@ -136,7 +121,7 @@ public class CommonControlsTests
     [Fact]
     public void MessageView_LoadsAnAdtA01IntoTheMessageAndEventTypeTrees()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor())
             {
@@ -159,7 +144,7 @@ public class CommonControlsTests
     [Fact]
     public void MessageView_AFieldClickedInTheTreeIsSelectedInTheTextAndBack()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor())
             {
@@ -181,7 +166,7 @@ public class CommonControlsTests
     [Fact]
     public void MessageView_TypingMarksItEditedAndTheTreeFollows()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor())
             {
@@ -202,7 +187,7 @@ public class CommonControlsTests
     [Fact]
     public void MessageView_StartNewMessage_EmptiesTheTextAndTrees()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             // the Sender sets the version and encoding while loading its settings, before MessageViewInit
             MessageView early = new MessageView();
@@ -238,10 +223,13 @@ public class CommonControlsTests
         File.WriteAllText(textFile, Adt);
         try
         {
-            MessageView view = new MessageView();
-            Assert.Equal(Adt + orm, view.TryToOpenXML(xmlFile));
-            Assert.Equal("NotXML", view.TryToOpenXML(textFile));
-            Assert.Equal("", view.TryToOpenXML(xmlFile + ".missing"));
+            WindowThread.Run(() =>
+            {
+                MessageView view = new MessageView();
+                Assert.Equal(Adt + orm, view.TryToOpenXML(xmlFile));
+                Assert.Equal("NotXML", view.TryToOpenXML(textFile));
+                Assert.Equal("", view.TryToOpenXML(xmlFile + ".missing"));
+            });
         }
         finally
         {
@@ -264,7 +252,7 @@ public class CommonControlsTests
     [Fact]
     public void ConnectionStringControl_TestsTheHL7AndDICOMConnectionsOnSQLite()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             Form window = new Form { ClientSize = new Size(600, 170) };
             ConnectionStringControl control = new ConnectionStringControl();
@@ -292,7 +280,7 @@ public class CommonControlsTests
         string connStr = TestDb.NewMySql("apps_commoncontrols_test");
         try
         {
-            OnUIThread(() =>
+            WindowThread.Run(() =>
             {
                 Form window = new Form { ClientSize = new Size(600, 170) };
                 ConnectionStringControl control = new ConnectionStringControl();
@@ -332,7 +320,7 @@ public class CommonControlsTests
         File.WriteAllText(Path.Combine(source, "ObtaTorSender.exe.config"), "<configuration><appSettings><add key=\"MsgConfigVersion\" value=\".251\"/></appSettings></configuration>");
         foreach (string name in new[] { "msgRules.251", "segDefs.251", "hl7types.xml" })
             File.Copy(Folder + name, Path.Combine(source, name));
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             List<string> boxes = AnsweringBoxes(() => ConfigStorageHandler.ZipConfigsAndDefinitions(source, zip, StorageType.Sender));
             Assert.Equal(new[] { "Save Sender configuration: Configuration saved in the file '" + zip + "'" }, boxes);
@@ -360,7 +348,7 @@ public class CommonControlsTests
         File.WriteAllText(Path.Combine(source, "DicomServer.db"), "db");
         Directory.CreateDirectory(Path.Combine(source, "DICOMTemplates"));
         File.WriteAllText(Path.Combine(source, "DICOMTemplates", "CT.xml"), "<t/>");
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             AnsweringBoxes(() => ConfigStorageHandler.ZipConfigsAndDefinitions(source, zip, StorageType.HL7Mapper));
             File.Delete(mapping);
@@ -404,23 +392,26 @@ public class CommonControlsTests
     [Fact]
     public void HL7ComboBox_DrawsTheHandlersTextGreyedWhenDisabledAndMarkedWhenInUse()
     {
-        DrawnCombo combo = new DrawnCombo();
-        combo.Items.AddRange(new object[] { "in use", "disabled", "plain" });
-        Bitmap plainWithoutHandler = combo.Draw(2);
-        List<int> asked = new List<int>();
-        combo.GetItemValuesHandler = (int idx, out bool inUse, out bool enabled) =>
+        WindowThread.Run(() =>
         {
-            asked.Add(idx);
-            inUse = idx == 0;
-            enabled = idx != 1;
-            return "Item " + idx;
-        };
-        Bitmap inUseItem = combo.Draw(0), disabled = combo.Draw(1), plain = combo.Draw(2);
-        Assert.Equal(new[] { 0, 1, 2 }, asked);
-        Assert.Equal(HL7UIDefinitions.InUseColor.ToArgb(), inUseItem.GetPixel(119, 0).ToArgb());
-        Assert.Equal(Color.White.ToArgb(), plain.GetPixel(119, 0).ToArgb());
-        Assert.True(Darkest(disabled) > Darkest(plain) + 100);
-        Assert.True(Darkest(plainWithoutHandler) < 200);
+            DrawnCombo combo = new DrawnCombo();
+            combo.Items.AddRange(new object[] { "in use", "disabled", "plain" });
+            Bitmap plainWithoutHandler = combo.Draw(2);
+            List<int> asked = new List<int>();
+            combo.GetItemValuesHandler = (int idx, out bool inUse, out bool enabled) =>
+            {
+                asked.Add(idx);
+                inUse = idx == 0;
+                enabled = idx != 1;
+                return "Item " + idx;
+            };
+            Bitmap inUseItem = combo.Draw(0), disabled = combo.Draw(1), plain = combo.Draw(2);
+            Assert.Equal(new[] { 0, 1, 2 }, asked);
+            Assert.Equal(HL7UIDefinitions.InUseColor.ToArgb(), inUseItem.GetPixel(119, 0).ToArgb());
+            Assert.Equal(Color.White.ToArgb(), plain.GetPixel(119, 0).ToArgb());
+            Assert.True(Darkest(disabled) > Darkest(plain) + 100);
+            Assert.True(Darkest(plainWithoutHandler) < 200);
+        });
     }
 
     // Positions in the text and the trees' nodes, both ways: the segment is the line, the field
@@ -430,7 +421,7 @@ public class CommonControlsTests
     public void MessageView_SelectionRules_SegmentFieldGroupFromCaretAndBack()
     {
         string adt = Adt + "PR1|1||P1^Scan\rROL|1|AD\rPR1|2||P2\rIN1|1|PLAN\r";
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor(text: adt))
             {
@@ -478,7 +469,7 @@ public class CommonControlsTests
     [Fact]
     public void MessageView_InMapperMode_MarksRulesAndFollowsTheEventTypeOfAMessage()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor(MessageViewType.Mapper, null))
             {
