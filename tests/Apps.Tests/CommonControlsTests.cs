@@ -13,7 +13,8 @@ using HL7MSG;
 using Xunit;
 
 // The shared controls in windows under Xvfb, made on the tests' window thread; the controls' message
-// boxes are answered by a timer as a user would.
+// boxes are answered by a timer as a user would. The mapper test loads DBService.
+[Collection(TestDb.Collection)]
 public class CommonControlsTests
 {
     // The build copies msgRules.251, segDefs.251 and hl7types.xml next to the assemblies, as into bin/.
@@ -463,12 +464,19 @@ public class CommonControlsTests
         });
     }
 
-    // The mapper's inbound view: an event type's rules are marked on its definition and handed to
-    // the DB side as node infos; a field the event type lacks gives none; a message of another
-    // event type brings that event type through the mapper's handlers.
+    // The mapper's inbound view: an event type's rules (the shipped mapping's too) are marked on its
+    // definition and handed to the DB side as node infos; a field the event type lacks gives none;
+    // a message of another event type brings that event type through the mapper's handlers.
     [Fact]
     public void MessageView_InMapperMode_MarksRulesAndFollowsTheEventTypeOfAMessage()
     {
+        string db = Path.Combine(Path.GetTempPath(), "apps_cc_" + Guid.NewGuid().ToString("N") + ".db");
+        DAL.DBService.LoadCurrentDBService(TestDb.NewSQLite(db), "SQLite");
+        HL7Rules shipped = new HL7Rules("");
+        string err = "";
+        shipped.ReloadRulesFromXML(Folder + "built_in_mapping.HL7KIT", ref err);
+        shipped.ReadRulesFromLoadedXML(RulesDirection.Inbound, "ADTA01");
+        File.Delete(db);
         WindowThread.Run(() =>
         {
             using (Editor editor = new Editor(MessageViewType.Mapper, null))
@@ -492,6 +500,8 @@ public class CommonControlsTests
                 Assert.Null(view.AddRule(new MsgRule("", "ORC", "OrderControl", 1, 0, 0, 0, "N_PATIENT", "x", "ADTA01", "")));
                 view.DeleteRule(new MsgRule("", "PID", "PatientIdentifierList", 3, 1, 0, 0, "N_PATIENT", "patient_id", "ADTA01", ""));
                 Assert.Equal(Color.Empty, component.BackColor);
+                Assert.Equal(11, shipped.Rules.Count);
+                Assert.All(shipped.Rules, rule => Assert.NotNull(view.AddRule(rule)));
 
                 calls.Clear();
                 view.SelectRulesInTheList(rules[0]);
