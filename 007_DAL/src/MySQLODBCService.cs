@@ -18,6 +18,10 @@ namespace DAL
             conn.Open();
             return conn;
         }
+        public override void CloseGenericConnection(object Connection)
+        {
+            (Connection as OdbcConnection).Close();
+        }
         public override DbDataAdapter CreateDataAdapter(string SQLtxt, DbConnection conn)
         {
             return new OdbcDataAdapter(SQLtxt, conn as OdbcConnection);

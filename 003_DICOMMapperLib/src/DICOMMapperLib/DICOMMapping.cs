@@ -117,8 +117,8 @@ namespace DICOMMapperLib
                     PacketSize = 100;
 
             DefaultRootDir = DBService.GetCONFIGURATIONValue(confId, "root_dir", false);
-            // First two characters of the system folder, the drive letter and colon, such as "C:".
-            string systemDriver = Environment.GetFolderPath(Environment.SpecialFolder.System).Substring(0, 2);
+            // First two characters of the system folder, the drive letter and colon, such as "C:"; "" where it is empty (Mono).
+            string systemDriver = Environment.GetFolderPath(Environment.SpecialFolder.System).PadRight(2).Substring(0, 2).Trim();
 
             // The bare service folder name has no drive, so the system drive is put in front:
             // "\DSRSVC" becomes "C:\DSRSVC".
@@ -267,7 +267,7 @@ namespace DICOMMapperLib
             XmlDocument doc;
             DICOMDefinition definition;
             MappingState state;
-            string systemDriver = Environment.GetFolderPath(Environment.SpecialFolder.System).Substring(0, 2);
+            string systemDriver = Environment.GetFolderPath(Environment.SpecialFolder.System).PadRight(2).Substring(0, 2).Trim();
             string localPath = "";
 
             if (dt != null && dt.Rows.Count > 0)
