@@ -23,8 +23,16 @@ public class DicomTests : IDisposable
 
     private string Dicom(string dump, string options)
     {
-        string path = Path.Combine(dir, Guid.NewGuid().ToString("N"));
-        File.WriteAllText(path + ".dump", Ids + dump);
+        return MakeDicom(dir, Ids + dump, options);
+    }
+
+    /// <summary>
+    /// Writes a DICOM file from a dcmtk dump into Folder; returns its path
+    /// </summary>
+    internal static string MakeDicom(string Folder, string dump, string options)
+    {
+        string path = Path.Combine(Folder, Guid.NewGuid().ToString("N"));
+        File.WriteAllText(path + ".dump", dump);
         Process.Start(new ProcessStartInfo("dump2dcm", options + " " + path + ".dump " + path + ".dcm") { UseShellExecute = false }).WaitForExit();
         Assert.True(File.Exists(path + ".dcm"), "dump2dcm failed");
         return path + ".dcm";

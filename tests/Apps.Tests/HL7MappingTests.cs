@@ -166,7 +166,7 @@ public class HL7MappingTests : IDisposable
         Assert.Equal(rules.ACKMappingRules.Select(text), again.ACKMappingRules.Select(text));
         Assert.Equal("ACKA01|/tmp/a01.hl7|True", again.Response + "|" + again.OpenedFiles[0].PathToFile + "|" + again.OpenedFiles[0].IsActive);
         Assert.Equal(new[] { "N_PATIENT", "SERVICE_REQUEST" }, again.UsedTablesNames);
-        Assert.Equal(new[] { "ADTA01" }, again.Events);
+        Assert.Equal(new[] { "CT", "ADTA01" }, again.Events);
         Assert.Equal("ADTA01", again.FindFirstEventTypeInLoadedXML(RulesDirection.Outbound));
         File.Delete(path);
     }
