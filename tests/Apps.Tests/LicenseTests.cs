@@ -64,16 +64,8 @@ public class LicenseTests : IDisposable
         string message = null, activateStatus = null, evaluateStatus = null;
         bool activated = true, evaluated = true;
         // The window runs on the window thread, to which the service's answers come back; the
-        // service listens on a free port that the client's appSettings key names.
-        string prefix = "http://127.0.0.1:" + DicomTests.FreePort() + "/";
-        var config = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(
-            new System.Configuration.ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile },
-            System.Configuration.ConfigurationUserLevel.None);
-        config.AppSettings.Settings.Remove("ActivationWS.ActivationService");
-        config.AppSettings.Settings.Add("ActivationWS.ActivationService", prefix + "ActivationService.asmx");
-        config.Save();
-        System.Configuration.ConfigurationManager.RefreshSection("appSettings");
-        var service = ActivationService.Program.Start(prefix);
+        // service listens at the client's default address (no appSettings key here).
+        var service = ActivationService.Program.Start("http://127.0.0.1:8731/");
         try
         {
             WindowThread.Run(() =>
