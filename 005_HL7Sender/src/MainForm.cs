@@ -120,7 +120,10 @@ namespace HL7Sender
                 // The trailing backslash is kept on purpose, because the .ttd file path is later
                 // built by plain string concatenation rather than Path.Combine.
                 PathToVers = PathToVers.Remove(PathToVers.LastIndexOf(@"\") + 1);
-                string exename = Path.Combine(PathToVers, "PriveTec.exe");
+                // Without a backslash (Mono on Linux) that is "", which Directory.GetFiles refuses:
+                // the working folder, from which the program starts, is meant.
+                if (PathToVers == "") PathToVers = "./";
+                string exename = Path.Combine(PathToVers, "ObtaTorSender.exe");
                 // OpenExeConfiguration takes the executable path and opens the ".config" file
                 // beside it, not the executable itself.
                 config = ConfigurationManager.OpenExeConfiguration(exename);
@@ -165,7 +168,7 @@ namespace HL7Sender
             {
                 // The read order must match the seven lines written by SaveGUI: maximized flag,
                 // top, left, width, height, splitter, save folder.
-                using (StreamReader sr = File.OpenText(PathToVers + "PriveTec.ttd"))
+                using (StreamReader sr = File.OpenText(PathToVers + "ObtaTorSender.ttd"))
                 {
                     try
                     {
@@ -1195,7 +1198,7 @@ namespace HL7Sender
             if (WindowState == FormWindowState.Minimized) return;
             try
             {
-                using (StreamWriter sw = File.CreateText(PathToVers + "PriveTec.ttd"))
+                using (StreamWriter sw = File.CreateText(PathToVers + "ObtaTorSender.ttd"))
                 {
                     try
                     {
