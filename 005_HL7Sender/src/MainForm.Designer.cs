@@ -232,7 +232,7 @@ namespace HL7Sender
             this.aboutHL7SenderToolStripMenuItem.Font = new System.Drawing.Font("Arial", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
             this.aboutHL7SenderToolStripMenuItem.Name = "aboutHL7SenderToolStripMenuItem";
             this.aboutHL7SenderToolStripMenuItem.Size = new System.Drawing.Size(190, 26);
-            this.aboutHL7SenderToolStripMenuItem.Text = "About PriveTec";
+            this.aboutHL7SenderToolStripMenuItem.Text = "About ObtaTor Sender";
             this.aboutHL7SenderToolStripMenuItem.Click += new System.EventHandler(this.aboutHL7SenderToolStripMenuItem_Click);
             // 
             // userManualToolStripMenuItem
