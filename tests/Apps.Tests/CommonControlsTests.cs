@@ -12,7 +12,7 @@ using HL7MAPPING;
 using HL7MSG;
 using Xunit;
 
-// The shared controls in windows under Xvfb: each window test runs on a UI thread of its own, and
+// The shared controls in windows under Xvfb: each window test runs on the window thread, and
 // the controls' message boxes are answered by a timer as a user would.
 public class CommonControlsTests
 {
@@ -24,19 +24,10 @@ public class CommonControlsTests
         + "PID|1||12345^^^HOSP^MR||Doe^John^^^Mr||19800101|M\r"
         + "PV1|1|I|W1^101^1\r";
 
+    // On the one window thread, so that no other test's timer answers this test's message boxes.
     static void OnUIThread(Action test)
     {
-        Exception error = null;
-        Thread ui = new Thread(() =>
-        {
-            try { test(); }
-            catch (Exception e) { error = e; }
-        });
-        ui.SetApartmentState(ApartmentState.STA);
-        ui.Start();
-        ui.Join();
-        if (error != null)
-            throw new Exception(error.ToString());
+        WindowThread.Run(test);
     }
 
     /// <summary>
