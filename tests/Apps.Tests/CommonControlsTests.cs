@@ -12,8 +12,9 @@ using HL7MAPPING;
 using HL7MSG;
 using Xunit;
 
-// The shared controls in windows under Xvfb: each window test runs on the window thread, and
-// the controls' message boxes are answered by a timer as a user would.
+// The shared controls in windows under Xvfb, made on the tests' window thread; the controls' message
+// boxes are answered by a timer as a user would. The mapper test loads DBService.
+[Collection(TestDb.Collection)]
 public class CommonControlsTests
 {
     // The build copies msgRules.251, segDefs.251 and hl7types.xml next to the assemblies, as into bin/.
@@ -23,12 +24,6 @@ public class CommonControlsTests
         + "EVN|A01|20240101120000\r"
         + "PID|1||12345^^^HOSP^MR||Doe^John^^^Mr||19800101|M\r"
         + "PV1|1|I|W1^101^1\r";
-
-    // On the one window thread, so that no other test's timer answers this test's message boxes.
-    static void OnUIThread(Action test)
-    {
-        WindowThread.Run(test);
-    }
 
     /// <summary>
     /// Runs action while each message box it shows is answered with the button answer;
@@ -127,7 +122,7 @@ public class CommonControlsTests
     [Fact]
     public void MessageView_LoadsAnAdtA01IntoTheMessageAndEventTypeTrees()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor())
             {
@@ -150,7 +145,7 @@ public class CommonControlsTests
     [Fact]
     public void MessageView_AFieldClickedInTheTreeIsSelectedInTheTextAndBack()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor())
             {
@@ -172,7 +167,7 @@ public class CommonControlsTests
     [Fact]
     public void MessageView_TypingMarksItEditedAndTheTreeFollows()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor())
             {
@@ -193,7 +188,7 @@ public class CommonControlsTests
     [Fact]
     public void MessageView_StartNewMessage_EmptiesTheTextAndTrees()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             // the Sender sets the version and encoding while loading its settings, before MessageViewInit
             MessageView early = new MessageView();
@@ -229,10 +224,13 @@ public class CommonControlsTests
         File.WriteAllText(textFile, Adt);
         try
         {
-            MessageView view = new MessageView();
-            Assert.Equal(Adt + orm, view.TryToOpenXML(xmlFile));
-            Assert.Equal("NotXML", view.TryToOpenXML(textFile));
-            Assert.Equal("", view.TryToOpenXML(xmlFile + ".missing"));
+            WindowThread.Run(() =>
+            {
+                MessageView view = new MessageView();
+                Assert.Equal(Adt + orm, view.TryToOpenXML(xmlFile));
+                Assert.Equal("NotXML", view.TryToOpenXML(textFile));
+                Assert.Equal("", view.TryToOpenXML(xmlFile + ".missing"));
+            });
         }
         finally
         {
@@ -255,7 +253,7 @@ public class CommonControlsTests
     [Fact]
     public void ConnectionStringControl_TestsTheHL7AndDICOMConnectionsOnSQLite()
     {
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             Form window = new Form { ClientSize = new Size(600, 170) };
             ConnectionStringControl control = new ConnectionStringControl();
@@ -283,7 +281,7 @@ public class CommonControlsTests
         string connStr = TestDb.NewMySql("apps_commoncontrols_test");
         try
         {
-            OnUIThread(() =>
+            WindowThread.Run(() =>
             {
                 Form window = new Form { ClientSize = new Size(600, 170) };
                 ConnectionStringControl control = new ConnectionStringControl();
@@ -323,7 +321,7 @@ public class CommonControlsTests
         File.WriteAllText(Path.Combine(source, "ObtaTorSender.exe.config"), "<configuration><appSettings><add key=\"MsgConfigVersion\" value=\".251\"/></appSettings></configuration>");
         foreach (string name in new[] { "msgRules.251", "segDefs.251", "hl7types.xml" })
             File.Copy(Folder + name, Path.Combine(source, name));
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             List<string> boxes = AnsweringBoxes(() => ConfigStorageHandler.ZipConfigsAndDefinitions(source, zip, StorageType.Sender));
             Assert.Equal(new[] { "Save Sender configuration: Configuration saved in the file '" + zip + "'" }, boxes);
@@ -351,7 +349,7 @@ public class CommonControlsTests
         File.WriteAllText(Path.Combine(source, "DicomServer.db"), "db");
         Directory.CreateDirectory(Path.Combine(source, "DICOMTemplates"));
         File.WriteAllText(Path.Combine(source, "DICOMTemplates", "CT.xml"), "<t/>");
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             AnsweringBoxes(() => ConfigStorageHandler.ZipConfigsAndDefinitions(source, zip, StorageType.HL7Mapper));
             File.Delete(mapping);
@@ -395,23 +393,26 @@ public class CommonControlsTests
     [Fact]
     public void HL7ComboBox_DrawsTheHandlersTextGreyedWhenDisabledAndMarkedWhenInUse()
     {
-        DrawnCombo combo = new DrawnCombo();
-        combo.Items.AddRange(new object[] { "in use", "disabled", "plain" });
-        Bitmap plainWithoutHandler = combo.Draw(2);
-        List<int> asked = new List<int>();
-        combo.GetItemValuesHandler = (int idx, out bool inUse, out bool enabled) =>
+        WindowThread.Run(() =>
         {
-            asked.Add(idx);
-            inUse = idx == 0;
-            enabled = idx != 1;
-            return "Item " + idx;
-        };
-        Bitmap inUseItem = combo.Draw(0), disabled = combo.Draw(1), plain = combo.Draw(2);
-        Assert.Equal(new[] { 0, 1, 2 }, asked);
-        Assert.Equal(HL7UIDefinitions.InUseColor.ToArgb(), inUseItem.GetPixel(119, 0).ToArgb());
-        Assert.Equal(Color.White.ToArgb(), plain.GetPixel(119, 0).ToArgb());
-        Assert.True(Darkest(disabled) > Darkest(plain) + 100);
-        Assert.True(Darkest(plainWithoutHandler) < 200);
+            DrawnCombo combo = new DrawnCombo();
+            combo.Items.AddRange(new object[] { "in use", "disabled", "plain" });
+            Bitmap plainWithoutHandler = combo.Draw(2);
+            List<int> asked = new List<int>();
+            combo.GetItemValuesHandler = (int idx, out bool inUse, out bool enabled) =>
+            {
+                asked.Add(idx);
+                inUse = idx == 0;
+                enabled = idx != 1;
+                return "Item " + idx;
+            };
+            Bitmap inUseItem = combo.Draw(0), disabled = combo.Draw(1), plain = combo.Draw(2);
+            Assert.Equal(new[] { 0, 1, 2 }, asked);
+            Assert.Equal(HL7UIDefinitions.InUseColor.ToArgb(), inUseItem.GetPixel(119, 0).ToArgb());
+            Assert.Equal(Color.White.ToArgb(), plain.GetPixel(119, 0).ToArgb());
+            Assert.True(Darkest(disabled) > Darkest(plain) + 100);
+            Assert.True(Darkest(plainWithoutHandler) < 200);
+        });
     }
 
     // Positions in the text and the trees' nodes, both ways: the segment is the line, the field
@@ -421,7 +422,7 @@ public class CommonControlsTests
     public void MessageView_SelectionRules_SegmentFieldGroupFromCaretAndBack()
     {
         string adt = Adt + "PR1|1||P1^Scan\rROL|1|AD\rPR1|2||P2\rIN1|1|PLAN\r";
-        OnUIThread(() =>
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor(text: adt))
             {
@@ -463,13 +464,20 @@ public class CommonControlsTests
         });
     }
 
-    // The mapper's inbound view: an event type's rules are marked on its definition and handed to
-    // the DB side as node infos; a field the event type lacks gives none; a message of another
-    // event type brings that event type through the mapper's handlers.
+    // The mapper's inbound view: an event type's rules (the shipped mapping's too) are marked on its
+    // definition and handed to the DB side as node infos; a field the event type lacks gives none;
+    // a message of another event type brings that event type through the mapper's handlers.
     [Fact]
     public void MessageView_InMapperMode_MarksRulesAndFollowsTheEventTypeOfAMessage()
     {
-        OnUIThread(() =>
+        string db = Path.Combine(Path.GetTempPath(), "apps_cc_" + Guid.NewGuid().ToString("N") + ".db");
+        DAL.DBService.LoadCurrentDBService(TestDb.NewSQLite(db), "SQLite");
+        HL7Rules shipped = new HL7Rules("");
+        string err = "";
+        shipped.ReloadRulesFromXML(Folder + "built_in_mapping.HL7KIT", ref err);
+        shipped.ReadRulesFromLoadedXML(RulesDirection.Inbound, "ADTA01");
+        File.Delete(db);
+        WindowThread.Run(() =>
         {
             using (Editor editor = new Editor(MessageViewType.Mapper, null))
             {
@@ -492,6 +500,8 @@ public class CommonControlsTests
                 Assert.Null(view.AddRule(new MsgRule("", "ORC", "OrderControl", 1, 0, 0, 0, "N_PATIENT", "x", "ADTA01", "")));
                 view.DeleteRule(new MsgRule("", "PID", "PatientIdentifierList", 3, 1, 0, 0, "N_PATIENT", "patient_id", "ADTA01", ""));
                 Assert.Equal(Color.Empty, component.BackColor);
+                Assert.Equal(11, shipped.Rules.Count);
+                Assert.All(shipped.Rules, rule => Assert.NotNull(view.AddRule(rule)));
 
                 calls.Clear();
                 view.SelectRulesInTheList(rules[0]);

@@ -23,8 +23,16 @@ public class DicomTests : IDisposable
 
     private string Dicom(string dump, string options)
     {
-        string path = Path.Combine(dir, Guid.NewGuid().ToString("N"));
-        File.WriteAllText(path + ".dump", Ids + dump);
+        return MakeDicom(dir, Ids + dump, options);
+    }
+
+    /// <summary>
+    /// Writes a DICOM file from a dcmtk dump into Folder; returns its path
+    /// </summary>
+    internal static string MakeDicom(string Folder, string dump, string options)
+    {
+        string path = Path.Combine(Folder, Guid.NewGuid().ToString("N"));
+        File.WriteAllText(path + ".dump", dump);
         Process.Start(new ProcessStartInfo("dump2dcm", options + " " + path + ".dump " + path + ".dcm") { UseShellExecute = false }).WaitForExit();
         Assert.True(File.Exists(path + ".dcm"), "dump2dcm failed");
         return path + ".dcm";
@@ -122,7 +130,7 @@ public class DicomTests : IDisposable
             Assert.Equal("Not valid DICOM file", Assert.ThrowsAny<Exception>(() => DICOMStructure.LoadStructure(file, false, false, "")).Message);
     }
 
-    private static ushort FreePort()
+    internal static ushort FreePort()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -132,7 +140,7 @@ public class DicomTests : IDisposable
     }
 
     // Starts a dcmtk peer and waits until it listens on port.
-    private static Process Peer(string tool, string args, ushort port)
+    internal static Process Peer(string tool, string args, ushort port)
     {
         Process peer = Process.Start(new ProcessStartInfo(tool, args + " " + port) { UseShellExecute = false });
         for (int i = 0; i < 100; i++, Thread.Sleep(100))
