@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 using CommonControls;
 using DAL;
 using HL7MAPPING;
@@ -25,7 +26,7 @@ public class MapperTests : IDisposable
 
     const string Adt = "MSH|^~\\&|SENDAPP|SENDFAC|RECVAPP|RECVFAC|20240101120000||ADT^A01|MSG00001|P|2.5.1\r"
         + "EVN|A01|20240101120000\r"
-        + "PID|1||12345^^^HOSP^MR||Doe^John||19800215|M|||Main St 1^^Springfield||555-1234\r"
+        + "PID|1||12345^^^HOSP^MR||Doe^John||19800215|M|||Main St 1^^Springfield||555-1234||||||\r"
         + "PV1|1|I|W1^101^1||||1234^House^Greg|5678^Wilson^James||MED|||||||||V100\r";
 
     readonly string _work = Path.Combine(Path.GetTempPath(), "mapper_" + Guid.NewGuid().ToString("N"));
@@ -64,13 +65,13 @@ public class MapperTests : IDisposable
     }
 
     /// <summary>The settings a user leaves in ObtaTorMapper.exe.config (ConfigurationForm and the last session's).</summary>
-    void Configure(string lastXml, RulesDirection direction = RulesDirection.Inbound, string lastType = "ADTA01", bool rollback = true)
+    void Configure(string lastXml, RulesDirection direction = RulesDirection.Inbound, string lastType = "ADTA01", bool rollback = true, bool insertNULLs = false)
     {
         Configuration config = ConfigurationManager.OpenExeConfiguration(Path.Combine(Folder, "ObtaTorMapper.exe"));
         config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString = _connStr;
         config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ProviderName = _provider;
         foreach (var s in new Dictionary<string, string> { { "LastXMLPath", lastXml }, { "LastDirection", ((int)direction).ToString() },
-            { "LastType", lastType }, { "UseLast", "true" }, { "RollbackInboundTest", rollback ? "true" : "false" }, { "RulesPath", "" } })
+            { "LastType", lastType }, { "UseLast", "true" }, { "RollbackInboundTest", rollback ? "true" : "false" }, { "InsertNULLs", insertNULLs ? "true" : "false" }, { "RulesPath", "" } })
         {
             config.AppSettings.Settings.Remove(s.Key);
             config.AppSettings.Settings.Add(s.Key, s.Value);
@@ -90,6 +91,8 @@ public class MapperTests : IDisposable
         List<string> boxes = new List<string>();
         WindowThread.Run(() =>
         {
+            // as in a new process, where the source starts as HL7
+            HL7MappingApplication.BL.MessageHandling.CurrentSource = StructureSource.HL7;
             MainFrm form = new MainFrm("");
             try
             {
@@ -174,7 +177,7 @@ public class MapperTests : IDisposable
 
     static void Raise(Control target, string method, EventArgs e)
     {
-        typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { e });
+        target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { e });
     }
 
     /// <summary>What a drop of a dragged tree node or table column gives the target.</summary>
@@ -241,10 +244,22 @@ public class MapperTests : IDisposable
         ((Button)button).PerformClick();
     }
 
-    DataRowCollection TableRows(string table)
+    /// <summary>Chooses an item as a user does (case aside: MariaDB names its tables in lower case).</summary>
+    static void Choose(ComboBox box, string item)
     {
-        DBService.LoadCurrentDBService(_connStr, _provider, false);
-        return DBService.GetAllDataFromTable(table).Rows;
+        box.SelectedItem = box.Items.Cast<object>().First(i => string.Equals(i.ToString(), item, StringComparison.OrdinalIgnoreCase));
+        Raise(box, "OnSelectionChangeCommitted", EventArgs.Empty);
+    }
+
+    static void AddTable(MainFrm form, string table)
+    {
+        Choose(Find<ComboBox>(form, "cbTables"), table);
+        Click(Find<Button>(form, "btnAddTable"));
+    }
+
+    static int Count(string table)
+    {
+        return DBService.GetAllDataFromTable(table).Rows.Count;
     }
     #endregion
 
@@ -260,9 +275,7 @@ public class MapperTests : IDisposable
             TreeView eventTree = Find<TreeView>(view, "tvEventType");
             Assert.Equal("ADTA01", eventTree.Nodes[0].Text);
 
-            ComboBox tables = Find<ComboBox>(form, "cbTables");
-            tables.SelectedItem = "N_PATIENT";
-            Click(Find<Button>(form, "btnAddTable"));
+            AddTable(form, "N_PATIENT");
             DropOnColumn(form, Node(eventTree, "PID-5 "), "N_PATIENT", "patient_name");
             DropOnColumn(form, Node(eventTree, "PID-7 "), "N_PATIENT", "birth_date");
             Assert.Equal(new[] { "PID 5 PatientName > N_PATIENT.patient_name", "PID 7 DateTimeOfBirth > N_PATIENT.birth_date" }, Rows(form).Select(RuleText));
@@ -291,5 +304,180 @@ public class MapperTests : IDisposable
             Assert.Equal(HL7UIDefinitions.InUseColor, Column(form, "N_PATIENT", "patient_name").BackColor);
         });
         Assert.Contains("TableField=\"patient_name\"", File.ReadAllText(Work("saved.HL7KIT")));
+    }
+
+    [Theory]
+    [InlineData("sqlite")]
+    [InlineData("mysql")]
+    public void InboundTest_OnAFileAndOnTheMessageShownInsertsRowsRollsBackAndShowsTheErrorAndSQL(string db)
+    {
+        NewDatabase(db);
+        Configure(Work("mapping.HL7KIT"), rollback: false);
+        WithMapper(form =>
+        {
+            Assert.Equal(11, Rows(form).Count);
+            Assert.Equal(new[] { "Inbound test: The test passed." }, Answering(Menu(form, "testToolStripMenuItem").PerformClick, files: new[] { Work("adt.hl7") }));
+            Assert.Equal(1, Count("N_PATIENT"));
+            Assert.Equal("Doe^John", DBService.GetAllDataFromTable("N_PATIENT").Rows[0]["patient_name"]);
+
+            MessageView view = Find<MessageView>(form, "fromMessageStructure");
+            Answering(() => Click(Find<Button>(view, "btnOpenMessage")), files: new[] { Work("adt.hl7") });
+            Assert.Equal(new[] { "Inbound test: The test passed." }, Answering(() => Click(Find<Button>(view, "btnTest"))));
+            Assert.Equal(2, Count("N_PATIENT"));
+        });
+        Configure(Work("mapping.HL7KIT"), rollback: true, insertNULLs: true);
+        WithMapper(form =>
+        {
+            MessageView view = Find<MessageView>(form, "fromMessageStructure");
+            Answering(() => Click(Find<Button>(view, "btnOpenMessage")), files: new[] { Work("adt.hl7") });
+            Assert.Equal(new[] { "Inbound test: The test passed." }, Answering(() => Click(Find<Button>(view, "btnTest"))));
+            Assert.Equal(2, Count("N_PATIENT"));
+
+            // PID-19 is empty, and STORAGE_ROOTS.local_path is NOT NULL
+            AddTable(form, "STORAGE_ROOTS");
+            DropOnColumn(form, Node(Find<TreeView>(view, "tvEventType"), "PID-19 "), "STORAGE_ROOTS", "local_path");
+            string error = Answering(() => Click(Find<Button>(view, "btnTest"))).Single();
+            Assert.StartsWith("Error: ", error);
+            Assert.Contains("SQL:", error);
+            Assert.Contains("INSERT INTO STORAGE_ROOTS", error.ToUpper());
+            Assert.Equal(2, Count("N_PATIENT"));
+        });
+    }
+
+    [Theory]
+    [InlineData("sqlite")]
+    [InlineData("mysql")]
+    public void Outbound_StartPointRulesAndConstantBuildTheMessageAndATriggerIsCreatedAndDeleted(string db)
+    {
+        NewDatabase(db);
+        Configure("");
+        DBService.LoadCurrentDBService(_connStr, _provider);
+        DBService.ExecuteQuery("INSERT INTO N_PATIENT (patient_name, patient_id, sex) VALUES ('Doe^Jane', 'P7', 'F')", false);
+        WithMapper(form =>
+        {
+            Answering(Menu(form, "changeDirectionToolStripMenuItem").PerformClick);
+            Assert.Equal("Outbound", Find<Label>(form, "lblInbound").Text);
+            Choose(Find<ComboBox>(Find<MessageStructure>(form, "messageStructure"), "cbEventTypes"), "ADTA01");
+            AddTable(form, "N_PATIENT");
+            Drop(Find<TextBox>(form, "txtStartPoint"), ColumnInfo("N_PATIENT", "id"));
+            Assert.Equal("N_PATIENT.id", Find<TextBox>(form, "txtStartPoint").Text, true);
+            DropOnField(form, "N_PATIENT", "patient_name", "PID-5 ");
+            DropOnField(form, "N_PATIENT", "patient_id", "PID-3 ");
+            TreeView tree = Find<TreeView>(form, "tvStructure");
+            tree.SelectedNode = Node(tree, "EVN-1 ");
+            Find<TextBox>(form, "txtConstant").Text = "A01";
+            Click(Find<Button>(form, "btnConstant"));
+            Assert.Equal(new[] { "PID 5 PatientName > N_PATIENT.patient_name", "PID 3 PatientIdentifierList > N_PATIENT.patient_id", "EVN 1 EventTypeCode > Constant.A01" },
+                Rows(form).Select(RuleText), StringComparer.OrdinalIgnoreCase);
+
+            string id = DBService.GetAllDataFromTable("N_PATIENT").Rows[0]["id"].ToString();
+            string built = null;
+            Answering(Menu(form, "testToolStripMenuItem").PerformClick, other: f =>
+            {
+                f.Controls["txtStartValue"].Text = id;
+                Click(f.Controls["btnBuild"]);
+                built = f.Controls["txtResult"].Text;
+                f.Close();
+            });
+            Assert.Contains("\r\nEVN|A01", built);
+            Assert.Contains("\r\nPID|||P7||Doe^Jane", built);
+
+            Assert.Equal(new[] { "Queue table: HL7_QUEUE table doesn't exist!\r\nDo you want to create it?", "Create trigger: Trigger RZ_ADTA01_N_PATIENT_id was created." },
+                Answering(Menu(form, "createTriggerToolStripMenuItem").PerformClick, other: f => Click(f.Controls["btnCreate"])), StringComparer.OrdinalIgnoreCase);
+            DBService.ExecuteQuery("INSERT INTO N_PATIENT (patient_name) VALUES ('Roe^Richard')", false);
+            Assert.Equal(1, Count("HL7_QUEUE"));
+            Assert.Equal("ADTA01", DBService.GetAllDataFromTable("HL7_QUEUE").Rows[0]["que_event_type"].ToString().Trim());
+
+            Assert.Equal(new[] { "Delete trigger: Delete trigger RZ_ADTA01_N_PATIENT_id?" },
+                Answering(Menu(form, "deleteTriggerToolStripMenuItem").PerformClick, other: f => Click(f.Controls["btnDelete"])), StringComparer.OrdinalIgnoreCase);
+            DBService.ExecuteQuery("INSERT INTO N_PATIENT (patient_name) VALUES ('Poe^Edgar')", false);
+            Assert.Equal(1, Count("HL7_QUEUE"));
+        });
+    }
+
+    [Fact]
+    public void DICOMMapping_TagsOfTheTemplateAreMappedAndADICOMFileIsTested()
+    {
+        NewDatabase("sqlite");
+        Configure("", rollback: false);
+        WithMapper(form =>
+        {
+            Answering(Menu(form, "switchSourceStripMenuItem").PerformClick);
+            ComboBox definitions = Find<ComboBox>(Find<MessageStructure>(form, "messageStructure"), "cbEventTypes");
+            Assert.Contains("CT", definitions.Items.Cast<object>());
+            Choose(definitions, "CT");
+            TreeView tree = Find<TreeView>(form, "tvStructure");
+            AddTable(form, "N_PATIENT");
+            DropOnColumn(form, Node(tree, "(0010,0010) PatientName"), "N_PATIENT", "patient_name");
+            DropOnColumn(form, Node(tree, "(0010,0020) PatientID"), "N_PATIENT", "patient_id");
+            Assert.Equal(new[] { "(0010,0010) PatientName > N_PATIENT.patient_name", "(0010,0020) PatientID > N_PATIENT.patient_id" }, Rows(form).Select(RuleText));
+
+            string template = Path.Combine(Folder, "DICOMTemplates", "CT.dcm");
+            Assert.Equal(new[] { "Inbound test: The test passed." }, Answering(Menu(form, "testToolStripMenuItem").PerformClick, files: new[] { template }));
+            XmlDocument file = DICOMHandler.DICOMStructure.LoadStructure(template, false, true, "0");
+            DataRow patient = DBService.GetAllDataFromTable("N_PATIENT").Rows.Cast<DataRow>().Single();
+            Assert.Equal(file.DocumentElement["PatientName"].InnerText, patient["patient_name"]);
+            Assert.Equal(file.DocumentElement["PatientID"].InnerText, patient["patient_id"]);
+        });
+    }
+
+    [Fact]
+    public void Configuration_AnotherConnectionReloadsThePanesAndTheConfigurationIsZippedAndAboutShown()
+    {
+        NewDatabase("sqlite");
+        string other = TestDb.NewSQLite(Work("Other.db"));
+        using (System.Data.SQLite.SQLiteConnection conn = new System.Data.SQLite.SQLiteConnection(other))
+        {
+            conn.Open();
+            new System.Data.SQLite.SQLiteCommand("CREATE TABLE EXTRA_TABLE (id INTEGER PRIMARY KEY, name varchar(20))", conn).ExecuteNonQuery();
+        }
+        Configure(Work("mapping.HL7KIT"));
+        WithMapper(form =>
+        {
+            Assert.DoesNotContain("EXTRA_TABLE", Find<ComboBox>(form, "cbTables").Items.Cast<object>());
+            List<string> b = Answering(configurationToolStripMenuItem(form).PerformClick, other: f =>
+            {
+                ConnectionStringControl connection = Find<ConnectionStringControl>(f, "connectionStringControl");
+                connection.cbBuiltInDB.Checked = false;
+                connection.txtSQLitePath.Text = Work("Other.db");
+                Click(f.Controls["btnOK"]);
+            });
+            Assert.True(b.Count == 0, string.Join("|", b));
+            Assert.Contains("Other.db", ConfigurationManager.OpenExeConfiguration(Path.Combine(Folder, "ObtaTorMapper.exe")).ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString);
+            Assert.Contains("EXTRA_TABLE", Find<ComboBox>(form, "cbTables").Items.Cast<object>());
+            Assert.Equal(11, Rows(form).Count);
+
+            Answering(Menu(form, "saveMyConfigurationToolStripMenuItem").PerformClick, files: new[] { Work("mine.zip") });
+            using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead(Work("mine.zip")))
+                Assert.Contains("ObtaTorMapper.exe.config", zip.Entries.Select(e => e.FullName));
+
+            string about = null;
+            Answering(Menu(form, "aboutHL7ToolStripMenuItem").PerformClick, other: f => { about = f.Text; f.Close(); });
+            Assert.StartsWith("About ", about);
+        });
+    }
+
+    static ToolStripMenuItem configurationToolStripMenuItem(MainFrm form)
+    {
+        return Menu(form, "configurationToolStripMenuItem");
+    }
+
+    [Fact]
+    public void Closing_AsksToSaveAndKeepsTheFileDirectionAndEventType()
+    {
+        NewDatabase("sqlite");
+        Configure("");
+        List<string> boxes = null;
+        WithMapper(form =>
+        {
+            Answering(Menu(form, "loadToolStripMenuItem").PerformClick, files: new[] { Work("mapping.HL7KIT") });
+            Click(Rows(form).First(r => r.Controls["txtField"].Text == "ssn").Controls["btnDelete"]);
+            boxes = Answering(form.Close, "btnYes");
+        }, false);
+        Assert.Equal(new[] { "Application closing: The mapping has unsaved changes. Do you want to save them?" }, boxes);
+        Assert.DoesNotContain("TableField=\"ssn\"", File.ReadAllText(Work("mapping.HL7KIT")).Split(new[] { "<Outbound>" }, StringSplitOptions.None)[0]);
+        Assert.Equal(Work("mapping.HL7KIT"), Setting("LastXMLPath"));
+        Assert.Equal("0", Setting("LastDirection"));
+        Assert.Equal("ADTA01", Setting("LastType"));
     }
 }

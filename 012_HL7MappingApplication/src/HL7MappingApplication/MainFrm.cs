@@ -716,7 +716,8 @@ namespace HL7MappingApplication
 
         /// <summary>
         /// A null rules argument means the current event type's rules are read from the loaded XML;
-        /// otherwise the given rules are appended to the current ones. Each table is added to the
+        /// otherwise the given rules replace the current ones (after a configuration change the file's
+        /// rules are loaded first, and the kept rules would stand twice). Each table is added to the
         /// DB structure once. Each rule is then added with AddToList false, since it is already in
         /// AppInfo.CurrentRules. Returns the rules set's opened message files.
         /// </summary>
@@ -735,7 +736,10 @@ namespace HL7MappingApplication
                 }
             }
             else
+            {
+                AppInfo.CurrentRules.Rules.Clear();
                 AppInfo.CurrentRules.Rules.AddRange(rules);
+            }
             DBStructure.SetEnabledCheckBox();
 		    bool DBIsOk = true;
 		    bool MsgIsOk = true;
