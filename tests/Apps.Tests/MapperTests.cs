@@ -422,7 +422,7 @@ public class MapperTests : IDisposable
     }
 
     [Fact]
-    public void Configuration_AnotherConnectionReloadsThePanesAndTheConfigurationIsZippedAndAboutShown()
+    public void Configuration_AnotherConnectionReloadsThePanesAndTheConfigurationIsZippedRestoredAndAboutShown()
     {
         NewDatabase("sqlite");
         string other = TestDb.NewSQLite(Work("Other.db"));
@@ -435,7 +435,7 @@ public class MapperTests : IDisposable
         WithMapper(form =>
         {
             Assert.DoesNotContain("EXTRA_TABLE", Find<ComboBox>(form, "cbTables").Items.Cast<object>());
-            List<string> b = Answering(configurationToolStripMenuItem(form).PerformClick, other: f =>
+            List<string> b = Answering(Menu(form, "configurationToolStripMenuItem").PerformClick, other: f =>
             {
                 ConnectionStringControl connection = Find<ConnectionStringControl>(f, "connectionStringControl");
                 connection.cbBuiltInDB.Checked = false;
@@ -447,7 +447,10 @@ public class MapperTests : IDisposable
             Assert.Contains("EXTRA_TABLE", Find<ComboBox>(form, "cbTables").Items.Cast<object>());
             Assert.Equal(11, Rows(form).Count);
 
-            Answering(Menu(form, "saveMyConfigurationToolStripMenuItem").PerformClick, files: new[] { Work("mine.zip") });
+            // the install folder holds the database that a mapper's configuration zip must have
+            File.Copy(Work("DicomServer.db"), Path.Combine(Folder, "DicomServer.db"));
+            try { Answering(Menu(form, "saveMyConfigurationToolStripMenuItem").PerformClick, files: new[] { Work("mine.zip") }); }
+            finally { File.Delete(Path.Combine(Folder, "DicomServer.db")); }
             using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead(Work("mine.zip")))
                 Assert.Contains("ObtaTorMapper.exe.config", zip.Entries.Select(e => e.FullName));
 
@@ -455,11 +458,14 @@ public class MapperTests : IDisposable
             Answering(Menu(form, "aboutHL7ToolStripMenuItem").PerformClick, other: f => { about = f.Text; f.Close(); });
             Assert.StartsWith("About ", about);
         });
-    }
 
-    static ToolStripMenuItem configurationToolStripMenuItem(MainFrm form)
-    {
-        return Menu(form, "configurationToolStripMenuItem");
+        // The menu restarts the program after a restore; the restore brings the zipped connection and mapping back.
+        File.Delete(Work("mapping.HL7KIT"));
+        string restored = Work("restored");
+        WindowThread.Run(() => Answering(() => Assert.True(ConfigStorageHandler.RestoreConfigsAndDefinitions(restored, Work("mine.zip"), StorageType.HL7Mapper)),
+            other: f => f.Controls.OfType<Button>().OrderBy(b => b.Text.Contains("No") ? 0 : 1).First().PerformClick()));
+        Assert.Contains("Other.db", File.ReadAllText(Path.Combine(restored, "ObtaTorMapper.exe.config")));
+        Assert.True(File.Exists(Work("mapping.HL7KIT")));
     }
 
     [Fact]
@@ -479,5 +485,49 @@ public class MapperTests : IDisposable
         Assert.Equal(Work("mapping.HL7KIT"), Setting("LastXMLPath"));
         Assert.Equal("0", Setting("LastDirection"));
         Assert.Equal("ADTA01", Setting("LastType"));
+    }
+
+    [Fact]
+    public void RuleValidity_BrokenRulesAreRedAndBlockTestSaveAndSwitchUntilDeletedAndTheStartPointMustExist()
+    {
+        NewDatabase("sqlite");
+        Configure("");
+        string text = File.ReadAllText(Work("mapping.HL7KIT"));
+        int outbound = text.IndexOf("<Outbound>");
+        text = text.Substring(0, outbound).Replace("TableField=\"ssn\"", "TableField=\"no_such_column\"").Replace("SequenceNum=\"8\" TableName=\"N_PATIENT\"", "SequenceNum=\"99\" TableName=\"N_PATIENT\"")
+            .Replace("TableName=\"SERVICE_REQUEST\" TableField=\"requesting_physician\"", "TableName=\"NO_SUCH_TABLE\" TableField=\"requesting_physician\"")
+            + text.Substring(outbound).Replace("StartField=\"id\"", "StartField=\"no_such_id\"");
+        File.WriteAllText(Work("broken.HL7KIT"), text);
+        WithMapper(form =>
+        {
+            Assert.Equal(new[] { "Selected DB is not compatible with the mapping rules: The database has no column N_PATIENT.no_such_column, NO_SUCH_TABLE.requesting_physician",
+                "Error: Some tables or columns of the rules do not exist in the database.\r\nSome rules read message fields that the event type does not have.\r\nPlease correct or delete the invalid rules." },
+                Answering(Menu(form, "loadToolStripMenuItem").PerformClick, files: new[] { Work("broken.HL7KIT") }));
+            Func<OneRulePresentation, bool> red = r => r.Controls["txtTable"].BackColor == Color.LightCoral;
+            Assert.Equal(new[] { "sex", "no_such_column", "requesting_physician" }, Rows(form).Where(red).Select(r => r.Controls["txtField"].Text));
+            Assert.False(Menu(form, "testToolStripMenuItem").Enabled);
+            Assert.Equal(new[] { "Error: The mapping holds invalid rules (marked red). Delete or correct them before saving." }, Answering(Menu(form, "saveToolStripMenuItem").PerformClick));
+            Assert.Equal(new[] { "Error: Some rules are not valid (marked red).\r\n\r\nDo you want to stay and correct this? Answer No to switch without saving." },
+                Answering(Menu(form, "changeDirectionToolStripMenuItem").PerformClick));
+            Assert.Equal("Inbound", Find<Label>(form, "lblInbound").Text);
+
+            foreach (OneRulePresentation row in Rows(form).Where(red).ToList())
+                Click(row.Controls["btnDelete"]);
+            Assert.True(Menu(form, "testToolStripMenuItem").Enabled);
+
+            // the switch saves the corrected inbound rules and loads the outbound ones
+            Assert.Equal(new[] { "Error: \r\nThe start point of the outbound rules does not exist in the database.\r\nPlease correct or delete the invalid rules." },
+                Answering(Menu(form, "changeDirectionToolStripMenuItem").PerformClick));
+            Assert.Equal("Outbound", Find<Label>(form, "lblInbound").Text);
+            Assert.DoesNotContain("no_such_column", File.ReadAllText(Work("broken.HL7KIT")));
+            TextBox start = Find<TextBox>(form, "txtStartPoint");
+            Assert.Equal(Color.LightCoral, start.BackColor);
+            Assert.Equal(new[] { "Error: The start point of the outbound rules does not exist in the database." }, Answering(Menu(form, "saveToolStripMenuItem").PerformClick));
+
+            Drop(start, ColumnInfo("N_PATIENT", "id"));
+            Assert.Equal(Color.White, start.BackColor);
+            Assert.Empty(Answering(Menu(form, "saveToolStripMenuItem").PerformClick));
+        });
+        Assert.Contains("StartField=\"id\"", File.ReadAllText(Work("broken.HL7KIT")));
     }
 }
