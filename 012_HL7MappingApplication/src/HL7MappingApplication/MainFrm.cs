@@ -76,6 +76,8 @@ namespace HL7MappingApplication
         private System.Windows.Forms.FolderBrowserDialog fbd;
 
         private string NewOpenedFile = "";
+        // The program's folder with its separator, where the definitions are
+        private static readonly string AppFolder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
         private System.Windows.Forms.ToolStripMenuItem userManualToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem supportPortalToolStripMenuItem;
         private System.Windows.Forms.SaveFileDialog sfdZip;
@@ -142,10 +144,10 @@ namespace HL7MappingApplication
 
                 // ConfPath becomes the executable's directory with its trailing backslash, e.g.
                 // "C:\App\Mapper.exe" gives "C:\App\". The configuration is then opened for
-                // ZiKiTMapper.exe in that directory.
+                // ObtaTorMapper.exe in that directory.
                 AppInfo.ConfPath = Environment.GetCommandLineArgs()[0];
                 AppInfo.ConfPath = AppInfo.ConfPath.Remove(AppInfo.ConfPath.LastIndexOf(@"\") + 1);
-                AppInfo.config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.IO.Path.Combine(AppInfo.ConfPath, "ZiKiTMapper.exe"));
+                AppInfo.config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.IO.Path.Combine(AppInfo.ConfPath, "ObtaTorMapper.exe"));
             }
             catch (Exception ex)
             {
@@ -206,7 +208,7 @@ namespace HL7MappingApplication
 
             try
             {
-                AppInfo.InitAppInfo(System.Windows.Forms.Application.StartupPath + "\\");
+                AppInfo.InitAppInfo(AppFolder);
                 
                 bool insNulls = false;
                 // A missing InsertNULLs key throws on .Value and counts as false. Only the exact
@@ -586,10 +588,10 @@ namespace HL7MappingApplication
         /// </summary>
         public void SelectRulesInTheList(MsgRule rule, SelectionSource ByWhat)
         {
-            if (ByWhat == SelectionSource.Rules || ByWhat == SelectionSource.Structure)
+            if (ByWhat == SelectionSource.Rules || ByWhat == SelectionSource.Structure || ByWhat == SelectionSource.DB)
                 messageRulesList.SelectRulesInTheList(rule, ByWhat);
 
-            if (ByWhat == SelectionSource.Rules || ByWhat == SelectionSource.DB)
+            if (ByWhat == SelectionSource.Rules)
                 DBStructure.SelectRulesInTheList(rule);
 
             if ((ByWhat == SelectionSource.Structure && AppInfo.CurrentDirection == RulesDirection.Inbound) ||
@@ -714,7 +716,8 @@ namespace HL7MappingApplication
 
         /// <summary>
         /// A null rules argument means the current event type's rules are read from the loaded XML;
-        /// otherwise the given rules are appended to the current ones. Each table is added to the
+        /// otherwise the given rules replace the current ones (after a configuration change the file's
+        /// rules are loaded first, and the kept rules would stand twice). Each table is added to the
         /// DB structure once. Each rule is then added with AddToList false, since it is already in
         /// AppInfo.CurrentRules. Returns the rules set's opened message files.
         /// </summary>
@@ -733,7 +736,10 @@ namespace HL7MappingApplication
                 }
             }
             else
+            {
+                AppInfo.CurrentRules.Rules.Clear();
                 AppInfo.CurrentRules.Rules.AddRange(rules);
+            }
             DBStructure.SetEnabledCheckBox();
 		    bool DBIsOk = true;
 		    bool MsgIsOk = true;
@@ -1238,7 +1244,7 @@ namespace HL7MappingApplication
                 {
                     try
                     {
-                        AppInfo.InitAppInfo(Application.StartupPath + @"\");
+                        AppInfo.InitAppInfo(AppFolder);
                         messageRulesList.Init(this, false, new SelectRulesInTheListHandler(this.SelectRulesInTheList), new DeleteRuleHandler(this.DeleteRule),
                                               new UpdateRuleHandler(this.UpdateRule));
                         try
@@ -1328,7 +1334,7 @@ namespace HL7MappingApplication
                 {
                     messageRulesList.Init(this, false, new SelectRulesInTheListHandler(this.SelectRulesInTheList), new DeleteRuleHandler(this.DeleteRule),
                                           new UpdateRuleHandler(this.UpdateRule));
-                    AppInfo.InitMsgVersionAndFlavorDefinitions(Application.StartupPath + @"\");
+                    AppInfo.InitMsgVersionAndFlavorDefinitions(AppFolder);
                     SetAllControlsEnabledState(false);
                 }
             }
@@ -1829,7 +1835,8 @@ namespace HL7MappingApplication
                 {
                     AppInfo.ResetOneSettingValue("LastType", AppInfo.CurrentEventType);
                 }
-                AppInfo.config.Save(ConfigurationSaveMode.Modified);
+                // Full: Mono's Modified mode writes an unchanged configuration without its sections
+                AppInfo.config.Save(ConfigurationSaveMode.Full);
             }
             catch
             {
