@@ -9,7 +9,7 @@ namespace ModalityWorklistViewer
 {
     /// <summary>
     /// Maps a provider name to its data layer. The names must match exactly. Both "MySQL_odbc" and
-    /// "mysql_odbc" are accepted.
+    /// "mysql_odbc" are accepted, and both "System.Data.SqlClient" and "MSSQL_client".
     /// </summary>
     public static class Browser_DAL_FACTORY
     {
@@ -18,7 +18,8 @@ namespace ModalityWorklistViewer
             switch (provider)
             {
                 case "SQLite": return (new Browser_SQLITE_DAL(connString));
-                case "System.Data.SqlClient": return (new Browser_MSSQL_DAL(connString));
+                case "System.Data.SqlClient":
+                case "MSSQL_client": return (new Browser_MSSQL_DAL(connString));
                 case "MSSQL_odbc": return (new Browser_MSSQL_ODBC_DAL(connString));
                 case "MySQL_odbc":
                 case "mysql_odbc": return (new MWL_MY_ODBC_DAL(connString));
@@ -101,8 +102,8 @@ namespace ModalityWorklistViewer
         {
             // last_insert_id() is per connection, so this must run on the same connection as the
             // INSERT it follows and before any other INSERT on it.
-            OdbcCommand tempCmd = new OdbcCommand("select last_insert_id();", _connection);
-            return tempCmd.ExecuteScalar().ToString();
+            using (OdbcCommand tempCmd = new OdbcCommand("select last_insert_id();", _connection))
+                return tempCmd.ExecuteScalar().ToString();
         }
 
         // Browser_DAL implementation of virtual methods
@@ -227,6 +228,9 @@ namespace ModalityWorklistViewer
                 result = false;
             }
 
+            // Freed here, on this thread: statements left to the finalizer block it in MariaDB's
+            // ODBC driver, and the program then takes 40 seconds to end.
+            cmd.Dispose();
             return (result);
         }
 
@@ -316,6 +320,7 @@ namespace ModalityWorklistViewer
                 ErrMess = E.ToString();
                 result = false;
             }
+            cmd.Dispose();
             return (result);
         }
 
@@ -348,9 +353,10 @@ namespace ModalityWorklistViewer
                 AddParam(cmd, updateEntry.ServReqId);
 
                 // This lookup runs on its own adapter command right away. The DELETE statements
-                // queued above do not run until the batch executes below.
+                // queued above do not run until the batch executes below, so the service request
+                // being deleted is still counted.
                 DataTable servicesTbl = GetTable("SERVICE_REQUEST", "select * from SERVICE_REQUEST where patient_internal_id=?", new List<object> { updateEntry.PatId });
-                if (servicesTbl.Rows.Count == 0)
+                if (servicesTbl.Rows.Count == 1)
                 {
                     // no more service requests for this patient. Delete the patient.
                     sql.AppendLine("DELETE FROM N_PATIENT ");
@@ -367,6 +373,7 @@ namespace ModalityWorklistViewer
                 ErrMess = E.ToString();
                 result = false;
             }
+            cmd.Dispose();
             return (result);
         }
 
@@ -397,6 +404,7 @@ namespace ModalityWorklistViewer
                     ret.Add(reader["RequestedProcedureDescription"].ToString());
                 }
                 reader.Close();
+                command.Dispose();
 
             }
             catch (Exception)
@@ -508,7 +516,7 @@ namespace ModalityWorklistViewer
                 }
 
             }
-            else if (searchParams.Period != SearchPeriod.Unknown)
+            else if (searchParams.Period != SearchPeriod.None)
             {
                 if (where != string.Empty) where += " AND ";
 
@@ -732,6 +740,7 @@ namespace ModalityWorklistViewer
                 ErrMess = ex.Message;
                 result = false;
             }
+            cmd.Dispose();
             return (result);
         }
 
@@ -779,6 +788,7 @@ namespace ModalityWorklistViewer
                 ErrMess = E.ToString();
                 result = false;
             }
+            cmd.Dispose();
             return (result);
         }
 
@@ -793,6 +803,7 @@ namespace ModalityWorklistViewer
                     AddParam(myAdapter.SelectCommand, value);
             }
             myAdapter.Fill(tbl);
+            myAdapter.SelectCommand.Dispose();
             tbl.TableName = tablename;
             return tbl;
         }

@@ -364,7 +364,7 @@ namespace ModalityWorklistViewer
                     wheu = wheu + "(start_date_time <= '" + searchParams.ToDate.ToString("dd/MM/yyyy 23:59:00") + "')";
                 }
             }
-            else if (searchParams.Period != SearchPeriod.All)
+            else if (searchParams.Period != SearchPeriod.None)
             {
                 if (wheu != string.Empty) wheu = wheu + " AND ";
                 Int32 DaysBack = 0;

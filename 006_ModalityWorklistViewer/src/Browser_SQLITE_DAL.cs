@@ -345,7 +345,8 @@ namespace ModalityWorklistViewer
             }
             if (searchParams.AccessionNumber != String.Empty)
             {
-                Filter = "(accession_number LIKE '%" + SqlText(searchParams.AccessionNumber) + "%')";
+                if (Filter != String.Empty) Filter += " AND ";
+                Filter += "(accession_number LIKE '%" + SqlText(searchParams.AccessionNumber) + "%')";
             }
             if (searchParams.PatientName != String.Empty)
             {
@@ -399,7 +400,7 @@ namespace ModalityWorklistViewer
                 }
                                 
             }
-            else if (searchParams.Period != SearchPeriod.ALL)
+            else if (searchParams.Period != SearchPeriod.None)
             {
                 if (Filter != String.Empty) Filter += " AND ";
                 int DaysCount = 0;

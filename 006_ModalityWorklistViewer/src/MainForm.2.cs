@@ -75,6 +75,18 @@ namespace ModalityWorklistViewer
             LoadStudiesList();
         }
 
+        private void btnStudiesPrevPage_Click(object sender, EventArgs e)
+        {
+            _CurrentStudiesPageNumber--;
+            ShowCurrentStudiesPage();
+        }
+
+        private void btnStudiesNextPage_Click(object sender, EventArgs e)
+        {
+            _CurrentStudiesPageNumber++;
+            ShowCurrentStudiesPage();
+        }
+
         private void btnDeleteStudy_Click(object sender, EventArgs e)
         {
             MessageBox.Show(@"TBD ? Do we need it ?");
@@ -371,9 +383,9 @@ namespace ModalityWorklistViewer
                 }
                 finally
                 {
-                    // The count is taken from the lines read, including the header line, and it is
-                    // set even when the import stopped on an error.
-                    ImportedRowsAmount = i;
+                    // The count is taken from the lines read after the header line, and it is set
+                    // even when the import stopped on an error.
+                    ImportedRowsAmount = Math.Max(0, i - 1);
                     sr.Close();
                 }
 

@@ -222,12 +222,10 @@ namespace ModalityWorklistViewer
             _AdvancedStudiesExpanded = true;
 
             string sExePath = Environment.GetCommandLineArgs()[0];
-            // The connection settings are read from the configuration file of a different
-            // executable in the same folder as this one, so both programs share one connection
-            // string. Everything after the last backslash of the running path is cut off and the
-            // other file name is appended, e.g. "C:\App\Viewer.exe" becomes "C:\App\" plus that
-            // name.
-            System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(Path.Combine((sExePath.Remove(sExePath.LastIndexOf("\\") + 1)), "RenriTec.exe"));
+            // The connection settings are read from this program's configuration file in its
+            // folder. Everything after the last backslash of the running path is cut off and the
+            // file name is appended, e.g. "C:\App\Viewer.exe" becomes "C:\App\" plus that name.
+            System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(Path.Combine((sExePath.Remove(sExePath.LastIndexOf("\\") + 1)), "ObtaTorWorklistManager.exe"));
 
             _ConnStr = config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString;
             // The provider name from the same entry tells the factory which data layer

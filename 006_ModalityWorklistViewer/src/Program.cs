@@ -18,10 +18,8 @@ namespace ModalityWorklistViewer
             try
             {
                 rzdcxLib.DCXAPP lw;
-                // Creates the RZDCX application object through COM by class ID, so the library
-                // must be registered on the machine.
-                Type t = Type.GetTypeFromCLSID(new Guid("71D29583-64D1-4147-8763-6AF0CEE462DF"));
-                lw = (rzdcxLib.DCXAPP)Activator.CreateInstance(t);
+                // Creates the RZDCX application object from the rzdcxLib stand-in's class.
+                lw = new rzdcxLib.DCXAPP();
                 lw.StartLogging("5%$5^&*JAKncjs/**");
                             
                 // These settings must come before the first form is created by Application.Run.
