@@ -15,7 +15,9 @@ using Xunit;
 // the test output folder at a fresh SQLite file or MariaDB database (apps_mwl_test) made from the
 // shipped schema, opens MainForm on the window thread and answers its dialogs and message boxes
 // from a timer. The DICOM server's part, DICOM_FILES rows, is written with plain SQL.
-[Collection("Worklist")]
+// It shares the collection of the tests that copy the output folder: its backup test puts a
+// DicomServer.db there for a moment.
+[Collection(TestDb.Collection)]
 public class WorklistTests : IDisposable
 {
     const string MySqlDb = "apps_mwl_test";
