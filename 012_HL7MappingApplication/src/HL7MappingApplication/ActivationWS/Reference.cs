@@ -20,8 +20,6 @@ namespace HL7MappingApplication.ActivationWS
 
         private SendOrPostCallback ActivateEvaluationLicenseOperationCompleted;
 
-        private SendOrPostCallback ActivateWithLegacyOperationCompleted;
-
         public ActivationService() {
             this.Url = System.Configuration.ConfigurationManager.AppSettings["ActivationWS.ActivationService"]
                 ?? "http://127.0.0.1:8731/ActivationService.asmx";
@@ -30,8 +28,6 @@ namespace HL7MappingApplication.ActivationWS
         public event ActivateCompletedEventHandler ActivateCompleted;
 
         public event ActivateEvaluationLicenseCompletedEventHandler ActivateEvaluationLicenseCompleted;
-
-        public event ActivateWithLegacyCompletedEventHandler ActivateWithLegacyCompleted;
 
         /// <summary>Returns the activation code for a registration code.</summary>
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/Activate", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
@@ -84,35 +80,6 @@ namespace HL7MappingApplication.ActivationWS
             if ((this.ActivateEvaluationLicenseCompleted != null)) {
                 InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
                 this.ActivateEvaluationLicenseCompleted(this, new ActivateEvaluationLicenseCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
-            }
-        }
-
-        /// <summary>Returns the activation code for a registration code and the activation code of an older version.</summary>
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/ActivateWithLegacy", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-        public string ActivateWithLegacy(string registrationCode, string legacyCode) {
-            object[] results = this.Invoke("ActivateWithLegacy", new object[] {
-                        registrationCode,
-                        legacyCode});
-            return ((string)(results[0]));
-        }
-
-        public void ActivateWithLegacyAsync(string registrationCode, string legacyCode) {
-            this.ActivateWithLegacyAsync(registrationCode, legacyCode, null);
-        }
-
-        public void ActivateWithLegacyAsync(string registrationCode, string legacyCode, object userState) {
-            if ((this.ActivateWithLegacyOperationCompleted == null)) {
-                this.ActivateWithLegacyOperationCompleted = new SendOrPostCallback(this.OnActivateWithLegacyOperationCompleted);
-            }
-            this.InvokeAsync("ActivateWithLegacy", new object[] {
-                        registrationCode,
-                        legacyCode}, this.ActivateWithLegacyOperationCompleted, userState);
-        }
-
-        private void OnActivateWithLegacyOperationCompleted(object arg) {
-            if ((this.ActivateWithLegacyCompleted != null)) {
-                InvokeCompletedEventArgs invokeArgs = ((InvokeCompletedEventArgs)(arg));
-                this.ActivateWithLegacyCompleted(this, new ActivateWithLegacyCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
     }
