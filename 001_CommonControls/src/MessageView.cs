@@ -59,11 +59,7 @@ namespace CommonControls
             _mediator.TextView = txtMessage;
             _mediator.MessageStructureView = tvMessage;
             _mediator.EventTypeStructureView = tvEventType;
-            txtMessage.ReparseAfterEdit += () =>
-            {
-                if (_pathToFlavor != null)
-                    _mediator.LoadMessage(txtMessage.CurrentText, _pathToFlavor, _msgVersion, _segmentSeparator, _isUTF8, true, false);
-            };
+            txtMessage.ReparseAfterEdit += () => Reparse(txtMessage.CurrentText);
             tvEventType.RuleSelected += rule => _selectRulesInTheList?.Invoke(rule, SelectionSource.Structure);
 
             lblMessageTree = new Label { Text = "Message", Dock = DockStyle.Top, Height = 16 };
@@ -159,8 +155,19 @@ namespace CommonControls
             lblStatus.Text = "";
             if (!KeepText)
                 txtMessage.StartNewMessage();
-            else if (_pathToFlavor != null)
-                _mediator.LoadMessage(txtMessage.CurrentText, _pathToFlavor, _msgVersion, _segmentSeparator, _isUTF8, true, false);
+            else
+                Reparse(txtMessage.CurrentText);
+        }
+
+        /// <summary>
+        /// Parses a text with the definitions in use and shows it; false before any are set.
+        /// </summary>
+        private bool Reparse(string text)
+        {
+            if (_pathToFlavor == null)
+                return false;
+            _mediator.LoadMessage(text, _pathToFlavor, _msgVersion, _segmentSeparator, _isUTF8, true, false);
+            return true;
         }
 
         public int GetSpitterPosition()
@@ -224,9 +231,7 @@ namespace CommonControls
             string text = txtMessage.TextWithField(SegmentNum, ComponentNum, Text);
             if (text == null)
                 return;
-            if (_pathToFlavor != null)
-                _mediator.LoadMessage(text, _pathToFlavor, _msgVersion, _segmentSeparator, _isUTF8, true, false);
-            else
+            if (!Reparse(text))
                 _mediator.SetMessageText(text);
             _mediator.SetEdited(true);
         }
