@@ -119,7 +119,7 @@ namespace ModalityWorklistViewer
         }
 
         // An empty or unreadable weight or height is -1, "not given", which the data layers leave out.
-        private static double GetNumber(TextBox box)
+        internal static double GetNumber(TextBox box)
         {
             double value;
             return double.TryParse(box.Text.Trim(), out value) ? value : -1d;

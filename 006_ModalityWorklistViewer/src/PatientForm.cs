@@ -53,18 +53,11 @@ namespace ModalityWorklistViewer
             }
         }
 
-        // An empty or unreadable weight or height is -1, "not given", which the data layers leave out.
-        private static double GetNumber(TextBox box)
-        {
-            double value;
-            return double.TryParse(box.Text.Trim(), out value) ? value : -1d;
-        }
-
         private void btnSave_Click(object sender, EventArgs e)
         {
             string ErrMess = string.Empty;
             PatientEntry patient = new PatientEntry(_Row != null ? _Entry.PatId : -1, txtPatientName.Text.Trim(), txtPatientID.Text.Trim(),
-                dateBirthDate.Value.Date, cbSex.Text, GetNumber(txtWeight), GetNumber(txtHeight), "N_PATIENT");
+                dateBirthDate.Value.Date, cbSex.Text, EditForm.GetNumber(txtWeight), EditForm.GetNumber(txtHeight), "N_PATIENT");
             AdditionalPatientData addData = new AdditionalPatientData(txtPhoneNo.Text.Trim(), txtAddress.Text.Trim(), txtSSN.Text.Trim());
             bool saved = _Row != null ? _Browser_DAL.UpdatePatient(patient, addData, ref ErrMess) : _Browser_DAL.InsertNewPatient(patient, addData, ref ErrMess);
             if (saved)
