@@ -1238,16 +1238,12 @@ namespace HL7ServiceConfiguration
 
         private void ServiceHandlingClicked()
         {
-            if (controller == null)
-                controller = new ServiceController("HL7Service");
             ToggleService(controller, "DALVONEX ObtaTor HL7 Service");
             CheckServiceStatus();
         }
 
         private void DICOMServiceHandlingClicked()
         {
-            if (DICOMController == null)
-                DICOMController = new ServiceController("DALVONEX ObtaTor DICOM Service");
             ToggleService(DICOMController, "DICOM Service");
             CheckDICOMServiceStatus();
         }
