@@ -1248,12 +1248,17 @@ namespace HL7ServiceConfiguration
             CheckDICOMServiceStatus();
         }
 
-        /// <summary>
-        /// LoadForm calls it only while the DICOM service runs, so the toggle stops it.
-        /// </summary>
         private void StopDICOMService()
         {
-            ToggleService(DICOMController, "DICOM Service");
+            try
+            {
+                DICOMController.Stop();
+                DICOMController.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "DICOM Service", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         /// <summary>
