@@ -148,13 +148,13 @@ namespace HL7ServiceConfiguration
         }
 
         /// <summary>
-        /// Writes the HL7 connection string and provider to this tool's own config, to
+        /// Writes the HL7 connection string and provider to the HL7 service's config, to
         /// DicomServer.ini, and to each companion executable's config that exists next to this
         /// program.
         /// </summary>
         private void SaveConnStringForAll()
         {
-            // Errors while saving this tool's own config are swallowed, so a missing
+            // Errors while saving the HL7 service's config are swallowed, so a missing
             // "HL7ConnectionString" entry does not stop the other files from being updated.
             if (config != null)
             {
@@ -183,7 +183,7 @@ namespace HL7ServiceConfiguration
         {
             string _ConfigPath = System.Windows.Forms.Application.StartupPath + EXEName;
             
-            // Executables without a .config file are skipped; unlike the own-config save,
+            // Executables without a .config file are skipped; unlike the HL7 service's config save,
             // exceptions here are not caught and reach the caller.
             if (System.IO.File.Exists(_ConfigPath + ".config"))
             {
