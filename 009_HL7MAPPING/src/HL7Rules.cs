@@ -186,11 +186,10 @@ namespace HL7MAPPING
             List<string> missing = new List<string>();
             foreach (MsgRule r in Rules.Where(r => r.TableName != "**CONSTANT**"))
             {
-                TableEntry te = DBService.FindTable(r.TableName);
-                if (te == null || te.FindColumnByName(r.TableField) == null)
-                    missing.Add(r.TableName + "." + r.TableField);
-                else
+                if (DBService.IsStartPointValid(r.TableName, r.TableField))
                     AddTable(r.TableName);
+                else
+                    missing.Add(r.TableName + "." + r.TableField);
             }
             if (StartTable != "")
             {
