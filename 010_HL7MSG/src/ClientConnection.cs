@@ -116,7 +116,7 @@ namespace HL7MSG
                 if (read <= 0)
                 {
                     if (suffix.Length == 0 && received.Count > 0)
-                        return Unframe(received.ToArray(), prefix, received.Count);
+                        return Unframe(received, prefix, received.Count);
                     return null;
                 }
                 for (int i = 0; i < read; i++)
@@ -126,15 +126,15 @@ namespace HL7MSG
                     continue;
                 int end = IndexOf(received, suffix, start + prefix.Length);
                 if (end >= 0)
-                    return Unframe(received.ToArray(), prefix, end);
+                    return Unframe(received, prefix, end);
             }
         }
 
-        private static byte[] Unframe(byte[] received, byte[] prefix, int end)
+        private static byte[] Unframe(List<byte> received, byte[] prefix, int end)
         {
-            int start = IndexOf(new List<byte>(received), prefix, 0) + prefix.Length;
+            int start = IndexOf(received, prefix, 0) + prefix.Length;
             byte[] data = new byte[end - start];
-            Array.Copy(received, start, data, 0, data.Length);
+            received.CopyTo(start, data, 0, data.Length);
             return data;
         }
 
