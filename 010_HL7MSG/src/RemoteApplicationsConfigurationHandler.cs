@@ -36,12 +36,6 @@ namespace HL7MSG
         public RemoteApplicationElement this[int index]
         {
             get { return (RemoteApplicationElement)BaseGet(index); }
-            set
-            {
-                if (BaseGet(index) != null)
-                    BaseRemoveAt(index);
-                BaseAdd(index, value);
-            }
         }
 
         public void Add(RemoteApplicationElement element)
@@ -49,19 +43,9 @@ namespace HL7MSG
             BaseAdd(element);
         }
 
-        public void Remove(RemoteApplicationElement element)
-        {
-            BaseRemove(GetElementKey(element));
-        }
-
         public void RemoveAt(int index)
         {
             BaseRemoveAt(index);
-        }
-
-        public void Clear()
-        {
-            BaseClear();
         }
     }
 }
