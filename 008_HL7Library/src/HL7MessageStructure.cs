@@ -9,16 +9,15 @@ namespace HL7Library
     /// </summary>
     public class HL7MessageStructure
     {
-        private string _eventKey;
         /// <summary>
         /// Why the definition cannot be used, or "" when it is valid.
         /// </summary>
         public string MyErrors = "";
         public List<IHL7MessageEntity> Entities = new List<IHL7MessageEntity>();
 
+        /// <param name="eventKey">the event type without separators, e.g. "ADTA01" (not kept)</param>
         public HL7MessageStructure(string eventKey)
         {
-            _eventKey = eventKey;
         }
 
         public void AddEntity(IHL7MessageEntity ent)

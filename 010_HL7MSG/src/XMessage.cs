@@ -17,7 +17,6 @@ namespace HL7MSG
 
         private IFlavor _flavor;
         private string _segmentSeparator;
-        private bool _isUTF8;
         // data type -> the data types of its components; primitive types are absent
         private Dictionary<string, string[]> _types = new Dictionary<string, string[]>();
 
@@ -26,10 +25,10 @@ namespace HL7MSG
             get { return _flavor; }
         }
 
+        /// <param name="IsUTF8">not kept: the document is encoded where it is sent (SendAsXMLV2)</param>
         public XMessage(string PathToVers, string MsgVers, string HL7TypesXmlPath, string SegmentSeparator, bool IsUTF8)
         {
             _segmentSeparator = SegmentSeparator;
-            _isUTF8 = IsUTF8;
             _flavor = FlavorFactory.CreateFlavor(PathToVers, MsgVers, SegmentSeparator);
             XmlDocument types = new XmlDocument();
             types.Load(HL7TypesXmlPath);

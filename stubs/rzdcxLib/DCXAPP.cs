@@ -1,6 +1,5 @@
 // Stand-in for the rzdcxLib DICOM toolkit (a Windows COM library): its application object, whose
-// logging the stand-in has nothing to write to (it only keeps the name it is given), and its UID
-// maker.
+// logging the stand-in has nothing to write to (StartLogging does nothing), and its UID maker.
 using System;
 using System.Linq;
 using System.Numerics;
@@ -9,11 +8,8 @@ namespace rzdcxLib
 {
     public class DCXAPP
     {
-        private static string logFile;
-
         public void StartLogging(string fileName)
         {
-            logFile = fileName;
         }
     }
 
