@@ -1,5 +1,5 @@
 // Stand-in for the vendor's activation web service (ActivationWS), which is not available here.
-// It ALWAYS refuses: every SOAP request (Activate, ActivateEvaluationLicense, ActivateWithLegacy)
+// It ALWAYS refuses: every SOAP request (Activate, ActivateEvaluationLicense)
 // is answered with a SOAP fault naming the refused operation. No activation code is ever made.
 // Start: mono ActivationService.exe [prefix], default http://127.0.0.1:8731/ (the client's default
 // address is http://127.0.0.1:8731/ActivationService.asmx).
