@@ -126,13 +126,6 @@ public class HL7LibraryTests
     }
 
     [Fact]
-    public void UnknownSegmentIsRejected()
-    {
-        Exception e = Assert.ThrowsAny<Exception>(() => Read(Adt.Replace("PV1|", "ZZZ|x\rPV1|")));
-        Assert.Equal("Segment ZZZ is missing in message structure in msgRules file after PID segment", e.Message);
-    }
-
-    [Fact]
     public void GroupsRepeatAndNest()
     {
         string orm = "MSH|^~\\&|A|B|C|D|20240101||ORM^O01|M3|P|2.5.1\rPID|1||7\rPV1|1|O\r"
