@@ -50,19 +50,10 @@ public class ReceiverTests : IDisposable
         });
     }
 
-    static int FreePort()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
-    }
-
     /// <summary>Sets the port and the save folder and clicks Start.</summary>
     int Start(MainForm form, bool save)
     {
-        int port = FreePort();
+        int port = DicomTests.FreePort();
         Find<TextBox>(form, "txtListenerPort").Text = port.ToString();
         Find<TextBox>(form, "txtPathToSaveFiles").Text = Folder;
         Find<CheckBox>(form, "chbSaveMessages").Checked = save;
