@@ -74,10 +74,18 @@ namespace HL7MappingApplication.Components
         }
 
         #region Rows
+        /// <summary>
+        /// The rows fill the list beside its scroll bar, and are 200 wide at the least.
+        /// </summary>
+        private int RowWidth
+        {
+            get { return Math.Max(pnlRows.Width - SystemInformation.VerticalScrollBarWidth - 4, 200); }
+        }
+
         public OneRulePresentation AddRule(MsgRule rule, bool Select)
         {
             OneRulePresentation row = new OneRulePresentation(rule, this);
-            row.SetBounds(0, _rows.Count * RowHeight + pnlRows.AutoScrollPosition.Y, Math.Max(pnlRows.Width - SystemInformation.VerticalScrollBarWidth - 4, 200), RowHeight);
+            row.SetBounds(0, _rows.Count * RowHeight + pnlRows.AutoScrollPosition.Y, RowWidth, RowHeight);
             row.ShowRepetition(MessageHandling.CurrentSource == StructureSource.HL7);
             _rows.Add(row);
             pnlRows.Controls.Add(row);
@@ -136,7 +144,7 @@ namespace HL7MappingApplication.Components
         /// </summary>
         public void ResizeAll(int NewWidth)
         {
-            int width = Math.Max(pnlRows.Width - SystemInformation.VerticalScrollBarWidth - 4, 200);
+            int width = RowWidth;
             for (int i = 0; i < _rows.Count; i++)
                 _rows[i].SetBounds(0, i * RowHeight + pnlRows.AutoScrollPosition.Y, width, RowHeight);
             Rectangle[] parts = OneRulePresentation.PartBounds(width);
