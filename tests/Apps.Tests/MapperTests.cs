@@ -231,7 +231,7 @@ public class MapperTests : IDisposable
 
     static List<OneRulePresentation> Rows(MainFrm form)
     {
-        return Find<MessageRulesList>(form, "messageRulesList").Rows.ToList();
+        return Find<Panel>(Find<MessageRulesList>(form, "messageRulesList"), "pnlRows").Controls.OfType<OneRulePresentation>().ToList();
     }
 
     static string RuleText(OneRulePresentation row)

@@ -68,11 +68,6 @@ namespace HL7MappingApplication.Components
             RestructureMessageControls();
         }
 
-        public IEnumerable<OneRulePresentation> Rows
-        {
-            get { return _rows; }
-        }
-
         #region Rows
         /// <summary>
         /// The rows fill the list beside its scroll bar, and are 200 wide at the least.
