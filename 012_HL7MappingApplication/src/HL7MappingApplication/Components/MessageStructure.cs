@@ -442,7 +442,8 @@ namespace HL7MappingApplication.Components
                     }
                     else
                     {
-                        IHL7.IFlavor definitions = Flavor;
+                        // reading Flavor loads the field types (hl7types.xml) that AddEntities adds as components
+                        _ = Flavor;
                         root = AddRoot(EventType, EventType);
                         AddEntities(root, Structure.DocumentElement, "", null);
                     }
