@@ -199,7 +199,7 @@ namespace HL7MappingApplication.Components
 
         /// <summary>
         /// Shows the event type's structure and loads its rules through the main form (the given ones
-        /// added, or those of the loaded mapping when null).
+        /// in place of the current ones, or those of the loaded mapping when null).
         /// </summary>
         public void LoadStructure(string EvType, List<MsgRule> rules, bool SetToSaved, bool FromSourceSwitch, bool ReloadStructure = true, bool FromSelection = false)
         {
