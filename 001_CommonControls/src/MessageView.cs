@@ -510,7 +510,7 @@ namespace CommonControls
 
         /// <summary>
         /// Shows an event type's definition and loads its rules through the mapper (the given
-        /// ones added, or those of the loaded mapping when null).
+        /// ones in place of the current ones, or those of the loaded mapping when null).
         /// </summary>
         public void LoadStructure(string EvType, List<MsgRule> rules, bool SetToSaved, bool FromSourceSwitch, bool ReloadStructure = true, bool FromSelection = false)
         {

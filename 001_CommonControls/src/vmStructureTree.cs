@@ -94,22 +94,39 @@ namespace CommonControls
         {
             get
             {
-                string key = DefinitionsKey;
-                if (_flavor == null || key != _flavorKey)
-                {
-                    _flavor = FlavorFactory.CreateFlavor(_pathToFlavor, _msgVersion, _segmentSeparator);
-                    _flavorKey = key;
-                    string typesPath = _pathToFlavor + "hl7types.xml";
-                    _types = new Dictionary<string, string[]>();
-                    if (File.Exists(typesPath))
-                    {
-                        XmlDocument types = new XmlDocument();
-                        types.Load(typesPath);
-                        foreach (XmlElement type in types.DocumentElement.SelectNodes("Type"))
-                            _types[type.GetAttribute("name")] = type.InnerText.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                    }
-                }
+                LoadDefinitions();
                 return _flavor;
+            }
+        }
+
+        /// <summary>
+        /// The data types' components (hl7types.xml) beside the flavor, loaded with it.
+        /// </summary>
+        private Dictionary<string, string[]> Types
+        {
+            get
+            {
+                LoadDefinitions();
+                return _types;
+            }
+        }
+
+        private void LoadDefinitions()
+        {
+            string key = DefinitionsKey;
+            if (_flavor == null || key != _flavorKey)
+            {
+                _flavor = FlavorFactory.CreateFlavor(_pathToFlavor, _msgVersion, _segmentSeparator);
+                _flavorKey = key;
+                string typesPath = _pathToFlavor + "hl7types.xml";
+                _types = new Dictionary<string, string[]>();
+                if (File.Exists(typesPath))
+                {
+                    XmlDocument types = new XmlDocument();
+                    types.Load(typesPath);
+                    foreach (XmlElement type in types.DocumentElement.SelectNodes("Type"))
+                        _types[type.GetAttribute("name")] = type.InnerText.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                }
             }
         }
 
@@ -179,7 +196,7 @@ namespace CommonControls
                     vmTreeNode fieldNode = FieldNode(text, node, alias, field, k, 0);
                     node.Nodes.Add(fieldNode);
                     string[] components;
-                    if (lines == null && _types.TryGetValue(type, out components))
+                    if (lines == null && Types.TryGetValue(type, out components))
                         for (int c = 1; c <= components.Length; c++)
                             fieldNode.Nodes.Add(FieldNode(type + "." + c + " (" + components[c - 1] + ")", node, alias, field, k, c));
                 }

@@ -442,8 +442,6 @@ namespace HL7MappingApplication.Components
                     }
                     else
                     {
-                        // reading Flavor loads the field types (hl7types.xml) that AddEntities adds as components
-                        _ = Flavor;
                         root = AddRoot(EventType, EventType);
                         AddEntities(root, Structure.DocumentElement, "", null);
                     }
