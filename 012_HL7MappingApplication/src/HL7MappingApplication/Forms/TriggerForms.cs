@@ -145,7 +145,9 @@ namespace HL7MappingApplication
             {
                 AppInfo.ShowMessageForm(ex.Message, "Error", MessageMode.Error);
             }
-            FillList(index);
+            // the table's list holds the trigger made again at its end
+            int saved = _triggers.FindIndex(t => t.TriggerName == name);
+            FillList(saved >= 0 ? saved : index);
         }
 
         private void DeleteTrigger()
