@@ -2,6 +2,7 @@ using System;
 using System.ServiceProcess;
 using System.IO;
 using System.Diagnostics;
+using System.Linq;
 
 namespace UninstallActions
 {
@@ -158,6 +159,8 @@ namespace UninstallActions
             try
             {
                 Process[] _Processes = System.Diagnostics.Process.GetProcessesByName(ProcessName);
+                // A program started as "mono NAME.exe" carries the runtime's name; its command line names it.
+                _Processes = _Processes.Concat(Process.GetProcesses().Where(p => CommandLineNames(p.Id, ProcessName + ".exe") && p.ProcessName != ProcessName)).ToArray();
                 if (_Processes.Length > 0)
                 {
                     // Every process with this name is killed, not only the first. An empty result
@@ -171,6 +174,23 @@ namespace UninstallActions
             catch (System.ComponentModel.Win32Exception ex)
             {
                 Console.Error.WriteLine(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// True when the process's command line (/proc/ID/cmdline) runs the file named ExeName: its
+        /// first argument after the runtime's options (so a shell that starts "mono NAME.exe" is
+        /// not taken). False where there is no such file.
+        /// </summary>
+        private static bool CommandLineNames(int Id, string ExeName)
+        {
+            try
+            {
+                return File.ReadAllText("/proc/" + Id + "/cmdline").Split('\0').Skip(1).FirstOrDefault(Arg => !Arg.StartsWith("-")) is string Exe && Path.GetFileName(Exe) == ExeName;
+            }
+            catch (IOException)
+            {
+                return false;
             }
         }
     }

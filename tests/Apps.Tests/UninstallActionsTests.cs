@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -30,8 +31,15 @@ public class UninstallActionsTests
         Directory.CreateDirectory(services);
         File.WriteAllText(Path.Combine(services, "HL7Service"), "Running");
         File.WriteAllText(Path.Combine(services, "DALVONEX ObtaTor DICOM Service"), "Running");
+        // The Sender started as README says, "mono ObtaTorSender.exe" from its folder
+        Process sender = Process.Start(new ProcessStartInfo("mono", "ObtaTorSender.exe") { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory });
+        Assert.False(sender.WaitForExit(3000), "the Sender did not start");
 
         TestDb.RunProgram(Path.Combine(folder, "UninstallActions.exe"), "", services);
+
+        bool ended = sender.WaitForExit(10000);
+        if (!ended) sender.Kill();
+        Assert.True(ended, "the Sender still runs");
 
         Assert.Equal("Stopped", File.ReadAllText(Path.Combine(services, "HL7Service")));
         Assert.Equal("Stopped", File.ReadAllText(Path.Combine(services, "DALVONEX ObtaTor DICOM Service")));
