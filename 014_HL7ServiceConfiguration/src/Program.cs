@@ -38,7 +38,7 @@ namespace HL7ServiceConfiguration
             {
                 // The "Install" option only relaunches this tool with "-f", so the real work runs
                 // in a fresh process with a reset request.
-                Process.Start(Application.StartupPath+@"\ZiKiTServiceConfiguration.exe", "-f");
+                Process.Start(Path.Combine(Application.StartupPath, "ZiKiTServiceConfiguration.exe"), "-f");
                 return;
             }
 

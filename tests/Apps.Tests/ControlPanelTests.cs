@@ -67,6 +67,27 @@ public class ControlPanelTests : IDisposable
     }
 
     [Fact]
+    public void InstallStart_RelaunchesTheProgramWithDashF_WhichReachesTheLicenceGate()
+    {
+        string exe = Path.Combine(Install, "ZiKiTServiceConfiguration.exe");
+        // started as RunProgram does, but the new process must not hold its error stream open
+        ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" Install") { UseShellExecute = false, WorkingDirectory = Install };
+        psi.EnvironmentVariables["SERVICE_CONTROL_DIR"] = Services;
+        using (Process p = Process.Start(psi)) Assert.True(p.WaitForExit(60000));
+        System.Threading.Thread.Sleep(4000);
+        // the new process still runs, at the Register dialog
+        Process[] started = Process.GetProcesses().Where(p => CommandLine(p).EndsWith("\0" + exe + "\0-f\0")).ToArray();
+        foreach (Process p in started) p.Kill();
+        Assert.Single(started);
+    }
+
+    static string CommandLine(Process p)
+    {
+        try { return File.ReadAllText("/proc/" + p.Id + "/cmdline"); }
+        catch (IOException) { return ""; }
+    }
+
+    [Fact]
     public void HL7ServiceSettings_AreSavedAndShownAgain()
     {
         UseDatabase(NewSQLite(), "SQLite");
