@@ -51,7 +51,7 @@ namespace HL7MSG
 
             //save changes ?
             if (ret && SaveToFile)
-                config.Save(ConfigurationSaveMode.Modified);
+                config.Save(ConfigurationSaveMode.Full);
 
             return ret;
         }
@@ -80,7 +80,7 @@ namespace HL7MSG
 
             //save changes ?
             if (ret && SaveToFile)
-                config.Save(ConfigurationSaveMode.Modified);
+                config.Save(ConfigurationSaveMode.Full);
 
             return ret;
         }
@@ -105,7 +105,7 @@ namespace HL7MSG
 
             //save changes ?
             if (ret && SaveToFile)
-                config.Save(ConfigurationSaveMode.Modified);
+                config.Save(ConfigurationSaveMode.Full);
 
             return ret ;
         }
@@ -238,7 +238,7 @@ namespace HL7MSG
             }
             #endregion
             if (ret && SaveToFile)
-                config.Save(ConfigurationSaveMode.Modified);
+                config.Save(ConfigurationSaveMode.Full);
 
             return ret;
         }
