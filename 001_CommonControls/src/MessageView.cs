@@ -281,7 +281,7 @@ namespace CommonControls
         /// <summary>
         /// The HL7 text of a message file in the HL7 V2.XML encoding (one message, or several
         /// under HL7MessagesSet, as the Sender saves them): "NotXML" when the file is not XML,
-        /// "" when it cannot be read or holds no HL7 message.
+        /// "" when it cannot be read or holds no HL7 V2.XML message.
         /// </summary>
         public string TryToOpenXML(string PathToFile)
         {
@@ -304,7 +304,8 @@ namespace CommonControls
             foreach (XmlElement message in messages)
             {
                 XmlElement msh = message.ChildNodes.OfType<XmlElement>().FirstOrDefault();
-                if (msh == null || msh.LocalName != "MSH")
+                // HL7 V2.XML names MSH's fields MSH.n; other XML forms (HL7Library's) hold no such message
+                if (msh == null || msh.LocalName != "MSH" || !msh.ChildNodes.OfType<XmlElement>().All(e => e.LocalName.StartsWith("MSH.")))
                     return "";
                 string fieldSep = FieldElementText(msh, 1, "|"), encoding = FieldElementText(msh, 2, "^~\\&") + "^~\\&";
                 foreach (XmlElement segment in message.ChildNodes.OfType<XmlElement>())

@@ -219,15 +219,20 @@ public class CommonControlsTests
             message.Read(text);
             set += xMessage.HL7XMLV2(message).OuterXml;
         }
-        string xmlFile = Path.GetTempFileName(), textFile = Path.GetTempFileName();
+        string xmlFile = Path.GetTempFileName(), textFile = Path.GetTempFileName(), libraryXmlFile = Path.GetTempFileName();
         File.WriteAllText(xmlFile, "<HL7MessagesSet>" + set + "</HL7MessagesSet>");
         File.WriteAllText(textFile, Adt);
+        // HL7Library's own XML form, which the Sender's "XML files" choice writes, is no HL7 V2.XML
+        IHL7.IMessage adt = xMessage.Flavor.CreateMessage();
+        adt.Read(Adt);
+        File.WriteAllText(libraryXmlFile, adt.WriteXML());
         try
         {
             WindowThread.Run(() =>
             {
                 MessageView view = new MessageView();
                 Assert.Equal(Adt + orm, view.TryToOpenXML(xmlFile));
+                Assert.Equal("", view.TryToOpenXML(libraryXmlFile));
                 Assert.Equal("NotXML", view.TryToOpenXML(textFile));
                 Assert.Equal("", view.TryToOpenXML(xmlFile + ".missing"));
             });
@@ -236,6 +241,7 @@ public class CommonControlsTests
         {
             File.Delete(xmlFile);
             File.Delete(textFile);
+            File.Delete(libraryXmlFile);
         }
     }
 
