@@ -432,6 +432,7 @@ public class MapperTests : IDisposable
             new System.Data.SQLite.SQLiteCommand("CREATE TABLE EXTRA_TABLE (id INTEGER PRIMARY KEY, name varchar(20))", conn).ExecuteNonQuery();
         }
         Configure(Work("mapping.HL7KIT"));
+        string queue = null;
         WithMapper(form =>
         {
             Assert.DoesNotContain("EXTRA_TABLE", Find<ComboBox>(form, "cbTables").Items.Cast<object>());
@@ -457,14 +458,25 @@ public class MapperTests : IDisposable
             string about = null;
             Answering(Menu(form, "aboutHL7ToolStripMenuItem").PerformClick, other: f => { about = f.Text; f.Close(); });
             Assert.StartsWith("About ", about);
+
+            // settings changed after the zip was saved, then the zip restored by the menu
+            queue = Setting("QueueTableName");
+            Answering(Menu(form, "configurationToolStripMenuItem").PerformClick, other: f =>
+            {
+                Find<TextBox>(f, "txtQueueTableName").Text = "CHANGED_Q";
+                Click(f.Controls["btnOK"]);
+            });
+            Assert.Equal("CHANGED_Q", Setting("QueueTableName"));
+            File.Delete(Work("mapping.HL7KIT"));
+            Answering(Menu(form, "restoreMyConfigurationToolStripMenuItem").PerformClick, files: new[] { Work("mine.zip") },
+                other: f => f.Controls.OfType<Button>().OrderBy(x => x.Text.Contains("No") ? 0 : 1).First().PerformClick());
+            File.Delete(Path.Combine(Folder, "DicomServer.db"));
         });
 
-        // The menu restarts the program after a restore; the restore brings the zipped connection and mapping back.
-        File.Delete(Work("mapping.HL7KIT"));
-        string restored = Work("restored");
-        WindowThread.Run(() => Answering(() => Assert.True(ConfigStorageHandler.RestoreConfigsAndDefinitions(restored, Work("mine.zip"), StorageType.HL7Mapper)),
-            other: f => f.Controls.OfType<Button>().OrderBy(b => b.Text.Contains("No") ? 0 : 1).First().PerformClick()));
-        Assert.Contains("Other.db", File.ReadAllText(Path.Combine(restored, "ObtaTorMapper.exe.config")));
+        // The restart closes the window (here Application.Restart refuses a test host, whose window
+        // then closes as above); the restored connection, queue table and mapping stay.
+        Assert.Contains("Other.db", File.ReadAllText(Path.Combine(Folder, "ObtaTorMapper.exe.config")));
+        Assert.Equal(queue, Setting("QueueTableName"));
         Assert.True(File.Exists(Work("mapping.HL7KIT")));
     }
 

@@ -1875,6 +1875,8 @@ namespace HL7MappingApplication
                     SaveLastSettings();
                     if (ConfigStorageHandler.RestoreConfigsAndDefinitions(System.AppDomain.CurrentDomain.BaseDirectory, ofdZip.FileName, StorageType.HL7Mapper))
                     {
+                        // Restart closes this form, whose last settings then go onto the restored file
+                        AppInfo.config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.IO.Path.Combine(AppInfo.ConfPath, "ObtaTorMapper.exe"));
                         Application.Restart();
                     }
                 }
