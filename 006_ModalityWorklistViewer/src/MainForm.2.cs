@@ -102,6 +102,7 @@ namespace ModalityWorklistViewer
 
             _StudySearchParemeters.PatientId = txtStudiesPatId.Text.Trim();
             _StudySearchParemeters.PatientName = txtStudiesPatName.Text.Trim();
+            _StudySearchParemeters.AccessionNumber = txtStudiesAccNum.Text.Trim();
             _StudySearchParemeters.PatientSex = "";
             if ((cbStudiesPatSex.SelectedItem != null) && (cbStudiesPatSex.SelectedItem.ToString() != ""))
             {
@@ -185,7 +186,7 @@ namespace ModalityWorklistViewer
                 return;
             }
 
-            _CurrentPageStudiesEntries.Clear();
+            _CurrentPageStudiesEntries = new List<StudyEntry>();
 
             // The range is [(page-1)*size, page*size). With size 20, page 2 covers indexes 20 to
             // 39, cut short at the end of the list.
@@ -198,8 +199,8 @@ namespace ModalityWorklistViewer
 
                 _CurrentPageStudiesEntries.Add(_AllStudiesEntries[ind]);
             }
-            // The grid is unbound first because the same list instance is reused for every page.
-            // Binding it again without this would not refresh the rows.
+            // The grid is unbound first and bound to a new list for every page, as the procedures
+            // grid is.
             dgvStudies.DataSource = null;
             dgvStudies.AutoGenerateColumns = false;
             // An empty page leaves DataSource null, so GetStudySelectedEntry then returns null.

@@ -190,6 +190,7 @@ namespace ModalityWorklistViewer
             //
             // tcMain
             //
+            this.tcMain.Size = new System.Drawing.Size(1180, 720);
             this.tcMain.Controls.Add(this.tpProcedures);
             this.tcMain.Controls.Add(this.tpPatients);
             this.tcMain.Controls.Add(this.tpStudies);
@@ -499,7 +500,7 @@ namespace ModalityWorklistViewer
             this.pnlMWLPages.Controls.Add(this.btnDuplicate);
             this.pnlMWLPages.Controls.Add(this.btnDelete);
             this.pnlMWLPages.Controls.Add(this.btnExportExcel);
-            this.pnlMWLPages.Height = 40;
+            this.pnlMWLPages.Size = new System.Drawing.Size(1173, 40);
             this.pnlMWLPages.Name = "pnlMWLPages";
             this.pnlMWLPages.Dock = System.Windows.Forms.DockStyle.Bottom;
             //
@@ -723,7 +724,7 @@ namespace ModalityWorklistViewer
             this.pnlPatientsPages.Controls.Add(this.btnCreatePatient);
             this.pnlPatientsPages.Controls.Add(this.btnDeletePatient);
             this.pnlPatientsPages.Controls.Add(this.btnNewProcForPatient);
-            this.pnlPatientsPages.Height = 40;
+            this.pnlPatientsPages.Size = new System.Drawing.Size(1173, 40);
             this.pnlPatientsPages.Name = "pnlPatientsPages";
             this.pnlPatientsPages.Dock = System.Windows.Forms.DockStyle.Bottom;
             //
@@ -1004,7 +1005,7 @@ namespace ModalityWorklistViewer
             this.pnlStudiesPages.Controls.Add(this.lblStudiesPages);
             this.pnlStudiesPages.Controls.Add(this.btnStudiesNextPage);
             this.pnlStudiesPages.Controls.Add(this.btnDeleteStudy);
-            this.pnlStudiesPages.Height = 40;
+            this.pnlStudiesPages.Size = new System.Drawing.Size(1173, 40);
             this.pnlStudiesPages.Name = "pnlStudiesPages";
             this.pnlStudiesPages.Dock = System.Windows.Forms.DockStyle.Bottom;
             //

@@ -641,7 +641,7 @@ namespace ModalityWorklistViewer
         {
             if (_AllEntries != null)
             {
-                _CurrentPageEntries.Clear();
+                _CurrentPageEntries = new List<MWLEntry>();
                 // The range covers one page of the full list, e.g. page 2 with a page size of 20
                 // reads indices 20 to 39. It stops early at the end of the list, so the last page
                 // may hold fewer rows.
@@ -652,8 +652,8 @@ namespace ModalityWorklistViewer
                     _CurrentPageEntries.Add(_AllEntries[i]);
                 }
 
-                // The same list instance is refilled on every page change. Setting DataSource to
-                // null first makes the grid rebind and show the new contents.
+                // A new list is filled on every page change: Mono's grid keeps the current row of
+                // a list bound again, past the end of a shorter one. DataSource is set to null first.
                 dgvMain.DataSource = null;
                 // The designer columns are kept, so the grid does not generate extra columns from
                 // MWLEntry properties.
@@ -834,7 +834,7 @@ namespace ModalityWorklistViewer
         {
             if (_AllPatientsEntries != null)
             {
-                _CurrentPagePatientsEntries.Clear();
+                _CurrentPagePatientsEntries = new List<PatientEntry>();
                 // One page of patients is read, from index (page - 1) * size up to the end of the
                 // list at most.
                 for (int i = (_CurrentPatientsPageNumber - 1) * _PagePatientsSize; i < _CurrentPatientsPageNumber * _PagePatientsSize; i++)
@@ -844,8 +844,8 @@ namespace ModalityWorklistViewer
                     _CurrentPagePatientsEntries.Add(_AllPatientsEntries[i]);
                 }
 
-                // The patients grid is rebound in the same way as the procedures grid, because the
-                // page list instance is reused.
+                // The patients grid is rebound in the same way as the procedures grid, to a new
+                // page list.
                 dgvPatients.DataSource = null;
                 dgvPatients.AutoGenerateColumns = false;
                 if (_CurrentPagePatientsEntries.Count > 0)

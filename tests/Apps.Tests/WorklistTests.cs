@@ -199,6 +199,19 @@ public class WorklistTests : IDisposable
 
     static List<T> Rows<T>(DataGridView grid) { return (grid.DataSource as List<T>) ?? new List<T>(); }
 
+    /// <summary>Makes the row current as a click on it does</summary>
+    static void MakeCurrent(DataGridView grid, int row) { grid.CurrentCell = grid.Rows[row].Cells.Cast<DataGridViewCell>().First(c => c.Visible); }
+
+    /// <summary>Each control lies inside its parent (a tab's page label and buttons, the About panel)</summary>
+    static void InsideItsParent(MainForm form, params string[] names)
+    {
+        foreach (string name in names)
+        {
+            Control control = Find<Control>(form, name);
+            Assert.True(control.Parent.ClientRectangle.Contains(control.Bounds), name + " at " + control.Bounds + " in " + control.Parent.ClientRectangle);
+        }
+    }
+
     static void Select(DataGridView grid, int row)
     {
         grid.ClearSelection();
@@ -256,8 +269,10 @@ public class WorklistTests : IDisposable
             Func<string> names = () => string.Join(",", Rows<MWLEntry>(grid).Select(e => e.PatientName));
             Assert.Equal("Alpha,Beta,Gamma", names());   // today, awaiting
 
+            MakeCurrent(grid, 2);   // the last row, beyond the next list's end
             Find<TextBox>(form, "PatNameEdit").Text = "amm";
             Click(form, "btnRunQuery");
+            grid.Refresh();
             Assert.Equal("Gamma", names());
             Find<TextBox>(form, "PatNameEdit").Text = "";
             Find<TextBox>(form, "StationNameEdit").Text = "ST2";
@@ -294,6 +309,7 @@ public class WorklistTests : IDisposable
             Click(form, "btnRunQuery");
             Label pages = Find<Label>(form, "lblPages");
             Assert.Equal(new[] { "Page 1 of 3", "Alpha,Beta" }, new[] { pages.Text, names() });
+            InsideItsParent(form, "btnPrevPage", "lblPages", "btnNextPage");
             Click(form, "btnNextPage");
             Click(form, "btnNextPage");
             Assert.Equal(new[] { "Page 3 of 3", "Gamma" }, new[] { pages.Text, names() });
@@ -371,8 +387,11 @@ public class WorklistTests : IDisposable
             Find<HL7ComboBox>(form, "cbPatientOrigin").SelectedIndex = (int)Origin.All;
             Click(form, "btnRunPatientsQuery");
             Assert.Equal("Dicom^Dora/DICOM_FILES,Work^Walter/N_PATIENT", names());
+            InsideItsParent(form, "btnPatientsPrevPage", "lblPatientsPages", "btnPatientsNextPage");
+            MakeCurrent(grid, 1);
             Find<TextBox>(form, "txtPatientsPatId").Text = "W";
             Click(form, "btnRunPatientsQuery");
+            grid.Refresh();
             Assert.Equal("Work^Walter/N_PATIENT", names());
             Click(form, "btnClearPatientsQuery");
 
@@ -430,9 +449,16 @@ public class WorklistTests : IDisposable
             Find<CheckBox>(form, "chbStudiesDateFrom").Checked = false;
             Click(form, "btnRunStudiesQuery");
             Assert.Equal("1.1,3.3,2.2", studies());
+            Find<TextBox>(form, "txtStudiesAccNum").Text = "ACC1";
+            Click(form, "btnRunStudiesQuery");
+            Assert.Equal("1.1", studies());
+            Find<TextBox>(form, "txtStudiesAccNum").Text = "";
+            Click(form, "btnRunStudiesQuery");
+            MakeCurrent(grid, 2);
             Find<HL7ComboBox>(form, "comboBoxStudiesModality").SelectedValue = "CT";
             Find<HL7ComboBox>(form, "cbStudiesPatSex").SelectedItem = "Male";
             Click(form, "btnRunStudiesQuery");
+            grid.Refresh();
             Assert.Equal("1.1,3.3", studies());
             Find<CheckBox>(form, "chbStudiesPatBD").Checked = true;
             Find<DateTimePicker>(form, "dateStudiesPatBD").Value = new DateTime(1990, 7, 8);
@@ -445,6 +471,7 @@ public class WorklistTests : IDisposable
             Click(form, "btnRunStudiesQuery");
             Label pages = Find<Label>(form, "lblStudiesPages");
             Assert.Equal(new[] { "Page 1 of 3", "1.1" }, new[] { pages.Text, studies() });
+            InsideItsParent(form, "btnStudiesPrevPage", "lblStudiesPages", "btnStudiesNextPage");
             Click(form, "btnStudiesNextPage");
             Assert.Equal(new[] { "Page 2 of 3", "3.3" }, new[] { pages.Text, studies() });
             Click(form, "btnStudiesPrevPage");
@@ -464,6 +491,7 @@ public class WorklistTests : IDisposable
             WithWindow(form =>
             {
                 Find<TabControl>(form, "tcMain").SelectedTab = Find<TabPage>(form, "tpAbout");
+                InsideItsParent(form, "pnlAbout");   // centred at start
                 Assert.StartsWith("About ", Assert.Single(Answering(() => Click(form, "btnAbout"))));
                 Assert.Contains(HL7UIDefinitions.UserManualFileName, Assert.Single(Answering(() => Click(form, "btnUserManual"))));
                 Answering(() => Click(form, "btnSaveConfiguration"), ChooseFile(form, "sfdZip", zip));
