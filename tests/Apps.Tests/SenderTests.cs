@@ -22,6 +22,7 @@ using Xunit;
 // definitions from the test output folder (its working folder); menus are clicked, and a timer
 // answers the message boxes, file dialogs and other windows they open. Sends go to a listener on a
 // free port that answers as the Receiver does, with AckBuilder's ACKs.
+[Collection("Sender")]
 public class SenderTests : IDisposable
 {
     static readonly byte[] Prefix = { 0x0B };

@@ -5,8 +5,10 @@ using Xunit;
 
 /// <summary>
 /// UninstallActions run from a copy of its install folder; the backup goes where the program puts
-/// it, CommonApplicationData/DALVONEX/HL7Backup
+/// it, CommonApplicationData/DALVONEX/HL7Backup. It starts the Sender from the test output folder,
+/// whose settings the Sender's tests rewrite, so it runs in their collection.
 /// </summary>
+[Collection("Sender")]
 public class UninstallActionsTests
 {
     static readonly string Backup = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DALVONEX", "HL7Backup");
