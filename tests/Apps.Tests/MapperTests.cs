@@ -468,11 +468,7 @@ public class MapperTests : IDisposable
             });
             Assert.Equal("CHANGED_Q", Setting("QueueTableName"));
             File.Delete(Work("mapping.HL7KIT"));
-            // The menu restores into this folder, whose definitions the other classes' tests read
-            // meanwhile: the zip keeps only the settings, the database and the mapping.
-            using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.Open(Work("mine.zip"), System.IO.Compression.ZipArchiveMode.Update))
-                foreach (System.IO.Compression.ZipArchiveEntry entry in zip.Entries.Where(e => !new[] { "ObtaTorMapper.exe.config", "DicomServer.db", "mapping.HL7KIT" }.Contains(e.FullName)).ToList())
-                    entry.Delete();
+            TestDb.KeepOnly(Work("mine.zip"), "ObtaTorMapper.exe.config", "DicomServer.db", "mapping.HL7KIT");
             Answering(Menu(form, "restoreMyConfigurationToolStripMenuItem").PerformClick, files: new[] { Work("mine.zip") },
                 other: f => f.Controls.OfType<Button>().OrderBy(x => x.Text.Contains("No") ? 0 : 1).First().PerformClick());
             File.Delete(Path.Combine(Folder, "DicomServer.db"));

@@ -432,6 +432,7 @@ public class SenderTests : IDisposable
         });
         // Restore, which the menu follows with a restart of the program, brings the saved name back.
         File.WriteAllText("ObtaTorSender.exe.config", _config);
+        TestDb.KeepOnly(zip, "ObtaTorSender.exe.config");
         WindowThread.Run(() => Answering(() => Assert.True(ConfigStorageHandler.RestoreConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, zip, StorageType.Sender)), "No"));
         Assert.Contains("\"ThisApplicationName\" value=\"SAVEDNAME\"", File.ReadAllText("ObtaTorSender.exe.config"));
     }

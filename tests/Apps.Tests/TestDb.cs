@@ -3,6 +3,8 @@ using System.Data.Odbc;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using Xunit;
 
 /// <summary>
@@ -65,6 +67,17 @@ public static class TestDb
             conn.Open();
             new OdbcCommand("DROP DATABASE IF EXISTS " + Name, conn).ExecuteNonQuery();
         }
+    }
+
+    /// <summary>
+    /// Leaves only the named entries in a configuration zip, so that its restore into the test
+    /// output folder leaves the definitions there alone: other classes' tests read them meanwhile.
+    /// </summary>
+    public static void KeepOnly(string Zip, params string[] Names)
+    {
+        using (ZipArchive archive = ZipFile.Open(Zip, ZipArchiveMode.Update))
+            foreach (ZipArchiveEntry entry in archive.Entries.Where(e => !Names.Contains(e.FullName)).ToList())
+                entry.Delete();
     }
 
     /// <summary>
