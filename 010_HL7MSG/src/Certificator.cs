@@ -207,7 +207,7 @@ namespace HL7MSG
         {
             if (!_VerifyClients)
                 return true;
-            return sslPolicyErrors == SslPolicyErrors.None;
+            return sslPolicyErrors == SslPolicyErrors.None && FindClientCertificate(certificate);
 
         }
         private bool FindClientCertificate(X509Certificate clientCertificate)
@@ -215,7 +215,7 @@ namespace HL7MSG
             
             foreach(RemoteCertificate cert in _clientCertificates)
             {                
-                if (clientCertificate.Subject == cert.Certificate.Subject)                
+                if (cert.Certificate != null && clientCertificate.GetCertHashString() == cert.Certificate.GetCertHashString())
                     return true;
             }
             return false;
@@ -277,7 +277,8 @@ namespace HL7MSG
 
             if (!_VerifyRemoteServerCertificate)
             {
-                return true; //verification switched off, accept it
+                //verification by file switched off: a trusted chain, or one of the certificates held (own or from the folder)
+                return (sslPolicyErrors & SslPolicyErrors.RemoteCertificateChainErrors) == 0 || FindClientCertificate(certificate);
                 
             }
             else
