@@ -213,13 +213,15 @@ namespace HL7MSG
                         oneRWE.RemoteApplicationPort == config.AppSettings.Settings["RemoteApplicationPort"].Value &&
                         !oneRWE.IsDefault)
                     {
+                        RemoteAppslist[0].IsDefault = false;
                         oneRWE.IsDefault = true;
+                        DefaultRWE = oneRWE;
                         ret = true;
                     }
 
                     // The list is reloaded on each pass to read the current IsDefault flags. If
-                    // still none is default, the first entry is marked, so after the loop at least
-                    // one entry is default.
+                    // still none is default, the first entry is marked, so after the loop one
+                    // entry is default (a later matching entry takes the mark from the first).
                     Load_Remote_Applications_List(config, out RemoteAppSection, out DefaultElementIndex);
                     if (DefaultElementIndex == -1)
                     {
@@ -1196,9 +1198,9 @@ namespace HL7MSG
             int MSHStartPos = MessBegin.IndexOf("MSH");
             // MSH is followed by the field separator and then the four encoding characters, so
             // skipping 9 characters lands on MSH-3. For example, in "MSH|^~\&|LAB|HOSP|..." the
-            // name is "LAB" and the facility is "HOSP". A header shorter than that makes Substring
-            // throw.
-            if (MSHStartPos >= 0)
+            // name is "LAB" and the facility is "HOSP". A header shorter than that keeps the
+            // global version.
+            if (MSHStartPos >= 0 && MessBegin.Length >= MSHStartPos + 9)
             {
                 char delimer = MessBegin[MSHStartPos + 3];
                 MessBegin = MessBegin.Substring(MSHStartPos + 9);
