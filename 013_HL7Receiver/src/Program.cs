@@ -73,8 +73,10 @@ namespace HL7Receiver
             string keyName = @"SYSTEM\CurrentControlSet\Services\EventLog\RZHL7";
             // The whole RZHL7 key is deleted only when it holds a nested RZHL7 subkey, so a key
             // without that subkey is left in place.
-            if (Registry.LocalMachine.OpenSubKey(keyName + @"\RZHL7") != null)
+            RegistryKey nested = Registry.LocalMachine.OpenSubKey(keyName + @"\RZHL7");
+            if (nested != null)
             {
+                 nested.Close();
                  Registry.LocalMachine.DeleteSubKeyTree(keyName);
             }
             
