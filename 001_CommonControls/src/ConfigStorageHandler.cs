@@ -106,11 +106,12 @@ namespace CommonControls
                 {
                     string commonAppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                     commonAppData = Path.Combine(commonAppData, "DALVONEX");
+                    Directory.CreateDirectory(commonAppData);
                     commonAppData = Path.Combine(commonAppData, storType.ToString() + ".zip");
                     ZipConfigsAndDefinitions(DestinationFolder, commonAppData, storType);
                 }
 
-                if ((storType == StorageType.AllConfigurations) || (storType == StorageType.HL7Mapper))
+                if ((storType == StorageType.AllConfigurations) || (storType == StorageType.HL7Mapper) || (storType == StorageType.Hl7ServiceAndDICOMMapper) || (storType == StorageType.DICOMMapper))
                 {
                     string SourcefolderName = Path.Combine(DestinationFolder, "DICOMTemplates");
                     if (!Directory.Exists(SourcefolderName))
@@ -228,7 +229,7 @@ namespace CommonControls
                     {
                         string mappingFileName = (new System.IO.FileInfo(mappingPath)).Name;
                         string path = Path.Combine(DestinationFolder, mappingFileName);
-                        if (File.Exists(path) == true)
+                        if (File.Exists(path) == true && !string.Equals(Path.GetFullPath(path), Path.GetFullPath(mappingPath), StringComparison.OrdinalIgnoreCase))
                         {
                             string mappingfolderName = (new System.IO.FileInfo(mappingPath)).DirectoryName;
                             if (!Directory.Exists(mappingfolderName))
@@ -321,7 +322,7 @@ namespace CommonControls
                 if (config != null && config.AppSettings.Settings[SettingName] != null)
                 {
                     string mappingPath = config.AppSettings.Settings[SettingName].Value;
-                    if (mappingPath != "" && mappingPath.ToLower() != "built_in_mapping.hl7kit")
+                    if (mappingPath != "" && mappingPath.ToLower() != "built_in_mapping.hl7kit" && File.Exists(mappingPath))
                     {
                         string mappingFileName = (new System.IO.FileInfo(mappingPath)).Name;
                         archive.CreateEntryFromFile(mappingPath, mappingFileName);

@@ -265,7 +265,7 @@ namespace CommonControls
             // 
             // dlgBrowseSQLite
             // 
-            this.dlgBrowseSQLite.DefaultExt = "\"db\"";
+            this.dlgBrowseSQLite.DefaultExt = "db";
             this.dlgBrowseSQLite.FileName = "DicomServer.db";
             this.dlgBrowseSQLite.Filter = "SQLite Database|*.db";
             this.dlgBrowseSQLite.Tag = "";

@@ -223,10 +223,11 @@ namespace CommonControls
 
         public bool TestDicomConnection(string ConnStr, string sqlitePath, out string message)
         {
-            IntPtr p = new IntPtr(0);
+            // The native check writes a failure's reason into this buffer of 1024 bytes.
+            IntPtr p = Marshal.AllocHGlobal(1024);
             try
             {
-
+                Marshal.WriteByte(p, 0);
                 // Zero from the native check means success.
                 int res = CheckConnectionStr(ConnStr, sqlitePath, p);
                 message = Marshal.PtrToStringAnsi(p);
@@ -236,6 +237,10 @@ namespace CommonControls
             {
                 message = ex.Message;
                 return false ;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(p);
             }
         }
 
@@ -368,7 +373,9 @@ namespace CommonControls
 
         private void cmbDSN_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Both services use the same data source.
+            // Both services use the same data source; with none selected (index -1) the strings stay.
+            if (cmbDSN.SelectedItem == null)
+                return;
             txtDicomStr.Text = "dsn=" + cmbDSN.SelectedItem.ToString();
             txtHl7Str.Text = "dsn=" + cmbDSN.SelectedItem.ToString();
         }

@@ -114,8 +114,8 @@ namespace CommonControls
                 if(NewEventType == "Same message")
                     return;
                 // An independent event-type view keeps its own structure, so a new message does
-                // not replace it.
-                if(ReloadStructure && !EventTypeStructureView.IsIndependent)
+                // not replace it; without an event-type view there is none to reload.
+                if(ReloadStructure && EventTypeStructureView != null && !EventTypeStructureView.IsIndependent)
                     EventTypeStructureView.LoadEventStructure(MessageStructureView.EventTypes);
                 // The first event type found is reported as current; with none, an empty string is
                 // passed.

@@ -307,10 +307,34 @@ public class CommonControlsTests
                 boxes = AnsweringBoxes(() => Find<Button>(control, "btnTestDicom").PerformClick());
                 Assert.Single(boxes);
                 Assert.StartsWith("Connection Test Failed!: DicomServer could not connect to the Database", boxes[0]);
+                // the native check's reason is shown
+                Assert.Contains("apps_commoncontrols_none", boxes[0]);
                 window.Close();
             });
         }
         finally { TestDb.DropMySql("apps_commoncontrols_test"); }
+    }
+
+    // A data source name that is not in the list, while another one is selected, clears the
+    // selection; the passed strings are kept.
+    [Fact]
+    public void ConnectionStringControl_InitViewWithADataSourceNotInTheList_KeepsThePassedStrings()
+    {
+        WindowThread.Run(() =>
+        {
+            Form window = new Form { ClientSize = new Size(600, 170) };
+            ConnectionStringControl control = new ConnectionStringControl();
+            window.Controls.Add(control);
+            window.Show();
+            ComboBox dsn = Find<ComboBox>(control, "cmbDSN");
+            dsn.Items.Add("DicomServer");
+            dsn.SelectedIndex = 0;
+            AnsweringBoxes(() => control.initView("MySQL_odbc", "dsn=Other;", "dsn=Other;"));
+            Assert.Equal(-1, dsn.SelectedIndex);
+            Assert.Equal("dsn=Other;", control.txtDicomStr.Text);
+            Assert.Equal("dsn=Other;", control.txtHl7Str.Text);
+            window.Close();
+        });
     }
 
     static string NewFolder()
@@ -371,6 +395,61 @@ public class CommonControlsTests
         Assert.False(File.Exists(Path.Combine(destination, "my.HL7KIT")));
         foreach (string folder in new[] { source, destination, mappings, Path.GetDirectoryName(zip) })
             Directory.Delete(folder, true);
+    }
+
+    // The Mapper's save and restore when its last mapping file is gone or lies in the restored
+    // folder itself; the DICOM Mapper's templates restored into a folder that has none yet.
+    [Fact]
+    public void ConfigStorageHandler_MappingFileGoneOrInTheFolder_AndTemplatesIntoANewFolder()
+    {
+        string source = NewFolder(), destination = NewFolder(), other = NewFolder(), zips = NewFolder();
+        string mapping = Path.Combine(destination, "my.HL7KIT");
+        File.WriteAllText(mapping, "<HL7KIT/>");
+        File.WriteAllText(Path.Combine(source, "ObtaTorMapper.exe.config"), "<configuration><appSettings><add key=\"LastXMLPath\" value=\"" + mapping + "\"/></appSettings></configuration>");
+        foreach (string name in new[] { "DicomServer.db", "DICOMMapper.exe.config", "DICOMDefinitions.xml" })
+            File.WriteAllText(Path.Combine(source, name), "<x/>");
+        Directory.CreateDirectory(Path.Combine(source, "DICOMTemplates"));
+        File.WriteAllText(Path.Combine(source, "DICOMTemplates", "CT.xml"), "<t/>");
+        string mapperZip = Path.Combine(zips, "mapper.zip"), dicomZip = Path.Combine(zips, "dicom.zip"), goneZip = Path.Combine(zips, "gone.zip");
+        WindowThread.Run(() =>
+        {
+            bool restored = false;
+            AnsweringBoxes(() => ConfigStorageHandler.ZipConfigsAndDefinitions(source, mapperZip, StorageType.HL7Mapper));
+            AnsweringBoxes(() => restored = ConfigStorageHandler.RestoreConfigsAndDefinitions(destination, mapperZip, StorageType.HL7Mapper), "No");
+            Assert.True(restored);
+            Assert.Equal("<HL7KIT/>", File.ReadAllText(mapping));
+
+            AnsweringBoxes(() => ConfigStorageHandler.ZipConfigsAndDefinitions(source, dicomZip, StorageType.DICOMMapper));
+            restored = false;
+            AnsweringBoxes(() => restored = ConfigStorageHandler.RestoreConfigsAndDefinitions(other, dicomZip, StorageType.DICOMMapper), "No");
+            Assert.True(restored);
+            Assert.Equal("<t/>", File.ReadAllText(Path.Combine(other, "DICOMTemplates", "CT.xml")));
+
+            File.Delete(mapping);
+            List<string> boxes = AnsweringBoxes(() => ConfigStorageHandler.ZipConfigsAndDefinitions(source, goneZip, StorageType.HL7Mapper));
+            Assert.Equal(new[] { "Save HL7Mapper configuration: Configuration saved in the file '" + goneZip + "'" }, boxes);
+        });
+        using (System.IO.Compression.ZipArchive archive = System.IO.Compression.ZipFile.OpenRead(goneZip))
+            Assert.NotNull(archive.GetEntry("DICOMTemplates/CT.xml"));
+        foreach (string folder in new[] { source, destination, other, zips })
+            Directory.Delete(folder, true);
+    }
+
+    // A message loaded while only the message structure view is joined still gets its validity
+    // report.
+    [Fact]
+    public void MessageView_LoadsAMessageWithoutTheEventTypeView()
+    {
+        WindowThread.Run(() =>
+        {
+            using (Editor editor = new Editor(text: null))
+            {
+                vmMediator mediator = (vmMediator)typeof(MessageView).GetField("_mediator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor.View);
+                mediator.EventTypeStructureView = null;
+                editor.View.LoadMessage(Adt, Folder, ".251", "\r", false);
+                Assert.Equal("ADT^A01: valid", editor.Status);
+            }
+        });
     }
 
     class DrawnCombo : HL7ComboBox
