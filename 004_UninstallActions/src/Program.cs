@@ -141,9 +141,15 @@ namespace UninstallActions
                     if (_ServiceController.Status != ServiceControllerStatus.Stopped)
                     {
                         _ServiceController.Stop();
+                        // Stop only asks; the service's files are released once it has stopped.
+                        _ServiceController.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                     }
                 }
                 catch (InvalidOperationException ex)
+                {
+                    Console.Error.WriteLine(ex.Message);
+                }
+                catch (System.ServiceProcess.TimeoutException ex)
                 {
                     Console.Error.WriteLine(ex.Message);
                 }
@@ -167,7 +173,16 @@ namespace UninstallActions
                     // does nothing.
                     for (int i = _Processes.Length - 1; i >= 0; i--)
                     {
-                        _Processes[i].Kill();
+                        try
+                        {
+                            _Processes[i].Kill();
+                            // Kill only asks; the process's files are closed once it has ended.
+                            _Processes[i].WaitForExit(30000);
+                        }
+                        catch (InvalidOperationException)
+                        {
+                            // It ended by itself after the lookup: nothing left to kill.
+                        }
                     }
                 }
             }

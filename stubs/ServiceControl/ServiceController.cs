@@ -13,6 +13,14 @@ namespace System.ServiceProcess
         Stopped = 1, StartPending, StopPending, Running, ContinuePending, PausePending, Paused
     }
 
+    /// <summary>
+    /// Thrown by WaitForStatus when the time is up
+    /// </summary>
+    public class TimeoutException : SystemException
+    {
+        public TimeoutException(string message) : base(message) { }
+    }
+
     public class ServiceController : IDisposable
     {
         private readonly string _ServiceName;
