@@ -643,8 +643,11 @@ namespace HL7Sender
         private bool OpenConnection()
         {
             // This refreshes _portToSend, the timeouts and the envelope bytes from the form into
-            // the fields used below.
-            CheckValuesBeforeSend();
+            // the fields used below; a value it refuses stops the opening.
+            if (!CheckValuesBeforeSend())
+            {
+                return false;
+            }
             bool OpenSucceed = false;
             // An existing client is reused without checking the socket. That is how "Leave
             // connection opened" carries one connection across several sends.
@@ -900,7 +903,7 @@ namespace HL7Sender
                 StreamWriter objWriter = null;
                 try
                 {
-                    objWriter = new StreamWriter(CurrentFilePath, false, Encoding.Default);
+                    objWriter = new StreamWriter(CurrentFilePath, false, chbUTF8.Checked ? Encoding.UTF8 : Encoding.Default);
                     string[] messages = messageEditor.GetAllMessagesText();
                     String MessageContent = string.Empty;
                     if (messages != null)

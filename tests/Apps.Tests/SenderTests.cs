@@ -241,7 +241,7 @@ public class SenderTests : IDisposable
     [Fact]
     public void SavesAsHl7XmlAndHl7V2XmlAndStartsNewMessages()
     {
-        string hl7 = MessageFile("adt.hl7"), copy = Path.Combine(Folder, "copy.hl7"), xml = Path.Combine(Folder, "copy.xml"), v2 = Path.Combine(Folder, "v2.xml");
+        string hl7 = MessageFile("adt.hl7"), copy = Path.Combine(Folder, "copy.hl7"), xml = Path.Combine(Folder, "copy.xml"), v2 = Path.Combine(Folder, "v2.xml"), utf8 = Path.Combine(Folder, "utf8.hl7");
         WithSender(hl7, form =>
         {
             RichTextBox text = Find<RichTextBox>(form, "txtMessage");
@@ -264,6 +264,16 @@ public class SenderTests : IDisposable
             Click(form, "saveAsHL7V2XMLToolStripMenuItem");
             Assert.Contains("<FN.1>Roe</FN.1>", File.ReadAllText(v2));
             Assert.Equal(Adt.Replace("Doe^John", "Roe^Ann"), Field<MessageView>(form, "messageEditor").TryToOpenXML(v2));
+
+            // With the UTF-8 box checked a message is saved as UTF-8, as Open then reads it back
+            // (a system code page such as LANG=C's lacks ü and ö).
+            Find<CheckBox>(form, "chbUTF8").Checked = true;
+            text.Text = text.Text.Replace("Roe^Ann", "Müller^Jörg");
+            Field<SaveFileDialog>(form, "sfd").FileName = utf8;
+            Click(form, "saveAsToolStripMenuItem");
+            Field<OpenFileDialog>(form, "ofd").FileName = utf8;
+            Click(form, "openHL7FileToolStripMenuItem1");
+            Assert.Equal(Adt.Replace("Doe^John", "Müller^Jörg"), Text(form));
 
             Click(form, "NewMenuItem");
             Assert.Equal("", Text(form));
