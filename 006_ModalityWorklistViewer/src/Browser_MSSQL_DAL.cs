@@ -14,10 +14,10 @@ namespace ModalityWorklistViewer
         public Browser_MSSQL_DAL(string ConnectionSt)
         {
             ConnectionValid = false;
-            SQLDataLayer.OpenSQLConnection(ConnectionSt);
-            SQLDataLayer.ConnectionString = _ConnStr;
             try
             {
+                SQLDataLayer.OpenSQLConnection(ConnectionSt);
+                SQLDataLayer.ConnectionString = ConnectionSt;
                 SqlConnectionStringBuilder cbuilder = new SqlConnectionStringBuilder(ConnectionSt);
                 if (cbuilder.InitialCatalog != "")
                 {

@@ -17,10 +17,10 @@ namespace ModalityWorklistViewer
         public Browser_MSSQL_ODBC_DAL(string ConnectionSt)
         {
             ConnectionValid = false;
-            ODBCDataLayer.OpenSQLConnection(ConnectionSt);
-            ODBCDataLayer.ConnectionString = _ConnectionSt;
             try
             {
+                ODBCDataLayer.OpenSQLConnection(ConnectionSt);
+                ODBCDataLayer.ConnectionString = ConnectionSt;
                 OdbcConnectionStringBuilder odCSB = new OdbcConnectionStringBuilder(ConnectionSt);
                 if (odCSB.Dsn != string.Empty)
                 {   // the validity of the connection doesn't mean that the neccessery tables exist

@@ -27,16 +27,16 @@ namespace ModalityWorklistViewer
             this._ConnStr = connectionString;
             //--- Split element [1] will give us the db full filename
             Char[] Delimiters = new Char[] { '=', ';' };
-            // Element [1] is the text between the first '=' and the next '=' or ';', so "Data
-            // Source=C:\mwl.db;Version=3" gives "C:\mwl.db". A string with no delimiter throws
-            // here, outside the try, so that exception reaches the caller.
-            string db_path = connectionString.Split(Delimiters)[1];
             
             try
             {
                 // Stays false until Open succeeds. The constructor reports errors by message box
                 // instead of throwing, so callers must check this flag.
                 ConnectionValid = false;
+                // Element [1] is the text between the first '=' and the next '=' or ';', so "Data
+                // Source=C:\mwl.db;Version=3" gives "C:\mwl.db". A string with no delimiter throws,
+                // and is reported as any other bad connection string.
+                string db_path = connectionString.Split(Delimiters)[1];
                 // Checked first because opening a SQLite path that does not exist creates a new
                 // empty database file.
                 if (!System.IO.File.Exists(db_path))

@@ -346,11 +346,13 @@ public class WorklistTests : IDisposable
         finally { Directory.Delete(Path.GetDirectoryName(csv), true); }
     }
 
-    [Theory, InlineData("SQLite", "missing database"), InlineData("MySQL_odbc", "Unknown database")]
+    // The SQL Server layers show no message of their own: one is given a missing MariaDB database, the other no server
+    [Theory, InlineData("SQLite", "missing database"), InlineData("MySQL_odbc", "Unknown database"),
+        InlineData("MSSQL_odbc", "Connection string is not valid"), InlineData("MSSQL_client", "Connection string is not valid")]
     public void Worklist_AWrongConnectionStringWarnsAndDisablesEditingAndPaging(string provider, string error)
     {
         Open(provider, provider == "SQLite" ? "Data Source=" + Path.Combine(Path.GetTempPath(), "apps_mwl_missing.db") + ";Version=3;"
-            : TestDb.MySqlOdbc + "Database=apps_mwl_missing;");
+            : provider == "MSSQL_client" ? "Data Source=127.0.0.1,1;Initial Catalog=mwl;Connect Timeout=1;" : TestDb.MySqlOdbc + "Database=apps_mwl_missing;");
         MainForm form = null;
         List<string> seen = null;
         WindowThread.Run(() =>
@@ -362,7 +364,7 @@ public class WorklistTests : IDisposable
                 Application.DoEvents();
             });
             Assert.Contains(error, seen[0]);
-            Assert.Equal(": Connection string is not valid!!!\r\n" + ConnStr, seen[1]);
+            Assert.Equal(": Connection string is not valid!!!\r\n" + ConnStr, seen.Last());
             Assert.False(Find<Button>(form, "btnInsert").Enabled);
             Assert.False(Find<Button>(form, "btnDelete").Enabled);
             Assert.False(Find<Label>(form, "lblAdvancedCaption").Enabled);
