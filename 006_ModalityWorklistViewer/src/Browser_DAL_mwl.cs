@@ -153,9 +153,9 @@ namespace ModalityWorklistViewer
                     AddParam(cmd, newEntry.Address.Replace("'", "`"));
                     AddParam(cmd, newEntry.PatientSex);
                     if (newEntry.PatientWeight != -1d)
-                        sql.AppendLine("," + newEntry.PatientWeight.ToString());
+                        sql.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     if (newEntry.PatientHeight != -1d)
-                        sql.AppendLine("," + newEntry.PatientHeight.ToString());
+                        sql.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     sql.AppendLine(") ");
                     execute_non_query(sql.ToString(), ref  cmd);
                     sql.Clear();
@@ -264,9 +264,9 @@ namespace ModalityWorklistViewer
                 // -1 keeps the stored weight or height. Any other value, including 0, overwrites
                 // it.
                 if (updateEntry.PatientWeight != -1d)
-                    sql.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
+                    sql.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (updateEntry.PatientHeight != -1d)
-                    sql.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                    sql.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 sql.AppendLine("WHERE id=?; ");
                 AddParam(cmd, updateEntry.PatId);
 
@@ -729,9 +729,9 @@ namespace ModalityWorklistViewer
                 AddParam(cmd, newEntry.PatientSex);
                 AddParam(cmd, addData.SSN == "" ? (object)DBNull.Value : addData.SSN);
                 if (newEntry.PatientWeight != -1d)
-                    sql.AppendLine("," + newEntry.PatientWeight.ToString());
+                    sql.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (newEntry.PatientHeight != -1d)
-                    sql.AppendLine("," + newEntry.PatientHeight.ToString());
+                    sql.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 sql.AppendLine(") ");
                 execute_non_query(sql.ToString(), ref  cmd);
             }
@@ -772,9 +772,9 @@ namespace ModalityWorklistViewer
                 sql.AppendLine("ssn=?");
                 AddParam(cmd, addData.SSN == "" ? (object)DBNull.Value : addData.SSN);
                 if (updateEntry.PatientWeight != -1d)
-                    sql.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
+                    sql.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (updateEntry.PatientHeight != -1d)
-                    sql.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                    sql.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 sql.AppendLine("WHERE id=?; ");
                 // The PatId is bound as a string. The ODBC driver passes it through and MySQL
                 // compares it with the numeric id.

@@ -59,8 +59,8 @@ namespace ModalityWorklistViewer
                     sb.AppendLine("(N'" + newEntry.PatientName.Replace("'","`") + "','" + newEntry.PatientId.Replace("'", "`") + "','" +
                         newEntry.PhoneNo.Replace("'", "`") + "',N'" + newEntry.Address.Replace("'", "`") + "'," +
                         BuildDateToSQL(newEntry.PatientBirthDateDT) + ",@sex");
-                    if (newEntry.PatientWeight != -1) sb.AppendLine("," + newEntry.PatientWeight.ToString());
-                    if (newEntry.PatientHeight != -1) sb.AppendLine("," + newEntry.PatientHeight.ToString());
+                    if (newEntry.PatientWeight != -1) sb.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    if (newEntry.PatientHeight != -1) sb.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     sb.AppendLine("); ");
                     sb.AppendLine("declare @pid int ");
                     sb.AppendLine("select @pid = SCOPE_IDENTITY() ");
@@ -144,8 +144,8 @@ namespace ModalityWorklistViewer
                 sb.AppendLine("[address]=N'" + updateEntry.Address.Replace("'", "`") + "', ");
                 sb.AppendLine("[birth_date]=" + BuildDateToSQL(updateEntry.PatientBirthDateDT) + ", ");
                 sb.AppendLine("[sex]=@sex ");
-                if (updateEntry.PatientWeight != -1) sb.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
-                if (updateEntry.PatientHeight != -1) sb.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                if (updateEntry.PatientWeight != -1) sb.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                if (updateEntry.PatientHeight != -1) sb.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 sb.AppendLine("WHERE id=@pat_id ");
                 sb.AppendLine("UPDATE [SERVICE_REQUEST] SET ");
                 sb.AppendLine("[accession_number]=@accession_number, ");
@@ -505,8 +505,8 @@ namespace ModalityWorklistViewer
                     addData.PhoneNo.Replace("'", "`") + "',N'" + addData.Address.Replace("'", "`") + "'," +
                     BuildDateToSQL(newEntry.PatientBirthDateDT) + ",@sex," +
                     (addData.SSN=="" ? "NULL" : "'" + addData.SSN.Replace("'", "''") + "'"));
-                if (newEntry.PatientWeight != -1) sb.AppendLine("," + newEntry.PatientWeight.ToString());
-                if (newEntry.PatientHeight != -1) sb.AppendLine("," + newEntry.PatientHeight.ToString());
+                if (newEntry.PatientWeight != -1) sb.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                if (newEntry.PatientHeight != -1) sb.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 sb.AppendLine(") ");
                 SqlCommand command = new SqlCommand(sb.ToString(), SQLDataLayer.OpenSQLConnection(_ConnStr));
                 AddTextParameter(command, "@sex", newEntry.PatientSex);
@@ -536,8 +536,8 @@ namespace ModalityWorklistViewer
                 sb.AppendLine("[birth_date]=" + BuildDateToSQL(updateEntry.PatientBirthDateDT) + ", ");
                 sb.AppendLine("[sex]=@sex, ");
                 sb.AppendLine("[ssn]=" + (addData.SSN == "" ? "NULL" : "'" + addData.SSN.Replace("'", "''") + "'"));
-                if (updateEntry.PatientWeight != -1) sb.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
-                if (updateEntry.PatientHeight != -1) sb.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                if (updateEntry.PatientWeight != -1) sb.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                if (updateEntry.PatientHeight != -1) sb.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 sb.AppendLine("WHERE id=" + updateEntry.PatId.ToString() + " ");
                 SqlCommand command = new SqlCommand(sb.ToString(), SQLDataLayer.OpenSQLConnection(_ConnStr));
                 AddTextParameter(command, "@sex", updateEntry.PatientSex);

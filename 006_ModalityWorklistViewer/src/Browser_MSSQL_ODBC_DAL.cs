@@ -107,9 +107,9 @@ namespace ModalityWorklistViewer
                     // so O'Brien is stored as O`Brien. The N'' prefix keeps Unicode text.
                     createNewEntrySql.AppendLine("(N'" + newEntry.PatientName.Replace("'", "`") + "','" + newEntry.PatientId.Replace("'", "`") + "','" + newEntry.PhoneNo.Replace("'", "`") + "',N'" + newEntry.Address.Replace("'", "`") + "'," + BuildDateToSQL(newEntry.PatientBirthDateDT) + ",'" + EscapeSqlText(newEntry.PatientSex) + "'");
                     if (newEntry.PatientWeight != -1)
-                        createNewEntrySql.AppendLine("," + newEntry.PatientWeight.ToString());
+                        createNewEntrySql.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     if (newEntry.PatientHeight != -1)
-                        createNewEntrySql.AppendLine("," + newEntry.PatientHeight.ToString());
+                        createNewEntrySql.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     createNewEntrySql.AppendLine("); ");
                     createNewEntrySql.AppendLine("declare @pid int ");
                     // SCOPE_IDENTITY() must be read right after its own INSERT and in the same
@@ -209,9 +209,9 @@ namespace ModalityWorklistViewer
                 updateExistingEntrySql.AppendLine("[sex]='" + EscapeSqlText(updateEntry.PatientSex) + "' ");
                 // With -1 the stored weight or height is left unchanged rather than cleared.
                 if (updateEntry.PatientWeight != -1)
-                    updateExistingEntrySql.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
+                    updateExistingEntrySql.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (updateEntry.PatientHeight != -1)
-                    updateExistingEntrySql.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                    updateExistingEntrySql.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 // Each table is updated by its own key, so PatId, ServReqId, ReqProcId and
                 // ShedStepId must all belong to the same entry.
                 updateExistingEntrySql.AppendLine("WHERE id=" + SqlInteger(updateEntry.PatId) + " ");
@@ -634,9 +634,9 @@ namespace ModalityWorklistViewer
                 // An empty SSN is stored as NULL rather than as an empty string.
                 insertNewPatientSql.AppendLine("(N'" + newEntry.PatientName.Replace("'", "`") + "','" + newEntry.PatientID.Replace("'", "`") + "','" + addData.PhoneNo.Replace("'", "`") + "',N'" + addData.Address.Replace("'", "`") + "'," + BuildDateToSQL(newEntry.PatientBirthDateDT) + ",'" + EscapeSqlText(newEntry.PatientSex) + "'," + (addData.SSN == "" ? "NULL" : "'" + EscapeSqlText(addData.SSN) + "'"));
                 if (newEntry.PatientWeight != -1)
-                    insertNewPatientSql.AppendLine("," + newEntry.PatientWeight.ToString());
+                    insertNewPatientSql.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (newEntry.PatientHeight != -1)
-                    insertNewPatientSql.AppendLine("," + newEntry.PatientHeight.ToString());
+                    insertNewPatientSql.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 insertNewPatientSql.AppendLine(") ");
                 OdbcConnection ciSqlConn3 = ODBCDataLayer.OpenSQLConnection(_ConnectionSt);
                 OdbcCommand myComm3 = new OdbcCommand(insertNewPatientSql.ToString(), ciSqlConn3);
@@ -676,9 +676,9 @@ namespace ModalityWorklistViewer
                 // An empty SSN clears the stored value to NULL.
                 updatePatientSql.AppendLine("[ssn]=" + (addData.SSN == "" ? "NULL" : "'" + EscapeSqlText(addData.SSN) + "'"));
                 if (updateEntry.PatientWeight != -1)
-                    updatePatientSql.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
+                    updatePatientSql.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (updateEntry.PatientHeight != -1)
-                    updatePatientSql.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                    updatePatientSql.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 updatePatientSql.AppendLine("WHERE id=" + SqlInteger(updateEntry.PatId) + " ");
                 OdbcConnection ciSqlConn3 = ODBCDataLayer.OpenSQLConnection(_ConnectionSt);
                 // This runs without a transaction, as a single statement.

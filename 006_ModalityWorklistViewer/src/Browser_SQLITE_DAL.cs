@@ -124,9 +124,9 @@ namespace ModalityWorklistViewer
                                                 "'" + this.BuildDateToSQL(newEntry.PatientBirthDateDT) + "'," +
                                                 "'" + SqlText(newEntry.PatientSex) + "'");
                     if (newEntry.PatientWeight != -1)
-                        SbQuery.AppendLine("," + newEntry.PatientWeight.ToString());
+                        SbQuery.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     if (newEntry.PatientHeight != -1)
-                        SbQuery.AppendLine("," + newEntry.PatientHeight.ToString());
+                        SbQuery.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     SbQuery.AppendLine("); ");
                     execute_non_query(SbQuery.ToString(), ref Res, ref ErrMess);
 
@@ -212,9 +212,9 @@ namespace ModalityWorklistViewer
                 SbQuery.AppendLine("birth_date='" + this.BuildDateToSQL(updateEntry.PatientBirthDateDT) + "', ");
                 SbQuery.AppendLine("sex='" + SqlText(updateEntry.PatientSex) + "' ");
                 if (updateEntry.PatientWeight != -1)
-                    SbQuery.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
+                    SbQuery.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (updateEntry.PatientHeight != -1)
-                    SbQuery.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                    SbQuery.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 SbQuery.AppendLine("WHERE id='" + SqlText(updateEntry.PatId) + "'; ");
                 
                 SbQuery.AppendLine("UPDATE SERVICE_REQUEST SET ");
@@ -580,9 +580,9 @@ namespace ModalityWorklistViewer
                                             "'" + SqlText(newEntry.PatientSex) + "'," +
                                             (addData.SSN == "" ? "NULL" : "'" + SqlText(addData.SSN) + "'"));
                 if (newEntry.PatientWeight != -1)
-                    SbQuery.AppendLine("," + newEntry.PatientWeight.ToString());
+                    SbQuery.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (newEntry.PatientHeight != -1)
-                    SbQuery.AppendLine("," + newEntry.PatientHeight.ToString());
+                    SbQuery.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 SbQuery.AppendLine(") ");
                 execute_non_query(SbQuery.ToString(), ref Res, ref ErrMess);
             }
@@ -612,9 +612,9 @@ namespace ModalityWorklistViewer
                 // An empty SSN is stored as NULL rather than as empty text.
                 SbQuery.AppendLine("ssn=" + (addData.SSN == "" ? "NULL" : "'" + SqlText(addData.SSN) + "'"));
                 if (updateEntry.PatientWeight != -1)
-                    SbQuery.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
+                    SbQuery.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (updateEntry.PatientHeight != -1)
-                    SbQuery.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                    SbQuery.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 SbQuery.AppendLine("WHERE id=" + updateEntry.PatId.ToString() + "; ");
                 
                 execute_non_query(SbQuery.ToString(), ref Res, ref ErrMess);

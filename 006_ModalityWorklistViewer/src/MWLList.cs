@@ -24,8 +24,8 @@ namespace ModalityWorklistViewer
         public DateTime PatientBirthDateDT { get; set; }
         public string PatientSex { get; set; }
         /// <summary>
-        /// These stay 0 when the column is DBNull. The DAL treats -1 as "leave out" and 0 as a real
-        /// value, so 0 is written on save.
+        /// These are -1 when the column is DBNull. The DAL treats -1 as "leave out" and 0 as a real
+        /// value, so a save keeps the stored null.
         /// </summary>
         public double PatientWeight { get; set; }
         public double PatientHeight { get; set; }
@@ -75,6 +75,7 @@ namespace ModalityWorklistViewer
             // left as it is.
             PatientBirthDate = dr["birth_date"].ToString().Replace("00:00:00", "");
             PatientSex = dr["sex"].ToString();
+            PatientWeight = PatientHeight = -1d;
             if (!(dr["patient_weight"] is DBNull))
                 PatientWeight = Convert.ToDouble(dr["patient_weight"].ToString());
             if (!(dr["patient_height"] is DBNull))

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data.Odbc;
 using System.Data.SQLite;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -338,7 +339,7 @@ public class WorklistTests : IDisposable
                 Assert.Equal(": Invalid file structure (columns amount) in row\r\nonly,three,fields", seen[1]);
                 Assert.Equal(": 2 rows were imported", seen[2]);
                 List<MWLEntry> entries = Rows<MWLEntry>(Find<HL7Grid>(form, "dgvMain"));
-                Assert.Equal(new[] { "Doe^John|P10|M|CT|CT Head|70", "Roe, Jr^Jane|P11|F|MR|MR Knee, left|0" },
+                Assert.Equal(new[] { "Doe^John|P10|M|CT|CT Head|70", "Roe, Jr^Jane|P11|F|MR|MR Knee, left|-1" },
                     entries.Select(e => string.Join("|", e.PatientName, e.PatientId, e.PatientSex, e.Modality, e.ReqProcDesc, e.PatientWeight)));
                 Assert.Equal(new DateTime(Today.Year, Today.Month, Today.Day, 10, 30, 0), entries[0].StartDateDT);
             });
@@ -560,5 +561,30 @@ public class WorklistTests : IDisposable
         Assert.Equal("2.2", studies(new StudySearchParemeters { IsToDate = true, ToDate = Today.AddDays(-3) }));
         Assert.Equal("1.1", studies(new StudySearchParemeters { PatientName = "oe", PatientId = "1", PatientSex = "M" }));
         Assert.Equal("", studies(new StudySearchParemeters { PatientName = "oe", PatientSex = "F", Modality = "CT" }));
+    }
+
+    [Theory, InlineData("SQLite"), InlineData("MySQL_odbc")]
+    public void Rules_WeightAndHeightKeepTheirFractionsUnderACommaCultureAndStayNullWhenNotGiven(string provider)
+    {
+        Open(provider);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            MWLEntry doe = Entry("Doe^John", "A1", "CT", Today);
+            doe.PatientWeight = 70.5;
+            Seed(doe, Entry("Roe^Jane", "A2", "CT", Today));   // no weight, no height
+            Browser_DAL dal = Dal();
+            string err = "";
+            List<MWLEntry> entries = dal.GetMWLList(new MWLSearchParemeters()).MWLEntries;
+            entries[0].PatientHeight = 1.75;
+            foreach (MWLEntry entry in entries)
+                Assert.True(dal.UpdateNewMWLRows(entry, ref err), err);
+            Assert.True(dal.InsertNewPatient(new PatientEntry(0, "New^Nina", "N1", Today, "F", 61.5, -1, "N_PATIENT"), new AdditionalPatientData("", "", ""), ref err), err);
+            Func<string, string> stored = id => dal.GetPatientById(int.Parse(id))["patient_weight"] + "/" + dal.GetPatientById(int.Parse(id))["patient_height"];
+            Assert.Equal(new[] { "70,5/1,75", "/" }, entries.Select(e => stored(e.PatId)));
+            Assert.Equal("61,5/", stored(dal.GetPatientsList(new PatientSearchParemeters { PatientOrigin = Origin.N_PATIENT, PatientName = "Nina" }).PatientsEntries[0].PatId.ToString()));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 }
