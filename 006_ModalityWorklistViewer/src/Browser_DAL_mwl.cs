@@ -98,11 +98,11 @@ namespace ModalityWorklistViewer
             // the SQL. Null is sent as an empty string, not as NULL.
             cmd.Parameters.AddWithValue("p" + cmd.Parameters.Count.ToString(), value ?? string.Empty);
         }
-        private string getLastID()
+        private string getLastID(OdbcTransaction transaction)
         {
             // last_insert_id() is per connection, so this must run on the same connection as the
-            // INSERT it follows and before any other INSERT on it.
-            using (OdbcCommand tempCmd = new OdbcCommand("select last_insert_id();", _connection))
+            // INSERT it follows (in its transaction) and before any other INSERT on it.
+            using (OdbcCommand tempCmd = new OdbcCommand("select last_insert_id();", _connection, transaction))
                 return tempCmd.ExecuteScalar().ToString();
         }
 
@@ -115,7 +115,8 @@ namespace ModalityWorklistViewer
         /// <summary>
         /// Adds a worklist entry as a chain of linked rows: patient (unless IsDuplicate), service
         /// request, requested procedure, scheduled step. Each row's key feeds the next row, so this
-        /// order must hold. Errors are returned through ErrMess, not thrown.
+        /// order must hold. Errors are returned through ErrMess, not thrown, and roll back every row
+        /// of the entry.
         /// </summary>
         public override bool InsertNewMWLRows(MWLEntry newEntry, bool IsDuplicate, ref string ErrMess)
         {
@@ -127,6 +128,7 @@ namespace ModalityWorklistViewer
 
             try
             {
+                cmd.Transaction = _connection.BeginTransaction();
                 #region Inserts and Updates
                 // Insert into the DB :
                 StringBuilder sql = new StringBuilder();
@@ -160,7 +162,7 @@ namespace ModalityWorklistViewer
                     execute_non_query(sql.ToString(), ref  cmd);
                     sql.Clear();
                     // update patient number to pacs code
-                    PatientKey = getLastID();
+                    PatientKey = getLastID(cmd.Transaction);
                     // When no patient ID is given, it defaults to the internal id. This UPDATE is
                     // only queued in the builder and runs together with the SERVICE_REQUEST INSERT
                     // below.
@@ -185,7 +187,7 @@ namespace ModalityWorklistViewer
                 sql.Clear();
                 // This is read after the statement batch that ends with the SERVICE_REQUEST
                 // INSERT, so it gives that row's id, not the patient's.
-                string serviceReqKey = getLastID();
+                string serviceReqKey = getLastID(cmd.Transaction);
 
                 // REQUESTED_PROCEDURE
                 sql.AppendLine("INSERT INTO REQUESTED_PROCEDURE ");
@@ -195,7 +197,7 @@ namespace ModalityWorklistViewer
                 AddParam(cmd, newEntry.ReqProcDesc.Replace("'", "`"));
                 execute_non_query(sql.ToString(), ref cmd);
                 sql.Clear();
-                string ReqProcKey = getLastID();
+                string ReqProcKey = getLastID(cmd.Transaction);
                 // Sets req_proc_id equal to the row id, e.g. row 42 gets req_proc_id 42. The
                 // UPDATE is queued and runs with the step INSERT, so the next last_insert_id read
                 // still gives the step row.
@@ -214,11 +216,12 @@ namespace ModalityWorklistViewer
                 AddParam(cmd, newEntry.StepDescription.Replace("'", "`"));
                 execute_non_query(sql.ToString(), ref cmd);
                 sql.Clear();
-                string SchedStepKey = getLastID();
+                string SchedStepKey = getLastID(cmd.Transaction);
                 // Sets sched_proc_step_id to the step's own row id, in the same way as req_proc_id
                 // above.
                 sql.AppendLine("UPDATE SCHED_PROC_STEP SET sched_proc_step_id = " + SchedStepKey + " WHERE id=" + SchedStepKey + ";");
                 execute_non_query(sql.ToString(), ref cmd);
+                cmd.Transaction.Commit();
 
                 #endregion
             }
@@ -226,6 +229,13 @@ namespace ModalityWorklistViewer
             {
                 ErrMess = ex.Message;
                 result = false;
+                try
+                {
+                    cmd.Transaction.Rollback();
+                }
+                catch (Exception)
+                {
+                }
             }
 
             // Freed here, on this thread: statements left to the finalizer block it in MariaDB's

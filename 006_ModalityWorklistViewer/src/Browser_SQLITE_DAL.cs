@@ -90,16 +90,18 @@ namespace ModalityWorklistViewer
         /// Adds one worklist entry as a chain of rows, patient, service request, requested
         /// procedure, scheduled step, each linked to the previous one by its row id. When
         /// IsDuplicate is set, no patient is inserted and newEntry.PatId is used as the existing
-        /// patient. The statements run one by one with no transaction, and a failed step does not
-        /// stop the ones after it.
+        /// patient. The statements run one by one in one transaction; a failed step does not stop
+        /// the ones after it, but then none of the rows is kept.
         /// </summary>
         public override Boolean InsertNewMWLRows(MWLEntry newEntry, Boolean IsDuplicate, ref string ErrMess)
         {
             Boolean Res = true;
             ErrMess = string.Empty;
             String PatId = "";
+            SQLiteTransaction Tr = null;
             try
             {
+                Tr = db.BeginTransaction();
                 StringBuilder SbQuery = new StringBuilder();
 
                 if (!IsDuplicate)
@@ -183,12 +185,18 @@ namespace ModalityWorklistViewer
                 String SchedStepId = db.LastInsertRowId.ToString();
                 SbQuery.AppendLine("UPDATE SCHED_PROC_STEP SET sched_proc_step_id = " + SchedStepId + " WHERE id=" + SchedStepId + ";");
                 execute_non_query(SbQuery.ToString(), ref Res, ref ErrMess);
+                if (Res)
+                    Tr.Commit();
             }
             catch (Exception e)
             {
                 ErrMess = e.Message;
                 Res = false;
             }
+            // Rolls back an entry that was not committed: after a failed step the later rows would
+            // link to a stale row id.
+            if (Tr != null)
+                Tr.Dispose();
             return Res;
         }
         

@@ -587,4 +587,18 @@ public class WorklistTests : IDisposable
         }
         finally { CultureInfo.CurrentCulture = culture; }
     }
+
+    [Theory, InlineData("SQLite"), InlineData("MySQL_odbc")]
+    public void Rules_AnEntryWhoseInsertFailsLeavesNoRows(string provider)
+    {
+        Open(provider);
+        Seed(Entry("Doe^John", "A1", "CT", Today));
+        Sql("CREATE UNIQUE INDEX accession ON SERVICE_REQUEST (accession_number)");
+        Browser_DAL dal = Dal();
+        string err = "";
+        Assert.False(dal.InsertNewMWLRows(Entry("Roe^Jane", "A1", "MR", Today), false, ref err));
+        Assert.Equal("Doe^John", string.Join(",", dal.GetMWLList(new MWLSearchParemeters()).MWLEntries.Select(e => e.PatientName)));
+        Assert.Single(dal.GetPatientsList(new PatientSearchParemeters { PatientOrigin = Origin.N_PATIENT }).PatientsEntries);
+        Assert.True(dal.InsertNewMWLRows(Entry("Roe^Jane", "A2", "MR", Today), false, ref err), err);
+    }
 }
