@@ -439,6 +439,10 @@ namespace ModalityWorklistViewer
             return sep;
         }
 
+        // One generator for every row: generators made within the same few milliseconds share
+        // their time seed and repeat the same accession numbers.
+        private static readonly Random _AccNoRandom = new Random();
+
         private void SaveMWLEntry(List<string> columns, string row)
         {
             string[] sep = null;
@@ -474,7 +478,7 @@ namespace ModalityWorklistViewer
             DCXUID rzdcx_UID_Create = new DCXUID();
 
             string InstitutionCode = rzdcx_UID_Create.CreateUID(UID_TYPE.UID_TYPE_STUDY);
-            Random r = new Random();
+            Random r = _AccNoRandom;
             // Random.Next excludes its upper bound. This joins a 7 to 9 digit number with a 6
             // digit number, giving a 13 to 15 digit accession number.
             string AccNo = r.Next(1000000, 999999999).ToString() + r.Next(100000, 999999).ToString();
@@ -640,7 +644,7 @@ namespace ModalityWorklistViewer
                             // A time without a date is taken as today at that time. A parse
                             // failure here is swallowed by the outer catch, which leaves
                             // DateTime.Now.
-                            consultDateTime = Convert.ToDateTime(DateTime.Now.Date.ToString() + " " + ConsultTime);
+                            consultDateTime = Convert.ToDateTime(DateTime.Now.Date.ToShortDateString() + " " + ConsultTime);
                         }
                     }
                 }

@@ -328,7 +328,7 @@ public class WorklistTests : IDisposable
         string day = Today.ToString("yyyy-MM-dd");
         File.WriteAllText(csv, "Patient Name,First Name,Patient ID,Birth Date,Gender,Modality,Start Date,Time,Requested Procedure Description,Weight\n"
             + "Doe,John,P10,1980-01-02,Male,CT," + day + ",10:30,CT Head,70\n"
-            + "\"Roe, Jr\",Jane,P11,1975-05-06,F,MR," + day + ",11:00,\"MR Knee, left\",\n"
+            + "\"Roe, Jr\",Jane,P11,1975-05-06,F,MR,,11:00,\"MR Knee, left\",\n"   // a time alone: today
             + "only,three,fields\n");
         try
         {
@@ -342,6 +342,7 @@ public class WorklistTests : IDisposable
                 Assert.Equal(new[] { "Doe^John|P10|M|CT|CT Head|70", "Roe, Jr^Jane|P11|F|MR|MR Knee, left|-1" },
                     entries.Select(e => string.Join("|", e.PatientName, e.PatientId, e.PatientSex, e.Modality, e.ReqProcDesc, e.PatientWeight)));
                 Assert.Equal(new DateTime(Today.Year, Today.Month, Today.Day, 10, 30, 0), entries[0].StartDateDT);
+                Assert.Equal(Today.Date.AddHours(11), entries[1].StartDateDT);
             });
         }
         finally { Directory.Delete(Path.GetDirectoryName(csv), true); }
