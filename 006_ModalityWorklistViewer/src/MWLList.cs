@@ -134,8 +134,8 @@ namespace ModalityWorklistViewer
              pPerformingPhysician,  pStepDescription,  pPatientWeight,  pPatientHeight);
         }
         /// <summary>
-        /// Copies form values onto the entry. StartDate and the database keys are not touched, so a
-        /// reused entry keeps its keys while its editable fields change.
+        /// Copies form values onto the entry. The database keys are not touched, so a reused entry
+        /// keeps its keys while its editable fields change.
         /// </summary>
         public void SetValues(string pPatientName,string pPatientID,
             string pPhoneNo, string pAddress, string pAccNo, DateTime pBirthDate, string pSex
@@ -164,6 +164,7 @@ namespace ModalityWorklistViewer
             Modality = pModality;
             ScheduledStationAETitle = pScheduledStationAETitle;
             StartDateDT = pStartDate;
+            StartDate = pStartDate.ToString().Replace("00:00:00", "");
             PerformingPhysician = pPerformingPhysician;
             StepDescription = pStepDescription;
         }

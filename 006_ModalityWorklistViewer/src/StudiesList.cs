@@ -95,7 +95,7 @@ namespace ModalityWorklistViewer
             ModalitiesInStudy = pModalitiesInStudy;
             StudyInstanceUID = pStudyInstanceUID;
             StudyDate = pStudyDate.ToString("yyyyMMdd");
-            StudyTime = pStudyDate.ToString("HHmmss.ms");
+            StudyTime = pStudyDate.ToString("HHmmss.fff");
             NumberOfStudyRelatedSeries = pNumberOfStudyRelatedSeries;
             NumberOfStudyRelatedInstances = pNumberOfStudyRelatedInstances;
             StudyID = pStudyID;
