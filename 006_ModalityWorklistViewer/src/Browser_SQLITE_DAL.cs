@@ -27,16 +27,16 @@ namespace ModalityWorklistViewer
             this._ConnStr = connectionString;
             //--- Split element [1] will give us the db full filename
             Char[] Delimiters = new Char[] { '=', ';' };
-            // Element [1] is the text between the first '=' and the next '=' or ';', so "Data
-            // Source=C:\mwl.db;Version=3" gives "C:\mwl.db". A string with no delimiter throws
-            // here, outside the try, so that exception reaches the caller.
-            string db_path = connectionString.Split(Delimiters)[1];
             
             try
             {
                 // Stays false until Open succeeds. The constructor reports errors by message box
                 // instead of throwing, so callers must check this flag.
                 ConnectionValid = false;
+                // Element [1] is the text between the first '=' and the next '=' or ';', so "Data
+                // Source=C:\mwl.db;Version=3" gives "C:\mwl.db". A string with no delimiter throws,
+                // and is reported as any other bad connection string.
+                string db_path = connectionString.Split(Delimiters)[1];
                 // Checked first because opening a SQLite path that does not exist creates a new
                 // empty database file.
                 if (!System.IO.File.Exists(db_path))
@@ -90,16 +90,18 @@ namespace ModalityWorklistViewer
         /// Adds one worklist entry as a chain of rows, patient, service request, requested
         /// procedure, scheduled step, each linked to the previous one by its row id. When
         /// IsDuplicate is set, no patient is inserted and newEntry.PatId is used as the existing
-        /// patient. The statements run one by one with no transaction, and a failed step does not
-        /// stop the ones after it.
+        /// patient. The statements run one by one in one transaction; a failed step does not stop
+        /// the ones after it, but then none of the rows is kept.
         /// </summary>
         public override Boolean InsertNewMWLRows(MWLEntry newEntry, Boolean IsDuplicate, ref string ErrMess)
         {
             Boolean Res = true;
             ErrMess = string.Empty;
             String PatId = "";
+            SQLiteTransaction Tr = null;
             try
             {
+                Tr = db.BeginTransaction();
                 StringBuilder SbQuery = new StringBuilder();
 
                 if (!IsDuplicate)
@@ -124,9 +126,9 @@ namespace ModalityWorklistViewer
                                                 "'" + this.BuildDateToSQL(newEntry.PatientBirthDateDT) + "'," +
                                                 "'" + SqlText(newEntry.PatientSex) + "'");
                     if (newEntry.PatientWeight != -1)
-                        SbQuery.AppendLine("," + newEntry.PatientWeight.ToString());
+                        SbQuery.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     if (newEntry.PatientHeight != -1)
-                        SbQuery.AppendLine("," + newEntry.PatientHeight.ToString());
+                        SbQuery.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     SbQuery.AppendLine("); ");
                     execute_non_query(SbQuery.ToString(), ref Res, ref ErrMess);
 
@@ -183,12 +185,18 @@ namespace ModalityWorklistViewer
                 String SchedStepId = db.LastInsertRowId.ToString();
                 SbQuery.AppendLine("UPDATE SCHED_PROC_STEP SET sched_proc_step_id = " + SchedStepId + " WHERE id=" + SchedStepId + ";");
                 execute_non_query(SbQuery.ToString(), ref Res, ref ErrMess);
+                if (Res)
+                    Tr.Commit();
             }
             catch (Exception e)
             {
                 ErrMess = e.Message;
                 Res = false;
             }
+            // Rolls back an entry that was not committed: after a failed step the later rows would
+            // link to a stale row id.
+            if (Tr != null)
+                Tr.Dispose();
             return Res;
         }
         
@@ -212,9 +220,9 @@ namespace ModalityWorklistViewer
                 SbQuery.AppendLine("birth_date='" + this.BuildDateToSQL(updateEntry.PatientBirthDateDT) + "', ");
                 SbQuery.AppendLine("sex='" + SqlText(updateEntry.PatientSex) + "' ");
                 if (updateEntry.PatientWeight != -1)
-                    SbQuery.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
+                    SbQuery.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (updateEntry.PatientHeight != -1)
-                    SbQuery.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                    SbQuery.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 SbQuery.AppendLine("WHERE id='" + SqlText(updateEntry.PatId) + "'; ");
                 
                 SbQuery.AppendLine("UPDATE SERVICE_REQUEST SET ");
@@ -580,9 +588,9 @@ namespace ModalityWorklistViewer
                                             "'" + SqlText(newEntry.PatientSex) + "'," +
                                             (addData.SSN == "" ? "NULL" : "'" + SqlText(addData.SSN) + "'"));
                 if (newEntry.PatientWeight != -1)
-                    SbQuery.AppendLine("," + newEntry.PatientWeight.ToString());
+                    SbQuery.AppendLine("," + newEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (newEntry.PatientHeight != -1)
-                    SbQuery.AppendLine("," + newEntry.PatientHeight.ToString());
+                    SbQuery.AppendLine("," + newEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 SbQuery.AppendLine(") ");
                 execute_non_query(SbQuery.ToString(), ref Res, ref ErrMess);
             }
@@ -612,9 +620,9 @@ namespace ModalityWorklistViewer
                 // An empty SSN is stored as NULL rather than as empty text.
                 SbQuery.AppendLine("ssn=" + (addData.SSN == "" ? "NULL" : "'" + SqlText(addData.SSN) + "'"));
                 if (updateEntry.PatientWeight != -1)
-                    SbQuery.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString());
+                    SbQuery.AppendLine(",patient_weight=" + updateEntry.PatientWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (updateEntry.PatientHeight != -1)
-                    SbQuery.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString());
+                    SbQuery.AppendLine(",patient_height=" + updateEntry.PatientHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 SbQuery.AppendLine("WHERE id=" + updateEntry.PatId.ToString() + "; ");
                 
                 execute_non_query(SbQuery.ToString(), ref Res, ref ErrMess);

@@ -24,8 +24,8 @@ namespace ModalityWorklistViewer
         public DateTime PatientBirthDateDT { get; set; }
         public string PatientSex { get; set; }
         /// <summary>
-        /// These stay 0 when the column is DBNull. The DAL treats -1 as "leave out" and 0 as a real
-        /// value, so 0 is written on save.
+        /// These are -1 when the column is DBNull. The DAL treats -1 as "leave out" and 0 as a real
+        /// value, so a save keeps the stored null.
         /// </summary>
         public double PatientWeight { get; set; }
         public double PatientHeight { get; set; }
@@ -75,6 +75,7 @@ namespace ModalityWorklistViewer
             // left as it is.
             PatientBirthDate = dr["birth_date"].ToString().Replace("00:00:00", "");
             PatientSex = dr["sex"].ToString();
+            PatientWeight = PatientHeight = -1d;
             if (!(dr["patient_weight"] is DBNull))
                 PatientWeight = Convert.ToDouble(dr["patient_weight"].ToString());
             if (!(dr["patient_height"] is DBNull))
@@ -133,8 +134,8 @@ namespace ModalityWorklistViewer
              pPerformingPhysician,  pStepDescription,  pPatientWeight,  pPatientHeight);
         }
         /// <summary>
-        /// Copies form values onto the entry. StartDate and the database keys are not touched, so a
-        /// reused entry keeps its keys while its editable fields change.
+        /// Copies form values onto the entry. The database keys are not touched, so a reused entry
+        /// keeps its keys while its editable fields change.
         /// </summary>
         public void SetValues(string pPatientName,string pPatientID,
             string pPhoneNo, string pAddress, string pAccNo, DateTime pBirthDate, string pSex
@@ -163,6 +164,7 @@ namespace ModalityWorklistViewer
             Modality = pModality;
             ScheduledStationAETitle = pScheduledStationAETitle;
             StartDateDT = pStartDate;
+            StartDate = pStartDate.ToString().Replace("00:00:00", "");
             PerformingPhysician = pPerformingPhysician;
             StepDescription = pStepDescription;
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data.Odbc;
 using System.Data.SQLite;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -327,7 +328,7 @@ public class WorklistTests : IDisposable
         string day = Today.ToString("yyyy-MM-dd");
         File.WriteAllText(csv, "Patient Name,First Name,Patient ID,Birth Date,Gender,Modality,Start Date,Time,Requested Procedure Description,Weight\n"
             + "Doe,John,P10,1980-01-02,Male,CT," + day + ",10:30,CT Head,70\n"
-            + "\"Roe, Jr\",Jane,P11,1975-05-06,F,MR," + day + ",11:00,\"MR Knee, left\",\n"
+            + "\"Roe, Jr\",Jane,P11,1975-05-06,F,MR,,11:00,\"MR Knee, left\",\n"   // a time alone: today
             + "only,three,fields\n");
         try
         {
@@ -338,19 +339,22 @@ public class WorklistTests : IDisposable
                 Assert.Equal(": Invalid file structure (columns amount) in row\r\nonly,three,fields", seen[1]);
                 Assert.Equal(": 2 rows were imported", seen[2]);
                 List<MWLEntry> entries = Rows<MWLEntry>(Find<HL7Grid>(form, "dgvMain"));
-                Assert.Equal(new[] { "Doe^John|P10|M|CT|CT Head|70", "Roe, Jr^Jane|P11|F|MR|MR Knee, left|0" },
+                Assert.Equal(new[] { "Doe^John|P10|M|CT|CT Head|70", "Roe, Jr^Jane|P11|F|MR|MR Knee, left|-1" },
                     entries.Select(e => string.Join("|", e.PatientName, e.PatientId, e.PatientSex, e.Modality, e.ReqProcDesc, e.PatientWeight)));
                 Assert.Equal(new DateTime(Today.Year, Today.Month, Today.Day, 10, 30, 0), entries[0].StartDateDT);
+                Assert.Equal(Today.Date.AddHours(11), entries[1].StartDateDT);
             });
         }
         finally { Directory.Delete(Path.GetDirectoryName(csv), true); }
     }
 
-    [Theory, InlineData("SQLite", "missing database"), InlineData("MySQL_odbc", "Unknown database")]
+    // The SQL Server layers show no message of their own: one is given a missing MariaDB database, the other no server
+    [Theory, InlineData("SQLite", "missing database"), InlineData("MySQL_odbc", "Unknown database"),
+        InlineData("MSSQL_odbc", "Connection string is not valid"), InlineData("MSSQL_client", "Connection string is not valid")]
     public void Worklist_AWrongConnectionStringWarnsAndDisablesEditingAndPaging(string provider, string error)
     {
         Open(provider, provider == "SQLite" ? "Data Source=" + Path.Combine(Path.GetTempPath(), "apps_mwl_missing.db") + ";Version=3;"
-            : TestDb.MySqlOdbc + "Database=apps_mwl_missing;");
+            : provider == "MSSQL_client" ? "Data Source=127.0.0.1,1;Initial Catalog=mwl;Connect Timeout=1;" : TestDb.MySqlOdbc + "Database=apps_mwl_missing;");
         MainForm form = null;
         List<string> seen = null;
         WindowThread.Run(() =>
@@ -362,7 +366,7 @@ public class WorklistTests : IDisposable
                 Application.DoEvents();
             });
             Assert.Contains(error, seen[0]);
-            Assert.Equal(": Connection string is not valid!!!\r\n" + ConnStr, seen[1]);
+            Assert.Equal(": Connection string is not valid!!!\r\n" + ConnStr, seen.Last());
             Assert.False(Find<Button>(form, "btnInsert").Enabled);
             Assert.False(Find<Button>(form, "btnDelete").Enabled);
             Assert.False(Find<Label>(form, "lblAdvancedCaption").Enabled);
@@ -558,5 +562,44 @@ public class WorklistTests : IDisposable
         Assert.Equal("2.2", studies(new StudySearchParemeters { IsToDate = true, ToDate = Today.AddDays(-3) }));
         Assert.Equal("1.1", studies(new StudySearchParemeters { PatientName = "oe", PatientId = "1", PatientSex = "M" }));
         Assert.Equal("", studies(new StudySearchParemeters { PatientName = "oe", PatientSex = "F", Modality = "CT" }));
+    }
+
+    [Theory, InlineData("SQLite"), InlineData("MySQL_odbc")]
+    public void Rules_WeightAndHeightKeepTheirFractionsUnderACommaCultureAndStayNullWhenNotGiven(string provider)
+    {
+        Open(provider);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            MWLEntry doe = Entry("Doe^John", "A1", "CT", Today);
+            doe.PatientWeight = 70.5;
+            Seed(doe, Entry("Roe^Jane", "A2", "CT", Today));   // no weight, no height
+            Browser_DAL dal = Dal();
+            string err = "";
+            List<MWLEntry> entries = dal.GetMWLList(new MWLSearchParemeters()).MWLEntries;
+            entries[0].PatientHeight = 1.75;
+            foreach (MWLEntry entry in entries)
+                Assert.True(dal.UpdateNewMWLRows(entry, ref err), err);
+            Assert.True(dal.InsertNewPatient(new PatientEntry(0, "New^Nina", "N1", Today, "F", 61.5, -1, "N_PATIENT"), new AdditionalPatientData("", "", ""), ref err), err);
+            Func<string, string> stored = id => dal.GetPatientById(int.Parse(id))["patient_weight"] + "/" + dal.GetPatientById(int.Parse(id))["patient_height"];
+            Assert.Equal(new[] { "70,5/1,75", "/" }, entries.Select(e => stored(e.PatId)));
+            Assert.Equal("61,5/", stored(dal.GetPatientsList(new PatientSearchParemeters { PatientOrigin = Origin.N_PATIENT, PatientName = "Nina" }).PatientsEntries[0].PatId.ToString()));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
+
+    [Theory, InlineData("SQLite"), InlineData("MySQL_odbc")]
+    public void Rules_AnEntryWhoseInsertFailsLeavesNoRows(string provider)
+    {
+        Open(provider);
+        Seed(Entry("Doe^John", "A1", "CT", Today));
+        Sql("CREATE UNIQUE INDEX accession ON SERVICE_REQUEST (accession_number)");
+        Browser_DAL dal = Dal();
+        string err = "";
+        Assert.False(dal.InsertNewMWLRows(Entry("Roe^Jane", "A1", "MR", Today), false, ref err));
+        Assert.Equal("Doe^John", string.Join(",", dal.GetMWLList(new MWLSearchParemeters()).MWLEntries.Select(e => e.PatientName)));
+        Assert.Single(dal.GetPatientsList(new PatientSearchParemeters { PatientOrigin = Origin.N_PATIENT }).PatientsEntries);
+        Assert.True(dal.InsertNewMWLRows(Entry("Roe^Jane", "A2", "MR", Today), false, ref err), err);
     }
 }
