@@ -183,7 +183,7 @@ namespace DAL
 
                 table.Load(dataR);
                 dataR.Close();
-                this.CloseConnection();
+                this.CloseGenericConnection(conn);
                 conn.Dispose();
                 return table;
             }
@@ -296,7 +296,7 @@ namespace DAL
             object result = commandDB.ExecuteScalar();
             if ((!UseTransaction) || (trans == null))
             {
-                this.CloseConnection();
+                this.CloseGenericConnection(conn);
                 conn.Dispose();
             }
             return result;
@@ -327,7 +327,7 @@ namespace DAL
 
             if ((!UseTransaction) || (trans == null))
             {
-                this.CloseConnection();
+                this.CloseGenericConnection(conn);
                 conn.Dispose();
             }
 
@@ -592,7 +592,7 @@ namespace DAL
             DbDataReader dataR = commandDB.ExecuteReader();
             table.Load(dataR);
             dataR.Close();
-            this.CloseConnection();
+            this.CloseGenericConnection(connection);
             connection.Dispose();
             return table;
         }

@@ -123,7 +123,7 @@ namespace DAL
             System.Data.Common.DbDataAdapter ad = CreateDataAdapter(SQLText, conn);
             ad.Fill(dt);
             dt.TableName = TblName;
-            CloseConnection();
+            CloseGenericConnection(conn);
             conn.Dispose();
             return dt;
         }
@@ -135,7 +135,7 @@ namespace DAL
             AddParameters(ad.SelectCommand, parameters);
             ad.Fill(dt);
             dt.TableName = TblName;
-            CloseConnection();
+            CloseGenericConnection(conn);
             conn.Dispose();
             return dt;
         }
@@ -257,7 +257,7 @@ namespace DAL
             int i = ExecuteQuery(conn, SQLText, UseTransaction);
             if (!UseTransaction || trans == null)
             {
-                CloseConnection();
+                CloseGenericConnection(conn);
                 conn.Dispose();
             }
         }
@@ -275,7 +275,7 @@ namespace DAL
             ExecuteQuery(conn, SQLText, UseTransaction, parameters);
             if (!UseTransaction || trans == null)
             {
-                CloseConnection();
+                CloseGenericConnection(conn);
                 conn.Dispose();
             }
         }
@@ -302,7 +302,7 @@ namespace DAL
                 o = cmd.ExecuteScalar();
             if (!UseTransaction || trans == null)
             {
-                CloseConnection();
+                CloseGenericConnection(conn);
                 conn.Dispose();
             }
             return o;
@@ -542,7 +542,7 @@ namespace DAL
             System.Data.Common.DbDataAdapter ad = CreateDataAdapter("SELECT * FROM " + TableName + " LIMIT 0", conn);
             ad.Fill(dt);
             dt.TableName = TableName;
-            CloseConnection();
+            CloseGenericConnection(conn);
             conn.Dispose();
             return dt;
         }

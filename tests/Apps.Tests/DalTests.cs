@@ -170,6 +170,7 @@ public class DalTests : DalTestBase
         string sql = "";
         DBService.StartTransaction();   // as the mapping inserts a message
         object first = DBService.InsertRow("N_PATIENT", true, columns, columns.Select(c => c.ColumnName == "patient_name" ? "'Doe^John'" : "''").ToList(), true, false, ref sql);
+        Assert.Empty(Rows(DBService.GetAllDataFromTable("STORAGE_ROOTS")));   // a read outside the transaction
         object second = DBService.InsertRow("N_PATIENT", true, columns, columns.Select(c => c.ColumnName == "patient_name" ? "'Roe^Jane'" : "''").ToList(), true, false, ref sql);
         DBService.CommitTransaction();
 
