@@ -119,6 +119,7 @@ namespace DAL
                     return new MySQLODBCService(ConnectionString);
                 case "mysql":
                 case "MySQL_client":
+                    return new MySQLODBCService(ConnectionString);
                 case "SQLite":
                     return new SQLiteDBService(ConnectionString);
                 default:

@@ -44,7 +44,7 @@ public abstract class DalTestBase : IDisposable
 /// </summary>
 public class DalTests : DalTestBase
 {
-    [Theory, InlineData("SQLite"), InlineData("MySQL_odbc")]
+    [Theory, InlineData("SQLite"), InlineData("MySQL_odbc"), InlineData("MySQL_client")]
     public void LoadsTablesColumnsKeysAndReadsAfterLoading(string Provider)
     {
         Open(Provider);
