@@ -376,7 +376,7 @@ namespace DAL
                     try
                     {
                         Byte[] vals = Convert.FromBase64String(tmpValue);
-                        tmpValue = "CONVERT(" + ColType + ", '" + EscapeSQL(Encoding.Default.GetString(vals)) + "')";
+                        tmpValue = "CONVERT(" + ColType + ", 0x" + BitConverter.ToString(vals).Replace("-", "") + ")";
                     }
                     catch (Exception)
                     {
@@ -384,7 +384,7 @@ namespace DAL
                     }
                 }
                 if (IsUTF8)
-                    sbValues.Append(tmpValue[0] == '\'' ? "N" + tmpValue : tmpValue);
+                    sbValues.Append(tmpValue.StartsWith("'") ? "N" + tmpValue : tmpValue);
                 else
                     sbValues.Append(tmpValue);
                 count++;

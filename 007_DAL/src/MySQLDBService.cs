@@ -349,11 +349,11 @@ namespace DAL
                         try
                         {
                             System.Byte[] b = System.Convert.FromBase64String(s);
-                            s = "CONVERT(" + s1 + ", '" + System.Text.Encoding.Default.GetString(b) + "')";
+                            s = "X'" + System.BitConverter.ToString(b).Replace("-", "") + "'";
                         }
                         catch (System.Exception)
                         {
-                            s = "CONVERT(" + s1 + ", '" + s + "')";
+                            s = "X'" + System.BitConverter.ToString(System.Text.Encoding.UTF8.GetBytes(s)).Replace("-", "") + "'";
                         }
                     }
                     sbvalues.Append(s);

@@ -474,7 +474,7 @@ namespace DAL
                 }
                     
                 part1.Append(col.ColumnName);
-                //SQL Server binary convertion
+                //binary as a blob literal
                 if (col.ColumnType.ToUpper().Contains("BLOB") || col.ColumnType.ToLower().Contains("binary"))
                 {
                     string ColType = col.ColumnType;
@@ -490,11 +490,11 @@ namespace DAL
                     try
                     {
                         byte[] buf = Convert.FromBase64String(val);
-                        val ="CONVERT("+ ColType  + ", '" + System.Text.Encoding.Default.GetString(buf)+"')";
+                        val ="X'" + BitConverter.ToString(buf).Replace("-", "") + "'";
                     }
                     catch (Exception)
                     {
-                        val = "CONVERT("+ ColType + ", '" + val + "')";
+                        val = "X'" + BitConverter.ToString(System.Text.Encoding.UTF8.GetBytes(val)).Replace("-", "") + "'";
                     }
                     
                 }

@@ -178,4 +178,17 @@ public class DalTests : DalTestBase
         Assert.Equal(Convert.ToInt64(first) + 1, Convert.ToInt64(second));
         Assert.Equal("Roe^Jane", DBService.GetOneDataRow("N_PATIENT", "id", second.ToString())["patient_name"].ToString());
     }
+
+    [Theory, InlineData("SQLite", "integer PRIMARY KEY AUTOINCREMENT, data BLOB"), InlineData("MySQL_odbc", "int AUTO_INCREMENT PRIMARY KEY, data varbinary(16)")]
+    public void InsertRowStoresBinaryValuesByteForByte(string Provider, string Columns)
+    {
+        Open(Provider);
+        DBService.ExecuteQuery("CREATE TABLE DCM_DATA (id " + Columns + ")", false);
+        DBService.LoadCurrentDBService(ConnStr, Provider);
+        List<TableColumn> columns = DBService.FindTable("DCM_DATA").ColumnsList;
+        byte[] bytes = { 0x00, 0xFF, 0x27, 0x80, 0x41 };
+        string sql = "";
+        object id = DBService.InsertRow("DCM_DATA", true, columns, columns.Select(c => c.ColumnName == "data" ? Convert.ToBase64String(bytes) : "").ToList(), false, false, ref sql);
+        Assert.Equal(bytes, (byte[])DBService.GetOneDataRow("DCM_DATA", "id", id.ToString())["data"]);
+    }
 }
