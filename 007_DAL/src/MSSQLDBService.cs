@@ -709,6 +709,9 @@ namespace DAL
             DbCommand _cmd = _cnn.CreateCommand();
             _cmd.CommandText = MSSQLDBService.GetRepairQueueTableText(QueueTableName, true);
             _cmd.ExecuteNonQuery();
+            _cmd.Dispose();
+            this.CloseGenericConnection(_cnn);
+            _cnn.Dispose();
         }
         #endregion
         #region DICOM

@@ -640,6 +640,9 @@ namespace DAL
             System.Data.Common.DbCommand cmd = conn.CreateCommand();
             cmd.CommandText = GetRepairQueueTableText(QueueTableName, true);
             cmd.ExecuteNonQuery();
+            cmd.Dispose();
+            CloseGenericConnection(conn);
+            conn.Dispose();
         }
 
         public void InsertDICOMApplication(string alias, string ae_title, string host, string port, string TS_group, int StorageRootId)

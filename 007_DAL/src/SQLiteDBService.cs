@@ -705,6 +705,10 @@ namespace DAL
             Command.CommandText = GetRepairQueueTableText(QueueTableName, true);
 
             Command.ExecuteNonQuery();
+            Command.Dispose();
+            conn.Close();
+            SQLiteConnection.ClearPool(conn);
+            conn.Dispose();
 
         }
 
