@@ -224,6 +224,7 @@ namespace DICOMMapperLib
             catch (Exception ex)
             {
                 Logger.Error("DICOM Mapper error", ex, 40);
+                OnMapperStop();
             }
         }
 
@@ -292,6 +293,7 @@ namespace DICOMMapperLib
                         FilePath = Path.Combine(localPath, row[tbl.RelPathField].ToString());
                     }
 
+                    doc = null;
                     try
                     {
                         // The record ID goes into the XML as file_id so the rules can refer to it.
@@ -331,7 +333,8 @@ namespace DICOMMapperLib
                     catch (Exception ex)
                     {
                         Logger.Error("DICOM Mapping of '" + FilePath + "' failed", new Exception(ex.Message), 41);
-                        state = MappingState.FileNotExist;
+                        // A file that was read but whose rules or mapping threw has failed; one not read is missing or not DICOM.
+                        state = doc == null ? MappingState.FileNotExist : MappingState.Failed;
                     }
 
                     // Status and LastID are stored after every record, so a stopped run resumes
