@@ -183,7 +183,7 @@ namespace DAL
 
                 table.Load(dataR);
                 dataR.Close();
-                this.CloseConnection();
+                this.CloseGenericConnection(conn);
                 conn.Dispose();
                 return table;
             }
@@ -296,7 +296,7 @@ namespace DAL
             object result = commandDB.ExecuteScalar();
             if ((!UseTransaction) || (trans == null))
             {
-                this.CloseConnection();
+                this.CloseGenericConnection(conn);
                 conn.Dispose();
             }
             return result;
@@ -327,7 +327,7 @@ namespace DAL
 
             if ((!UseTransaction) || (trans == null))
             {
-                this.CloseConnection();
+                this.CloseGenericConnection(conn);
                 conn.Dispose();
             }
 
@@ -376,7 +376,7 @@ namespace DAL
                     try
                     {
                         Byte[] vals = Convert.FromBase64String(tmpValue);
-                        tmpValue = "CONVERT(" + ColType + ", '" + EscapeSQL(Encoding.Default.GetString(vals)) + "')";
+                        tmpValue = "CONVERT(" + ColType + ", 0x" + BitConverter.ToString(vals).Replace("-", "") + ")";
                     }
                     catch (Exception)
                     {
@@ -384,7 +384,7 @@ namespace DAL
                     }
                 }
                 if (IsUTF8)
-                    sbValues.Append(tmpValue[0] == '\'' ? "N" + tmpValue : tmpValue);
+                    sbValues.Append(tmpValue.StartsWith("'") ? "N" + tmpValue : tmpValue);
                 else
                     sbValues.Append(tmpValue);
                 count++;
@@ -592,7 +592,7 @@ namespace DAL
             DbDataReader dataR = commandDB.ExecuteReader();
             table.Load(dataR);
             dataR.Close();
-            this.CloseConnection();
+            this.CloseGenericConnection(connection);
             connection.Dispose();
             return table;
         }
@@ -709,6 +709,9 @@ namespace DAL
             DbCommand _cmd = _cnn.CreateCommand();
             _cmd.CommandText = MSSQLDBService.GetRepairQueueTableText(QueueTableName, true);
             _cmd.ExecuteNonQuery();
+            _cmd.Dispose();
+            this.CloseGenericConnection(_cnn);
+            _cnn.Dispose();
         }
         #endregion
         #region DICOM

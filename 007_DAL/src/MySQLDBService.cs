@@ -123,7 +123,7 @@ namespace DAL
             System.Data.Common.DbDataAdapter ad = CreateDataAdapter(SQLText, conn);
             ad.Fill(dt);
             dt.TableName = TblName;
-            CloseConnection();
+            CloseGenericConnection(conn);
             conn.Dispose();
             return dt;
         }
@@ -135,7 +135,7 @@ namespace DAL
             AddParameters(ad.SelectCommand, parameters);
             ad.Fill(dt);
             dt.TableName = TblName;
-            CloseConnection();
+            CloseGenericConnection(conn);
             conn.Dispose();
             return dt;
         }
@@ -257,7 +257,7 @@ namespace DAL
             int i = ExecuteQuery(conn, SQLText, UseTransaction);
             if (!UseTransaction || trans == null)
             {
-                CloseConnection();
+                CloseGenericConnection(conn);
                 conn.Dispose();
             }
         }
@@ -275,7 +275,7 @@ namespace DAL
             ExecuteQuery(conn, SQLText, UseTransaction, parameters);
             if (!UseTransaction || trans == null)
             {
-                CloseConnection();
+                CloseGenericConnection(conn);
                 conn.Dispose();
             }
         }
@@ -302,7 +302,7 @@ namespace DAL
                 o = cmd.ExecuteScalar();
             if (!UseTransaction || trans == null)
             {
-                CloseConnection();
+                CloseGenericConnection(conn);
                 conn.Dispose();
             }
             return o;
@@ -349,11 +349,11 @@ namespace DAL
                         try
                         {
                             System.Byte[] b = System.Convert.FromBase64String(s);
-                            s = "CONVERT(" + s1 + ", '" + System.Text.Encoding.Default.GetString(b) + "')";
+                            s = "X'" + System.BitConverter.ToString(b).Replace("-", "") + "'";
                         }
                         catch (System.Exception)
                         {
-                            s = "CONVERT(" + s1 + ", '" + s + "')";
+                            s = "X'" + System.BitConverter.ToString(System.Text.Encoding.UTF8.GetBytes(s)).Replace("-", "") + "'";
                         }
                     }
                     sbvalues.Append(s);
@@ -542,7 +542,7 @@ namespace DAL
             System.Data.Common.DbDataAdapter ad = CreateDataAdapter("SELECT * FROM " + TableName + " LIMIT 0", conn);
             ad.Fill(dt);
             dt.TableName = TableName;
-            CloseConnection();
+            CloseGenericConnection(conn);
             conn.Dispose();
             return dt;
         }
@@ -640,6 +640,9 @@ namespace DAL
             System.Data.Common.DbCommand cmd = conn.CreateCommand();
             cmd.CommandText = GetRepairQueueTableText(QueueTableName, true);
             cmd.ExecuteNonQuery();
+            cmd.Dispose();
+            CloseGenericConnection(conn);
+            conn.Dispose();
         }
 
         public void InsertDICOMApplication(string alias, string ae_title, string host, string port, string TS_group, int StorageRootId)
