@@ -85,12 +85,12 @@ namespace HL7Library
             {
                 // Event type is absent in message structure
                 string msg = _messageStructure.FindMessageErrorByEventType(evType);
-                // A structure that is absent but has a recorded error makes Read return quietly,
-                // leaving _message null and no segments parsed.
+                // A structure that is absent but has a recorded error is rejected with that error,
+                // as a found structure carrying errors is below.
                 if (msg != "")
                 {
                     // the structure is contains error
-                    return;
+                    throw new ReadException(msg, StatusCode.SEG_MISSING, 0);
                 }
                 throw new ReadException(string.Concat("Event type " + evType) + ". Structure definition is not defined in msgRules file"
                     , StatusCode.BAD_MSG_TYPE, 0);
