@@ -186,12 +186,13 @@ namespace HL7Library
         public string ReadFieldValue(int i)
         {
             HL7Segment seg = _allSegments[_CurrentSegmentIndex];
-            // The MSH field numbering counts the field separator itself as MSH-1, so MSH-3 sits at
-            // list index 1, while in other segments field n sits at index n-1.
-            if (seg.Name == "MSH")
-                return seg.HL7Fields[i - 2].Value;
+            // The MSH field numbering counts the field separator itself as MSH-1, so in a read MSH
+            // MSH-3 sits at list index 1, while in other segments, and in an MSH built with its
+            // separator field first, field n sits at index n-1. A field the text left out reads "".
+            if (seg.Name == "MSH" && !seg.HL7Fields[0].Name.Contains("Separator"))
+                return i - 2 < seg.HL7Fields.Count ? seg.HL7Fields[i - 2].Value : "";
 
-            return seg.HL7Fields[i - 1].Value;
+            return i - 1 < seg.HL7Fields.Count ? seg.HL7Fields[i - 1].Value : "";
         }
 
         public string ReadComponentValue(int FieldNum, int RepNum, int CompNum,

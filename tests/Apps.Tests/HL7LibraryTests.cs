@@ -68,6 +68,8 @@ public class HL7LibraryTests
         ack.PutField("ACK", 9);
         ack.PutComponentN("A01", 9, 1);
         ack.PutField("ACK1", 10);
+        ack.ReadFirstSegm();
+        Assert.Equal("RECVAPP", ack.ReadFieldValue(3));
         ack.InsertSegment("MSA");
         ack.PutField("AA", 1);
         ack.PutField("MSG00001", 2);
@@ -75,6 +77,11 @@ public class HL7LibraryTests
         Assert.Equal(text, ack.ToString());
         Assert.Equal("ACK^A01", ack.GetMessageType());
         Assert.Equal(text, ack.ToString());
+        // Fields the text leaves out (MSH-12, MSA-3) read "".
+        ack.ReadFirstSegm();
+        Assert.Equal("", ack.ReadFieldValue(12));
+        ack.ReadNextSegment();
+        Assert.Equal("", ack.ReadFieldValue(3));
         Assert.Contains("<MSA path=\"3\"><AcknowledgmentCode type=\"ID\" length=\"2\" path=\"3.1\">AA</AcknowledgmentCode>", ack.WriteXML());
     }
 
