@@ -85,12 +85,12 @@ namespace HL7Library
             {
                 // Event type is absent in message structure
                 string msg = _messageStructure.FindMessageErrorByEventType(evType);
-                // A structure that is absent but has a recorded error makes Read return quietly,
-                // leaving _message null and no segments parsed.
+                // A structure that is absent but has a recorded error is rejected with that error,
+                // as a found structure carrying errors is below.
                 if (msg != "")
                 {
                     // the structure is contains error
-                    return;
+                    throw new ReadException(msg, StatusCode.SEG_MISSING, 0);
                 }
                 throw new ReadException(string.Concat("Event type " + evType) + ". Structure definition is not defined in msgRules file"
                     , StatusCode.BAD_MSG_TYPE, 0);
@@ -186,12 +186,13 @@ namespace HL7Library
         public string ReadFieldValue(int i)
         {
             HL7Segment seg = _allSegments[_CurrentSegmentIndex];
-            // The MSH field numbering counts the field separator itself as MSH-1, so MSH-3 sits at
-            // list index 1, while in other segments field n sits at index n-1.
-            if (seg.Name == "MSH")
-                return seg.HL7Fields[i - 2].Value;
+            // The MSH field numbering counts the field separator itself as MSH-1, so in a read MSH
+            // MSH-3 sits at list index 1, while in other segments, and in an MSH built with its
+            // separator field first, field n sits at index n-1. A field the text left out reads "".
+            if (seg.Name == "MSH" && !seg.HL7Fields[0].Name.Contains("Separator"))
+                return i - 2 < seg.HL7Fields.Count ? seg.HL7Fields[i - 2].Value : "";
 
-            return seg.HL7Fields[i - 1].Value;
+            return i - 1 < seg.HL7Fields.Count ? seg.HL7Fields[i - 1].Value : "";
         }
 
         public string ReadComponentValue(int FieldNum, int RepNum, int CompNum,
