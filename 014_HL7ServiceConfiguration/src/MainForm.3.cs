@@ -84,21 +84,29 @@ namespace HL7ServiceConfiguration
                 try
                 {
                     // The HL7 service is counted as running only when its menu item text contains
-                    // "Stop"; it is paused for a restore of everything, of HL7 alone, or of the
-                    // DICOM Mapper while mapping runs alongside HL7.
-                    bool RestartHL7ServiceIfRunning = (storType.Equals(StorageType.AllConfigurations) || storType.Equals(StorageType.HL7Service)
+                    // "Stop"; it is paused for a restore of everything, of HL7 (with or without the
+                    // DICOM Mapper), or of the DICOM Mapper while mapping runs alongside HL7.
+                    bool RestartHL7ServiceIfRunning = (storType.Equals(StorageType.AllConfigurations) || storType.Equals(StorageType.HL7Service) || storType.Equals(StorageType.Hl7ServiceAndDICOMMapper)
                         || (storType.Equals(StorageType.DICOMMapper) && cbRunDICOMMapping.Checked)) ? startHL7ToolStripMenuItem.Text.Contains("Stop") : false;
                     bool RestartDICOMServiceIfRunning = ((storType.Equals(StorageType.AllConfigurations) || storType.Equals(StorageType.DSRSVC)) && (startDICOMToolStripMenuItem.Text.Contains("Stop")));
                     // Each handler is called once here to stop its service and again after the
-                    // restore to start it, so the two calls must stay paired and keep this order.
+                    // restore, also a failed one, to start it, so the two calls must stay paired and
+                    // keep this order.
                     if (RestartHL7ServiceIfRunning) ServiceHandlingClicked();
                     if (RestartDICOMServiceIfRunning) DICOMServiceHandlingClicked();
                     SaveConfiguration(false);     //this is to update the currently loaded configuration file to avoid erasing the latest configurations with the restored ones 
                     // Restored files are written into the application's base directory, replacing
-                    // the configuration that was just saved.
-                    ConfigStorageHandler.RestoreConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, ofdZip.FileName, storType);
-                    if (RestartHL7ServiceIfRunning) ServiceHandlingClicked();
-                    if (RestartDICOMServiceIfRunning) DICOMServiceHandlingClicked();
+                    // the configuration that was just saved; the form then shows them.
+                    try
+                    {
+                        ConfigStorageHandler.RestoreConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, ofdZip.FileName, storType);
+                        LoadConfiguration();
+                    }
+                    finally
+                    {
+                        if (RestartHL7ServiceIfRunning) ServiceHandlingClicked();
+                        if (RestartDICOMServiceIfRunning) DICOMServiceHandlingClicked();
+                    }
                 }
                 catch (Exception ex)
                 {

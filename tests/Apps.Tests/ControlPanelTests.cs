@@ -417,6 +417,35 @@ public class ControlPanelTests : IDisposable
         Get<OpenFileDialog>(form, "ofdZip").FileName = Zip;
         Click(form, "restoreHL7ServiceConfigurationToolStripMenuItem_Click");
         Assert.StartsWith("Configuration restored.", Messages.Last());
+        Assert.Equal("OBTATOR", Get<TextBox>(form, "txtThisApplicationName").Text);
+
+        // A restore stops the running services around it and starts them again, also when it fails
+        ToolStripMenuItem hl7 = Get<ToolStripMenuItem>(form, "startHL7ToolStripMenuItem");
+        ToolStripMenuItem dicom = Get<ToolStripMenuItem>(form, "startDICOMToolStripMenuItem");
+        Click(form, "startHL7ToolStripMenuItem_Click");
+        Click(form, "startDICOMToolStripMenuItem_Click");
+        File.WriteAllText("broken.zip", "not a zip");
+        Get<OpenFileDialog>(form, "ofdZip").FileName = Path.GetFullPath("broken.zip");
+        // Mono shows the file dialog's own form again: it is answered again
+        Dialogs.RemoveAll(dialog => dialog.GetType().Name == "DialogForm");
+        Click(form, "restoreAllConfigurationsToolStripMenuItem_Click");
+        Assert.Equal("Stop DALVONEX ObtaTor HL7 Service", hl7.Text);
+        Assert.Equal("Stop DICOM Service", dicom.Text);
+        // With DICOM mapping on as well
+        string during = "";
+        Answer = text =>
+        {
+            if (!text.StartsWith("Do you want to backup"))
+                return DialogResult.Yes;
+            during = hl7.Text;
+            return DialogResult.No;
+        };
+        Get<CheckBox>(form, "cbRunDICOMMapping").Checked = true;
+        Get<OpenFileDialog>(form, "ofdZip").FileName = Zip;
+        Dialogs.RemoveAll(dialog => dialog.GetType().Name == "DialogForm");
+        Click(form, "restoreHL7ServiceConfigurationToolStripMenuItem_Click");
+        Assert.Equal("Start DALVONEX ObtaTor HL7 Service", during);
+        Assert.Equal("Stop DALVONEX ObtaTor HL7 Service", hl7.Text);
         Click(form, "aboutHL7SenderToolStripMenuItem_Click");
         Assert.Contains(Dialogs, dialog => dialog is About);
         form.Dispose();
