@@ -584,10 +584,7 @@ namespace HL7ServiceConfiguration
                 // are checked together. Any exception they raise is caught below and becomes a
                 // false return.
                 DAL.DBService.CheckConnection(Hl7ConnStr, GetProviderName(), ref _InitCatalog);
-                // On first run this returns false even when a catalog was found, so the first
-                // launch is never treated as connected. The message shown then says the catalog is
-                // empty, whatever the real cause.
-                if (_InitCatalog == null || _InitCatalog.Length == 0 || _FirstRun)
+                if (_InitCatalog == null || _InitCatalog.Length == 0)
                 {
                     if (ShowInvalid)
                     {
@@ -758,8 +755,7 @@ namespace HL7ServiceConfiguration
             CheckQueueTable(false);
 
             Refresh();
-            // Cleared only after the whole load, so every CheckConnection call made during this
-            // load still sees the first-run flag and returns false.
+            // Cleared only after the whole load, whose first-run steps above read it.
             _FirstRun = false;
         }
 

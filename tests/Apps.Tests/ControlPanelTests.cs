@@ -208,7 +208,7 @@ public class ControlPanelTests : IDisposable
     /// dialogs and the queue table dialog their accept button; other dialogs OnDialog, run from
     /// the message queue so that the boxes they open are answered too.
     /// </summary>
-    static MainForm Open(bool Minim = false)
+    static MainForm Open(bool Minim = false, bool FirstRun = false)
     {
         if (Responder == null)
         {
@@ -243,7 +243,7 @@ public class ControlPanelTests : IDisposable
             };
             Responder.Start();
         }
-        MainForm form = new MainForm(false, "");
+        MainForm form = new MainForm(FirstRun, "");
         form.Minim = Minim;
         form.Show();
         Application.DoEvents();
@@ -459,6 +459,10 @@ public class ControlPanelTests : IDisposable
         Assert.True(form.ShowInTaskbar);
         Assert.False(tray.Visible);
         form.Dispose();
+
+        // The first run's window connects its database without an error
+        Open(FirstRun: true).Dispose();
+        Assert.DoesNotContain("Initial catalog is empty", Messages);
 
         // -f: defaults written without a window
         new MainForm(true, "").setDefaultDB();
