@@ -622,12 +622,12 @@ namespace HL7ServiceConfiguration
             try
             {
                 AppDataUDLPath = Application.StartupPath + @"\Service.udl";
-                // Kill throws if that process has already exited. The catch below then shows the
-                // error, and no new process is started.
+                // A wizard the user has closed is not killed (Kill throws on an exited process).
                 if (Pr != null)
                 {
                     tmr.Stop();
-                    Pr.Kill();
+                    if (!Pr.HasExited)
+                        Pr.Kill();
                     Pr = null;
                 }
                 Pr = new Process();

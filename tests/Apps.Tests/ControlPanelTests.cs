@@ -118,6 +118,9 @@ public class ControlPanelTests : IDisposable
             File.WriteAllText(Path.Combine(Install, exe), "");
             File.WriteAllText(Path.Combine(Install, exe + ".config"), "<configuration><connectionStrings><add name=\"HL7ConnectionString\" connectionString=\"\" providerName=\"SQLite\" /></connectionStrings></configuration>");
         }
+        // The data link wizard: a script that notes each opening and ends, as when the user closes it
+        File.WriteAllText(Path.Combine(Install, "Service.udl"), "#!/bin/sh\necho opened >> wizard.txt\n");
+        Process.Start("chmod", "+x \"" + Path.Combine(Install, "Service.udl") + "\"").WaitForExit();
         string mysql = TestDb.NewMySql("apps_cp_conn");
         try
         {
@@ -304,6 +307,12 @@ public class ControlPanelTests : IDisposable
         Click(form, "ReloadConnStrs_Click");
         Assert.Equal(MySql, connection.txtHl7Str.Text);
         Assert.Equal("MySQL_odbc", connection.ResolveSQLProvider());
+        // The wizard opens again after the user closed it
+        Call(form, "StartWizard");
+        Get<Process>(form, "Pr").WaitForExit();
+        Call(form, "StartWizard");
+        Get<Process>(form, "Pr").WaitForExit();
+        Assert.Equal(new[] { "opened", "opened" }, File.ReadAllLines("wizard.txt"));
         form.Dispose();
     }
 
