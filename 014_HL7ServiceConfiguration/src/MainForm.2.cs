@@ -553,9 +553,9 @@ namespace HL7ServiceConfiguration
 
         private void btnEcho_Click(object sender, EventArgs e)
         {
-            // Needs a configuration id selected in cbConfId; the certificate name is read even for
-            // a non-secure echo, but only required when Secure is checked.
-            string certType = DBService.GetCONFIGURATIONValue(cbConfId.SelectedItem.ToString(), "cert_subject_name", false).Trim();
+            // The configuration id selected in cbConfId, or any when none is; the certificate name
+            // is read even for a non-secure echo, but only required when Secure is checked.
+            string certType = DBService.GetCONFIGURATIONValue(cbConfId.Text, "cert_subject_name", false).Trim();
             if (this.chbSecureEcho.Checked && certType=="")
             {
                 MessageBox.Show("Please select Dicom Certificate Name on the DICOM Configuration table under: cert_subject_name");

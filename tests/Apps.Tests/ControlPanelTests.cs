@@ -339,6 +339,10 @@ public class ControlPanelTests : IDisposable
         Cell(form, "dgvDApps_CellClick", 2, Row(apps, "clmAETitle", "ARCHIVE"));
         Click(form, "btnEcho_Click");
         Assert.Equal("C-ECHO succeeded.", Messages.Last());
+        // With no configuration id left the echo needs none
+        Cell(form, "dgvConfigurations_CellContentClick", 0, Row(keys, "clmConfKey", "root_dir"));
+        Click(form, "btnEcho_Click");
+        Assert.Equal("C-ECHO succeeded.", Messages.Last());
         Get<TextBox>(form, "txtAppAlias").Text = "Store";
         Click(form, "btnSaveApp_Click");
         Assert.Equal("Store", apps.Rows[Row(apps, "clmAETitle", "ARCHIVE")].Cells["clmAlias"].Value);
