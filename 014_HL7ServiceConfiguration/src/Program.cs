@@ -142,9 +142,15 @@ namespace HL7ServiceConfiguration
             {
                 ServiceController dicomsvc = null;
                 dicomsvc = new ServiceController(@"DALVONEX ObtaTor DICOM Service");
-                // Status is read before the licence-request file check, so a missing service
-                // throws here even when a pending licence request would have skipped the stop.
-                ServiceControllerStatus status = dicomsvc.Status;
+                ServiceControllerStatus status = ServiceControllerStatus.Stopped;
+                try
+                {
+                    status = dicomsvc.Status;
+                }
+                catch (InvalidOperationException)
+                {
+                    // The service is not installed, so it holds no database: nothing to stop.
+                }
                 if (!File.Exists(Application.StartupPath + "\\dsrsvc_license_request.txt"))
                 {
                     if (status == ServiceControllerStatus.Running)
@@ -155,6 +161,7 @@ namespace HL7ServiceConfiguration
                         Thread.Sleep(5000);
                     }
                 }
+                dicomsvc.Close();
             }
 
         }

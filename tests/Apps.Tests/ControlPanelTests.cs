@@ -165,6 +165,26 @@ public class ControlPanelTests : IDisposable
     }
 
     [Fact]
+    public void ServicesNotInstalled_ResetStartReachesTheLicenceGate_HL7ItemSaysSo()
+    {
+        UseDatabase(NewSQLite(), "SQLite");
+        File.Delete(Path.Combine(Services, DICOMService));
+        // -f stops a running DICOM service before the reset; with none it goes on to the Register dialog
+        ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Install, "ZiKiTServiceConfiguration.exe") + "\" -f") { UseShellExecute = false, RedirectStandardError = true, WorkingDirectory = Install };
+        psi.EnvironmentVariables["SERVICE_CONTROL_DIR"] = Services;
+        using (Process p = Process.Start(psi))
+        {
+            bool ended = p.WaitForExit(10000);
+            if (!ended)
+                p.Kill();
+            Assert.False(ended, p.StandardError.ReadToEnd());
+        }
+        SetService(DICOMService, "Stopped");
+        File.Delete(Path.Combine(Services, "HL7Service"));
+        Run(nameof(NotInstalledJob));
+    }
+
+    [Fact]
     public void ConfigurationArchive_SavedAndRestored_About_MinimisedAndDefaultsStarts()
     {
         UseDatabase(NewSQLite(), "SQLite");
@@ -415,6 +435,17 @@ public class ControlPanelTests : IDisposable
         Assert.Equal("", queue.Text);
         Click(form, "btnCheckQueueTableValidity_Click");
         Assert.Equal("Queue table HL7_QUEUE is valid.", Messages.Last());
+        form.Dispose();
+    }
+
+    static void NotInstalledJob()
+    {
+        MainForm form = Open();
+        Click(form, "tmrMain_Tick");
+        ToolStripMenuItem hl7 = Get<ToolStripMenuItem>(form, "startHL7ToolStripMenuItem");
+        Assert.Equal("DALVONEX ObtaTor HL7 Service is not installed", hl7.Text);
+        Assert.False(hl7.Enabled);
+        Assert.Equal("Start DICOM Service", Get<ToolStripMenuItem>(form, "startDICOMToolStripMenuItem").Text);
         form.Dispose();
     }
 
