@@ -524,11 +524,11 @@ namespace HL7ServiceConfiguration
 
             string HL7ConnectionString = config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString;
             // An empty HL7 string falls back to the default SQLite string and is saved to every
-            // config. The save uses the Hl7ConnStr field, so the fallback is only saved if that
-            // field already holds it.
+            // config.
             if (HL7ConnectionString == "")
             {
                 HL7ConnectionString = this.connectionStringControl1.DefaultSQLiteStr;
+                this.Hl7ConnStr = HL7ConnectionString;
                 this.SaveConnStringForAll();
             }
             //DICOM connection string
