@@ -524,11 +524,11 @@ namespace HL7ServiceConfiguration
 
             string HL7ConnectionString = config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString;
             // An empty HL7 string falls back to the default SQLite string and is saved to every
-            // config. The save uses the Hl7ConnStr field, so the fallback is only saved if that
-            // field already holds it.
+            // config.
             if (HL7ConnectionString == "")
             {
                 HL7ConnectionString = this.connectionStringControl1.DefaultSQLiteStr;
+                this.Hl7ConnStr = HL7ConnectionString;
                 this.SaveConnStringForAll();
             }
             //DICOM connection string
@@ -553,9 +553,9 @@ namespace HL7ServiceConfiguration
 
         private void btnEcho_Click(object sender, EventArgs e)
         {
-            // Needs a configuration id selected in cbConfId; the certificate name is read even for
-            // a non-secure echo, but only required when Secure is checked.
-            string certType = DBService.GetCONFIGURATIONValue(cbConfId.SelectedItem.ToString(), "cert_subject_name", false).Trim();
+            // The configuration id selected in cbConfId, or any when none is; the certificate name
+            // is read even for a non-secure echo, but only required when Secure is checked.
+            string certType = DBService.GetCONFIGURATIONValue(cbConfId.Text, "cert_subject_name", false).Trim();
             if (this.chbSecureEcho.Checked && certType=="")
             {
                 MessageBox.Show("Please select Dicom Certificate Name on the DICOM Configuration table under: cert_subject_name");

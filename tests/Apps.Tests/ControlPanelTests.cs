@@ -118,6 +118,9 @@ public class ControlPanelTests : IDisposable
             File.WriteAllText(Path.Combine(Install, exe), "");
             File.WriteAllText(Path.Combine(Install, exe + ".config"), "<configuration><connectionStrings><add name=\"HL7ConnectionString\" connectionString=\"\" providerName=\"SQLite\" /></connectionStrings></configuration>");
         }
+        // The data link wizard: a script that notes each opening and ends, as when the user closes it
+        File.WriteAllText(Path.Combine(Install, "Service.udl"), "#!/bin/sh\necho opened >> wizard.txt\n");
+        Process.Start("chmod", "+x \"" + Path.Combine(Install, "Service.udl") + "\"").WaitForExit();
         string mysql = TestDb.NewMySql("apps_cp_conn");
         try
         {
@@ -159,6 +162,26 @@ public class ControlPanelTests : IDisposable
         Run(nameof(ServicesJob));
         Assert.Equal("Stopped", State("HL7Service"));
         Assert.Equal("Stopped", State(DICOMService));
+    }
+
+    [Fact]
+    public void ServicesNotInstalled_ResetStartReachesTheLicenceGate_HL7ItemSaysSo()
+    {
+        UseDatabase(NewSQLite(), "SQLite");
+        File.Delete(Path.Combine(Services, DICOMService));
+        // -f stops a running DICOM service before the reset; with none it goes on to the Register dialog
+        ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Install, "ZiKiTServiceConfiguration.exe") + "\" -f") { UseShellExecute = false, RedirectStandardError = true, WorkingDirectory = Install };
+        psi.EnvironmentVariables["SERVICE_CONTROL_DIR"] = Services;
+        using (Process p = Process.Start(psi))
+        {
+            bool ended = p.WaitForExit(10000);
+            if (!ended)
+                p.Kill();
+            Assert.False(ended, p.StandardError.ReadToEnd());
+        }
+        SetService(DICOMService, "Stopped");
+        File.Delete(Path.Combine(Services, "HL7Service"));
+        Run(nameof(NotInstalledJob));
     }
 
     [Fact]
@@ -208,7 +231,7 @@ public class ControlPanelTests : IDisposable
     /// dialogs and the queue table dialog their accept button; other dialogs OnDialog, run from
     /// the message queue so that the boxes they open are answered too.
     /// </summary>
-    static MainForm Open(bool Minim = false)
+    static MainForm Open(bool Minim = false, bool FirstRun = false)
     {
         if (Responder == null)
         {
@@ -243,7 +266,7 @@ public class ControlPanelTests : IDisposable
             };
             Responder.Start();
         }
-        MainForm form = new MainForm(false, "");
+        MainForm form = new MainForm(FirstRun, "");
         form.Minim = Minim;
         form.Show();
         Application.DoEvents();
@@ -304,6 +327,12 @@ public class ControlPanelTests : IDisposable
         Click(form, "ReloadConnStrs_Click");
         Assert.Equal(MySql, connection.txtHl7Str.Text);
         Assert.Equal("MySQL_odbc", connection.ResolveSQLProvider());
+        // The wizard opens again after the user closed it
+        Call(form, "StartWizard");
+        Get<Process>(form, "Pr").WaitForExit();
+        Call(form, "StartWizard");
+        Get<Process>(form, "Pr").WaitForExit();
+        Assert.Equal(new[] { "opened", "opened" }, File.ReadAllLines("wizard.txt"));
         form.Dispose();
     }
 
@@ -328,6 +357,10 @@ public class ControlPanelTests : IDisposable
         Get<TextBox>(form, "txtAppPort").Text = EchoPort;
         Click(form, "btnSaveApp_Click");
         Cell(form, "dgvDApps_CellClick", 2, Row(apps, "clmAETitle", "ARCHIVE"));
+        Click(form, "btnEcho_Click");
+        Assert.Equal("C-ECHO succeeded.", Messages.Last());
+        // With no configuration id left the echo needs none
+        Cell(form, "dgvConfigurations_CellContentClick", 0, Row(keys, "clmConfKey", "root_dir"));
         Click(form, "btnEcho_Click");
         Assert.Equal("C-ECHO succeeded.", Messages.Last());
         Get<TextBox>(form, "txtAppAlias").Text = "Store";
@@ -405,6 +438,17 @@ public class ControlPanelTests : IDisposable
         form.Dispose();
     }
 
+    static void NotInstalledJob()
+    {
+        MainForm form = Open();
+        Click(form, "tmrMain_Tick");
+        ToolStripMenuItem hl7 = Get<ToolStripMenuItem>(form, "startHL7ToolStripMenuItem");
+        Assert.Equal("DALVONEX ObtaTor HL7 Service is not installed", hl7.Text);
+        Assert.False(hl7.Enabled);
+        Assert.Equal("Start DICOM Service", Get<ToolStripMenuItem>(form, "startDICOMToolStripMenuItem").Text);
+        form.Dispose();
+    }
+
     static void ArchivesJob(string Zip)
     {
         MainForm form = Open();
@@ -417,6 +461,35 @@ public class ControlPanelTests : IDisposable
         Get<OpenFileDialog>(form, "ofdZip").FileName = Zip;
         Click(form, "restoreHL7ServiceConfigurationToolStripMenuItem_Click");
         Assert.StartsWith("Configuration restored.", Messages.Last());
+        Assert.Equal("OBTATOR", Get<TextBox>(form, "txtThisApplicationName").Text);
+
+        // A restore stops the running services around it and starts them again, also when it fails
+        ToolStripMenuItem hl7 = Get<ToolStripMenuItem>(form, "startHL7ToolStripMenuItem");
+        ToolStripMenuItem dicom = Get<ToolStripMenuItem>(form, "startDICOMToolStripMenuItem");
+        Click(form, "startHL7ToolStripMenuItem_Click");
+        Click(form, "startDICOMToolStripMenuItem_Click");
+        File.WriteAllText("broken.zip", "not a zip");
+        Get<OpenFileDialog>(form, "ofdZip").FileName = Path.GetFullPath("broken.zip");
+        // Mono shows the file dialog's own form again: it is answered again
+        Dialogs.RemoveAll(dialog => dialog.GetType().Name == "DialogForm");
+        Click(form, "restoreAllConfigurationsToolStripMenuItem_Click");
+        Assert.Equal("Stop DALVONEX ObtaTor HL7 Service", hl7.Text);
+        Assert.Equal("Stop DICOM Service", dicom.Text);
+        // With DICOM mapping on as well
+        string during = "";
+        Answer = text =>
+        {
+            if (!text.StartsWith("Do you want to backup"))
+                return DialogResult.Yes;
+            during = hl7.Text;
+            return DialogResult.No;
+        };
+        Get<CheckBox>(form, "cbRunDICOMMapping").Checked = true;
+        Get<OpenFileDialog>(form, "ofdZip").FileName = Zip;
+        Dialogs.RemoveAll(dialog => dialog.GetType().Name == "DialogForm");
+        Click(form, "restoreHL7ServiceConfigurationToolStripMenuItem_Click");
+        Assert.Equal("Start DALVONEX ObtaTor HL7 Service", during);
+        Assert.Equal("Stop DALVONEX ObtaTor HL7 Service", hl7.Text);
         Click(form, "aboutHL7SenderToolStripMenuItem_Click");
         Assert.Contains(Dialogs, dialog => dialog is About);
         form.Dispose();
@@ -430,6 +503,10 @@ public class ControlPanelTests : IDisposable
         Assert.True(form.ShowInTaskbar);
         Assert.False(tray.Visible);
         form.Dispose();
+
+        // The first run's window connects its database without an error
+        Open(FirstRun: true).Dispose();
+        Assert.DoesNotContain("Initial catalog is empty", Messages);
 
         // -f: defaults written without a window
         new MainForm(true, "").setDefaultDB();
