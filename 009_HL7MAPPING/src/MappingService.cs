@@ -205,11 +205,12 @@ namespace HL7MAPPING
             MsgDate = MsgDate.Replace(":", "");
 
             // Short values are padded to 12 characters yyyyMMddHHmm; a 6-character year-month such
-            // as "202403" gets day "01" and then "0000" for time, giving "202403010000". Lengths
-            // other than 6 and 8 here still get "0000" appended, and the substrings below then
-            // read whatever positions result.
+            // as "202403" gets day "01" and then "0000" for time, giving "202403010000", and a
+            // year alone gets month "01" first. Other lengths here are no date and fail below.
             if (MsgDate.Length <= 8)
             {
+                if (MsgDate.Length == 4)
+                    MsgDate += "01";
                 if (MsgDate.Length == 6)
                     MsgDate += "01";
 
