@@ -111,7 +111,8 @@ namespace HL7MAPPING
                 int parentRowNum = 0;
 
                 // _ProceedTables was built by LoadTablesToProceed so that every parent comes
-                // before its children. A child is therefore inserted only after its parent row has
+                // before its children, but for tables keyed to each other or to themselves. A
+                // child is therefore inserted only after its parent row has
                 // received its identity, and the FK resolution above depends on that order.
                 foreach (ProceedTable te in _ProceedTables)
                 {
@@ -577,9 +578,14 @@ namespace HL7MAPPING
             bool allParentsAreIn = false;
             // This works as a topological sort. On each pass, a table is added only when every
             // parent that also appears in UsedTables is already in the list. Parents that are not
-            // in the rules are ignored. The loop ends when every used table has been added once.
+            // in the rules, and a table's key to itself, are ignored. A pass that adds no table
+            // meets tables whose keys point at each other: the next pass then adds the first of
+            // them as if its parents were in. The loop ends when every used table has been added once.
+            int lastCount = -1;
             while (_ProceedTables.Count != _msgRules.UsedTables.Count)
             {
+                bool noneAdded = lastCount == _ProceedTables.Count;
+                lastCount = _ProceedTables.Count;
                 foreach (TableEntry te in _msgRules.UsedTables)
                 {
                     if (te == null)
@@ -587,10 +593,12 @@ namespace HL7MAPPING
                     allParentsAreIn = true;
                     if (te.FKList.Count > 0)
                         foreach (ForeignKey fk in te.FKList)
-                            if (_msgRules.FindTableByName(fk.ParentTableName) != null && FindTableInProceedList(fk.ParentTableName) == null)
+                            if (_msgRules.FindTableByName(fk.ParentTableName) != null && FindTableInProceedList(fk.ParentTableName) == null
+                                && fk.ParentTableName.ToUpper() != te.TableName.ToUpper())
                                 allParentsAreIn = false;
-                    if (allParentsAreIn && FindTableInProceedList(te.TableName) == null)
+                    if ((allParentsAreIn || noneAdded) && FindTableInProceedList(te.TableName) == null)
                     {
+                        noneAdded = false;
                         newTable = new ProceedTable(te, FromOutbound);
                         _ProceedTables.Add(newTable);
                         // The break stops the pass as soon as the last table is added, so the
@@ -1265,7 +1273,7 @@ namespace HL7MAPPING
                             else
                             {
                                 LoadComposedFieldToMessageXML(root, MsgTableEntries, tr,
-                                                              te.TableInfo.TableName);
+                                                              te.TableInfo.TableName, ChildKeys, te.TableInfo.FKList);
                                 continue;
                             }
                         }
@@ -1281,8 +1289,10 @@ namespace HL7MAPPING
         /// <param name="root">Root node for XML</param>
         /// <param name="rules">List of rules for composed message field</param>
         /// <param name="tr">Table Row</param>
+        /// <param name="ParentKeys">FKs of other tables to the row's table</param>
+        /// <param name="FKKeys">FKs of the row's table</param>
         private void LoadComposedFieldToMessageXML(XmlElement root, List<MsgRule> rules, ProceedTableRow tr
-    , string ProceededTableName)
+    , string ProceededTableName, List<ForeignKey> ParentKeys, List<ForeignKey> FKKeys)
         {
             // AllLines[0] holds the components of a field without repetitions. AllLines[n] holds
             // the components of repetition n, so index 0 is not used for repeated fields.
@@ -1392,7 +1402,7 @@ namespace HL7MAPPING
                         ResultValue = ResultValue + AllLines[i][j];
                     }
                 }
-            LoadEntireFieldToMessageXML(root, rules[0], ResultValue, ProceededTableName);
+            LoadEntireFieldToMessageXML(root, rules[0], ResultValue, ProceededTableName, ParentKeys, FKKeys, tr);
         }
 
         /// <summary>
@@ -1509,8 +1519,11 @@ namespace HL7MAPPING
                             if (rule.Alias.Contains("/"))
                             {
                                 if (IsFKTheSame(nodes[nodes.Count - 1].ParentNode.ParentNode, ParentKeys, FKKeys, tr))
+                                {
                                     AddAttribute(root.OwnerDocument, "Child",
                                   nodes[nodes.Count - 1].ParentNode.ParentNode.Attributes["Parent"].Value, parClone);
+                                    nodes[nodes.Count - 1].ParentNode.ParentNode.AppendChild(parClone);
+                                }
                                 else
                                 {
                                     foreach (XmlNode par in root.SelectNodes(

@@ -88,6 +88,20 @@ public class HL7MappingTests : IDisposable
         return new MsgRule(alias, segment, "F" + seq, seq, comp, rep, sub, table, field, "ADTA01", "");
     }
 
+    /// <summary>
+    /// Builds an ORM^O01 from the table's row of this id; its segments but MSH, without trailing separators
+    /// </summary>
+    static string Build(HL7Rules rules, string table, long id)
+    {
+        rules.StartTable = table;
+        rules.StartField = "id";
+        string text = "";
+        HL7ToDBErrorInfo info = new HL7ToDBErrorInfo(false);
+        ExecuteConfiguration conf = new ExecuteConfiguration("^~\\&", "MAPPER", "FAC", "RECV", "RFAC", "", "ORMO01", "CTRL1", "P", "2.5.1", "", "");
+        Assert.True(rules.BuildMessage(id, NewMessage().WriteMessageStructureToXML("ORMO01"), "\r", false, ref text, conf, ref info), info.ErrorToDisplay);
+        return string.Join("\r", text.Split('\r').Where(seg => seg != "" && !seg.StartsWith("MSH")).Select(seg => seg.TrimEnd('|')));
+    }
+
     [Theory]
     [InlineData("sqlite")]
     [InlineData("mysql")]
@@ -230,6 +244,43 @@ public class HL7MappingTests : IDisposable
         Assert.False(Map(rules, Adt, false, false, out info));
         Assert.Contains("Foreign key field 'patient_internal_id' in the table 'SERVICE_REQUEST' can not be filled", info.ErrorToDisplay);
         Assert.Empty(Rows("N_PATIENT"));
+
+        // a table keyed to itself (before its child), and two tables keyed to each other, still order and map
+        DBService.ExecuteQuery("CREATE TABLE T_NODE (id INTEGER PRIMARY KEY AUTOINCREMENT, name varchar(64), parent_id int REFERENCES T_NODE(id))", false);
+        DBService.ExecuteQuery("CREATE TABLE T_LEAF (id INTEGER PRIMARY KEY AUTOINCREMENT, name varchar(64), node_id int REFERENCES T_NODE(id))", false);
+        DBService.ExecuteQuery("CREATE TABLE T_A (id INTEGER PRIMARY KEY AUTOINCREMENT, name varchar(64), b_id int REFERENCES T_B(id))", false);
+        DBService.ExecuteQuery("CREATE TABLE T_B (id INTEGER PRIMARY KEY AUTOINCREMENT, name varchar(64), a_id int REFERENCES T_A(id))", false);
+        DBService.LoadCurrentDBService(_connStr, "SQLite");
+        foreach (HL7Rules keyed in new[] { RulesOf(Rule("PV1", 10, 0, 0, 0, "T_LEAF", "name"), Rule("PID", 5, 0, 0, 0, "T_NODE", "name")),
+            RulesOf(Rule("PID", 5, 0, 0, 0, "T_A", "name"), Rule("PV1", 10, 0, 0, 0, "T_B", "name")) })
+        {
+            System.Threading.Tasks.Task<bool> map = System.Threading.Tasks.Task.Run(() => Map(keyed, Adt, false, false, out info));
+            Assert.True(map.Wait(20000), "the tables were never ordered");
+            Assert.True(map.Result, info.ErrorToDisplay);
+        }
+        DataRow node = Rows("T_NODE").Single();
+        Assert.Equal("O'Brien^John|" + node["id"], node["name"] + "|" + Rows("T_LEAF").Single()["node_id"]);
+        Assert.Equal("O'Brien^John|MED", Rows("T_A").Single()["name"] + "|" + Rows("T_B").Single()["name"]);
+    }
+
+    [Fact]
+    public void EveryRowOfAChildTableGetsItsOwnSegmentUnderItsGroup()
+    {
+        Open("sqlite");
+        DBService.ExecuteQuery("INSERT INTO N_PATIENT (patient_name) VALUES ('Doe^Jane')", false);
+        DBService.ExecuteQuery("INSERT INTO SERVICE_REQUEST (requesting_physician, requesting_service, patient_internal_id) VALUES ('House', 'MED', 1), ('Wilson', 'SUR', 1)", false);
+        // a field composed of two columns, for each of two rows
+        HL7Rules rules = RulesOf(Rule("ORC", 12, 0, 1, 0, "SERVICE_REQUEST", "requesting_physician", "ORDER"),
+            Rule("ORC", 12, 0, 2, 0, "SERVICE_REQUEST", "requesting_service", "ORDER"), Rule("PID", 5, 0, 0, 0, "N_PATIENT", "patient_name", "PATIENT"));
+        Assert.Equal("PID|||||Doe^Jane\rORC||||||||||||House^MED\rORC||||||||||||Wilson^SUR", Build(rules, "N_PATIENT", 1));
+
+        // two detail rows of one order, each found by another of its two keys to the order
+        DBService.ExecuteQuery("CREATE TABLE T_ORD (id INTEGER PRIMARY KEY AUTOINCREMENT, code varchar(16))", false);
+        DBService.ExecuteQuery("CREATE TABLE T_DET (id INTEGER PRIMARY KEY AUTOINCREMENT, txt varchar(16), ord_id int REFERENCES T_ORD(id), alt_ord_id int REFERENCES T_ORD(id))", false);
+        DBService.ExecuteQuery("INSERT INTO T_ORD (code) VALUES ('O1'); INSERT INTO T_DET (id, txt, ord_id) VALUES (5, 'first', 1); INSERT INTO T_DET (id, txt, alt_ord_id) VALUES (6, 'second', 1)", false);
+        DBService.LoadCurrentDBService(_connStr, "SQLite");
+        string built = Build(RulesOf(Rule("ORC", 2, 0, 0, 0, "T_ORD", "code", "ORDER"), Rule("OBR", 4, 0, 0, 0, "T_DET", "txt", "ORDER/ORDER_DETAIL")), "T_ORD", 1);
+        Assert.Equal(new[] { "OBR||||first", "OBR||||second", "ORC||O1" }, built.Split('\r').OrderBy(seg => seg));
     }
 
     [Theory]
@@ -239,11 +290,11 @@ public class HL7MappingTests : IDisposable
     {
         Open(db);
         HL7Rules rules = RulesOf(Rule("PID", 7, 0, 0, 0, "N_PATIENT", "birth_date"));
-        string[] dates = { "19800215", "198002151", "19800215930", "198002151230", "19800215123045.123", "198002", "1980-02-15", "00000000" };
+        string[] dates = { "19800215", "198002151", "19800215930", "198002151230", "19800215123045.123", "198002", "1980-02-15", "00000000", "1980" };
         HL7ToDBErrorInfo info;
         foreach (string date in dates)
             Assert.True(Map(rules, Adt.Replace("||19800215|", "||" + date + "|"), false, false, out info), date + ": " + info.ErrorToDisplay);
-        Assert.Equal(new[] { "1980-02-15 00:00", "1980-02-15 01:00", "1980-02-15 09:30", "1980-02-15 12:30", "1980-02-15 12:30", "1980-02-01 00:00", "1980-02-15 00:00", "" },
+        Assert.Equal(new[] { "1980-02-15 00:00", "1980-02-15 01:00", "1980-02-15 09:30", "1980-02-15 12:30", "1980-02-15 12:30", "1980-02-01 00:00", "1980-02-15 00:00", "", "1980-01-01 00:00" },
             Rows("N_PATIENT").Select(r => r["birth_date"] is DBNull ? "" : Convert.ToDateTime(r["birth_date"]).ToString("yyyy-MM-dd HH:mm")));
 
         // outbound: a DT field keeps the date, TM the time, every field its length
