@@ -271,6 +271,8 @@ public class MapperTests : IDisposable
         WithMapper(form =>
         {
             MessageView view = Find<MessageView>(form, "fromMessageStructure");
+            // a message file that cannot be read is reported
+            Assert.Equal(new[] { "Open file: Could not find file \"" + Work("gone.hl7") + "\"" }, Answering(() => form.OpenMessageFile(Work("gone.hl7"), false)));
             Answering(() => Click(Find<Button>(view, "btnOpenMessage")), files: new[] { Work("adt.hl7") });
             TreeView eventTree = Find<TreeView>(view, "tvEventType");
             Assert.Equal("ADTA01", eventTree.Nodes[0].Text);
@@ -498,6 +500,20 @@ public class MapperTests : IDisposable
         Assert.Equal(Work("mapping.HL7KIT"), Setting("LastXMLPath"));
         Assert.Equal("0", Setting("LastDirection"));
         Assert.Equal("ADTA01", Setting("LastType"));
+
+        // a save whose file cannot be written, and whose Save As is declined, leaves the edits unsaved
+        Directory.CreateDirectory(Work("gone"));
+        File.Copy(Work("mapping.HL7KIT"), Work("gone/mapping.HL7KIT"));
+        WithMapper(form =>
+        {
+            Answering(Menu(form, "loadToolStripMenuItem").PerformClick, files: new[] { Work("gone/mapping.HL7KIT") });
+            Click(Rows(form)[0].Controls["btnDelete"]);
+            Directory.Delete(Work("gone"), true);
+            Assert.EndsWith("Do you want to save mapping as new file?", Answering(Menu(form, "saveToolStripMenuItem").PerformClick, "btnNo").Single());
+            Assert.EndsWith("*", form.Text);
+            boxes = Answering(form.Close, "btnNo");
+        }, false);
+        Assert.Equal(new[] { "Application closing: The mapping has unsaved changes. Do you want to save them?" }, boxes);
     }
 
     [Fact]

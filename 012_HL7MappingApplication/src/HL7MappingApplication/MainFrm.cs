@@ -617,13 +617,13 @@ namespace HL7MappingApplication
                     try
                     {                        
                         AppInfo.CurrentRules.SaveToFile();
+                        SetEditedSavedValues(false);
                     }
                     catch (Exception ex)
                     {
                         if (AppInfo.ShowMessageForm(ex.Message + "\r\nDo you want to save mapping as new file?", "Error", MessageMode.Error, true, false) == System.Windows.Forms.DialogResult.Yes)
                             SaveAsExecute();
                     }
-                    SetEditedSavedValues(false);
                 }
             }
             if (NewType != "" && AppInfo.CurrentEventType != NewType)
@@ -685,8 +685,8 @@ namespace HL7MappingApplication
 
         /// <summary>
         /// The reader honours a byte order mark over the chosen encoding. NewOpenedFile is set
-        /// before parsing, so BeforeLoadEventType attaches the file to the next event type even if
-        /// parsing fails.
+        /// before parsing, so BeforeLoadEventType attaches the file to the event type the message
+        /// brings; a file that cannot be read is reported and not attached.
         /// </summary>
         public void OpenMessageFile(string newPath, bool isUTF8)
         {
@@ -701,6 +701,8 @@ namespace HL7MappingApplication
             catch (Exception ex)
             {
                 MessageForm mf = new MessageForm("Open file", ex.Message, MessageMode.Error, false, false);
+                NewOpenedFile = "";
+                mf.ShowDialog();
             }
             finally
             {                
@@ -875,13 +877,13 @@ namespace HL7MappingApplication
                     try
                     {
                         AppInfo.CurrentRules.SaveToFile();
+                        SetEditedSavedValues(false);
                     }
                     catch (Exception ex)
                     {
                         if (AppInfo.ShowMessageForm(ex.Message + "\r\nDo you want to save mapping as new file?", "Error", MessageMode.Error, true, false) == System.Windows.Forms.DialogResult.Yes)
                             SaveAsExecute();
                     }
-                    SetEditedSavedValues(false);
                     // Event lists are rebuilt, so newly saved event types appear in both views.
                     AppInfo.CurrentRules.ReloadEvents();
                     messageStructure.UpdateEventTypesList(AppInfo.CurrentRules.Events);
@@ -1544,8 +1546,9 @@ namespace HL7MappingApplication
 
         /// <summary>
         /// Aborted under the same conditions as a direction switch. The mapping is cleared and
-        /// marked saved. Going to DICOM first turns an outbound mapping inbound while the source is
-        /// still HL7, then disables direction changes and shows messageStructure. Going back to HL7
+        /// marked saved. Going to DICOM turns an outbound mapping inbound once the source is DICOM
+        /// (so no HL7 event type or rules come back), then disables direction changes and shows
+        /// messageStructure. Going back to HL7
         /// re-enables direction changes and shows fromMessageStructure before the source value
         /// changes.
         /// </summary>
