@@ -100,8 +100,6 @@ namespace HL7MappingApplication.Components
 
         public void DeleteRule(MsgRule rule)
         {
-            _msgNodeInfo = null;
-
             // Rebuilds the removed rule's tooltip line with the same builder AddRule used, so it
             // can be cut out of the combined tooltip by exact text match.
             string v = new MessageNodeInfo(0, 0, 0, "", "", rule.MessageField, rule.Alias, rule.Segment, 
@@ -121,6 +119,7 @@ namespace HL7MappingApplication.Components
 
             if (txt.Trim() == "")
             {
+                _msgNodeInfo = null;
                 SetRuleColorAndText(Color.White, "", "");
                 FirstRule = "";
             }
