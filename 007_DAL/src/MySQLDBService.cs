@@ -336,16 +336,6 @@ namespace DAL
                     sbcolumns.Append("`" + column.ColumnName + "`");
                     if (column.ColumnType.ToLower().Contains("binary")) //For MySQL only
                     {
-                        string s1 = column.ColumnType;
-                        if (column.ColumnLength > 0)
-                        {
-                            s1 = s1 + "(" + column.ColumnLength.ToString() + ")";
-                        }
-                        else
-                        {
-                            s1 = s1 + "(max)";
-                        }
-
                         try
                         {
                             System.Byte[] b = System.Convert.FromBase64String(s);

@@ -477,16 +477,6 @@ namespace DAL
                 //binary as a blob literal
                 if (col.ColumnType.ToUpper().Contains("BLOB") || col.ColumnType.ToLower().Contains("binary"))
                 {
-                    string ColType = col.ColumnType;
-                    if (col.ColumnLength > 0)
-                    {
-                        ColType = ColType + "(" + col.ColumnLength.ToString() + ")";
-                    }
-                    else
-                    {
-                        ColType += "(max)";
-                    }
-                    
                     try
                     {
                         byte[] buf = Convert.FromBase64String(val);

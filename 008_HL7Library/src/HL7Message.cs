@@ -189,10 +189,8 @@ namespace HL7Library
             // The MSH field numbering counts the field separator itself as MSH-1, so in a read MSH
             // MSH-3 sits at list index 1, while in other segments, and in an MSH built with its
             // separator field first, field n sits at index n-1. A field the text left out reads "".
-            if (seg.Name == "MSH" && !seg.HL7Fields[0].Name.Contains("Separator"))
-                return i - 2 < seg.HL7Fields.Count ? seg.HL7Fields[i - 2].Value : "";
-
-            return i - 1 < seg.HL7Fields.Count ? seg.HL7Fields[i - 1].Value : "";
+            int index = seg.Name == "MSH" && !seg.HL7Fields[0].Name.Contains("Separator") ? i - 2 : i - 1;
+            return index < seg.HL7Fields.Count ? seg.HL7Fields[index].Value : "";
         }
 
         public string ReadComponentValue(int FieldNum, int RepNum, int CompNum,

@@ -582,7 +582,7 @@ public class WorklistTests : IDisposable
             foreach (MWLEntry entry in entries)
                 Assert.True(dal.UpdateNewMWLRows(entry, ref err), err);
             Assert.True(dal.InsertNewPatient(new PatientEntry(0, "New^Nina", "N1", Today, "F", 61.5, -1, "N_PATIENT"), new AdditionalPatientData("", "", ""), ref err), err);
-            Func<string, string> stored = id => dal.GetPatientById(int.Parse(id))["patient_weight"] + "/" + dal.GetPatientById(int.Parse(id))["patient_height"];
+            Func<string, string> stored = id => { System.Data.DataRow patient = dal.GetPatientById(int.Parse(id)); return patient["patient_weight"] + "/" + patient["patient_height"]; };
             Assert.Equal(new[] { "70,5/1,75", "/" }, entries.Select(e => stored(e.PatId)));
             Assert.Equal("61,5/", stored(dal.GetPatientsList(new PatientSearchParemeters { PatientOrigin = Origin.N_PATIENT, PatientName = "Nina" }).PatientsEntries[0].PatId.ToString()));
         }
