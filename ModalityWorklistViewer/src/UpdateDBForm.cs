@@ -11,7 +11,7 @@ namespace ModalityWorklistViewer
     /// </summary>
     public class UpdateDBForm : Form
     {
-        // The SQL Server views script, as the SQLite and MySQL schemas in 007_DAL/sql define them;
+        // The SQL Server views script, as the SQLite and MySQL schemas in DAL/sql define them;
         // dates in the C-FIND views are yyyyMMdd text, as the SQL Server data layer compares them.
         private static readonly string[] ViewsScript =
         {

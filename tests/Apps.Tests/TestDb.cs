@@ -8,7 +8,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Shared fixtures: fresh DICOM server databases made from the shipped schema (007_DAL/sql), and
+/// Shared fixtures: fresh DICOM server databases made from the shipped schema (DAL/sql), and
 /// running a program of the suite as a user does. Tests that use DAL.DBService's static state
 /// join the collection named Collection, so they run one at a time.
 /// </summary>
