@@ -39,14 +39,14 @@ namespace CommonControls
     /// </summary>
 	public class vmMediator
 	{ 
-        private MessageView _EnvelopeView;
+        private MessageView _messageView;
         /// <summary>
         /// Selecting, validity reports, rule resets and edit flags go through this message view;
         /// the parameterless constructor leaves it null, so those calls throw.
         /// </summary>
         public vmMediator(MessageView fromMessageView)
         {
-            _EnvelopeView = fromMessageView;
+            _messageView = fromMessageView;
         }
         public vmMediator()
         {
@@ -57,7 +57,7 @@ namespace CommonControls
         /// </summary>
         public bool IsVisible
         {
-            get { return _EnvelopeView.Visible; } 
+            get { return _messageView.Visible; } 
         }
        
 
@@ -98,7 +98,7 @@ namespace CommonControls
         }
         public void ResetRules()
         {
-            _EnvelopeView.ResetRules();
+            _messageView.ResetRules();
         }
         public void LoadMessage(string MessageText, string PathToFlavor, string MsgVersion, string SegmentSeparator, bool isUTF8, bool ReloadStructure = true, bool FromSelection = false)
         {
@@ -120,8 +120,8 @@ namespace CommonControls
                 // The first event type found is reported as current; with none, an empty string is
                 // passed.
                 string CurrEventType = MessageStructureView.EventTypes.Count > 0? MessageStructureView.EventTypes[0] : "";
-                if (_EnvelopeView != null)
-                    _EnvelopeView.ShowMessageValidity(NewEventType, CurrEventType, FromSelection);
+                if (_messageView != null)
+                    _messageView.ShowMessageValidity(NewEventType, CurrEventType, FromSelection);
             }
         }
         public bool LoadEventType(string EventType)
@@ -138,7 +138,7 @@ namespace CommonControls
             // types it yields, with no current type reported.
             string EventType = MessageStructureView.LoadMessage(TextView.CurrentText);
             EventTypeStructureView.LoadEventStructure(MessageStructureView.EventTypes);
-            _EnvelopeView.ShowMessageValidity(EventType, "", false);
+            _messageView.ShowMessageValidity(EventType, "", false);
         }
         public void SelectRulesInTheList(MsgRule rule)
         {
@@ -193,7 +193,7 @@ namespace CommonControls
         {
             // Sets the message view's edited state, which shows whether the message has unsaved
             // changes.
-            _EnvelopeView.Edited = IsEdited;
+            _messageView.Edited = IsEdited;
         }
         public void SetMessageText(string NewText)
         {
