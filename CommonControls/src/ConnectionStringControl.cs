@@ -128,7 +128,7 @@ namespace CommonControls
             //get list of DSNs
             try
             {
-                string[] dsnList = GetOdbcDriverNames();
+                string[] dsnList = GetOdbcDataSourceNames();
 
                 // When the registry key is missing, dsnList is null and this loop throws, which
                 // leads to the catch below. Items are only ever added, never removed.
@@ -191,7 +191,7 @@ namespace CommonControls
         public bool noDSN { get; private set; }
 
 
-        static string[] GetOdbcDriverNames(bool userDSN = false)
+        static string[] GetOdbcDataSourceNames(bool userDSN = false)
         {
             string[] dsnNames = null;
 
@@ -199,11 +199,11 @@ namespace CommonControls
             {
                 // Only machine-wide data sources under the WOW6432Node view are read, unless
                 // userDSN is set. The value names under this key are the data source names.
-                using (RegistryKey odbcDriverKey = localKey.OpenSubKey(@"SOFTWARE\WOW6432Node\ODBC\ODBC.INI\ODBC Data Sources"))
+                using (RegistryKey dataSourcesKey = localKey.OpenSubKey(@"SOFTWARE\WOW6432Node\ODBC\ODBC.INI\ODBC Data Sources"))
                 {
-                    if (odbcDriverKey != null)
+                    if (dataSourcesKey != null)
                     {
-                        dsnNames = odbcDriverKey.GetValueNames();
+                        dsnNames = dataSourcesKey.GetValueNames();
                     }
                 }
             }
