@@ -113,9 +113,9 @@ namespace CommonControls
 
                 if ((storType == StorageType.AllConfigurations) || (storType == StorageType.HL7Mapper) || (storType == StorageType.Hl7ServiceAndDICOMMapper) || (storType == StorageType.DICOMMapper))
                 {
-                    string SourcefolderName = Path.Combine(DestinationFolder, "DICOMTemplates");
-                    if (!Directory.Exists(SourcefolderName))
-                        Directory.CreateDirectory(SourcefolderName);
+                    string DestfolderName = Path.Combine(DestinationFolder, "DICOMTemplates");
+                    if (!Directory.Exists(DestfolderName))
+                        Directory.CreateDirectory(DestfolderName);
                 }
 
                 foreach (ZipArchiveEntry entry in archive.Entries)
