@@ -180,8 +180,7 @@ namespace CommonControls
                 // numbers, e.g. "1,2,5".
                 case SelectionType.EntireMessage:
                 case SelectionType.Alias:
-                    string[] Segments = MessageStructureView.SelectedSegmentsInAlias.Split(new char[]{','});
-                    TextView.FindAliasInTextBox(Segments);
+                    TextView.FindAliasInTextBox(MessageStructureView.SelectedSegmentsInAlias.Split(new char[]{','}));
                     break;
             }
         }
