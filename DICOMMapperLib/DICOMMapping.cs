@@ -191,12 +191,8 @@ namespace DICOMMapperLib
                     NotReadedAll = ProccessFiles(tbl, DefaultRootDir);
                     if (NotReadedAll)
                         IsProcessed = true;
-                    if (NotReadedAll)
-                        IsProcessed = true;
-                    if (NotReadedAll)
-                        IsProcessed = true;
                 }
-                while ((NotReadedAll));
+                while (NotReadedAll);
             }
             // True when at least one packet held records in any table.
             return IsProcessed;
