@@ -254,7 +254,7 @@ namespace DICOMMapperLib
                 tbl.RelPathField,
                 StorageRootField_Full_Name,
                 LastID, 
-                0, PacketSize);
+                (int)MappingState.New, PacketSize);
 
             // An empty packet ends the caller's loop for this table.
             if (dt == null || dt.Rows.Count == 0)
