@@ -83,7 +83,7 @@ namespace DICOMHandler
             while (!elIt.AtEnd())
             {
                 el = elIt.Get();
-                string TagName, TagTest;
+                string TagName, TagText;
                 try
                 {
                     // The tag's enum name becomes the XML element name; a name that starts with a
@@ -102,11 +102,11 @@ namespace DICOMHandler
                 {
                     // A value that cannot be read is stored as empty text and does not stop
                     // loading.
-                    TagTest = el.Value.ToString();
+                    TagText = el.Value.ToString();
                 }
                 catch (Exception)
                 {
-                    TagTest = "";
+                    TagText = "";
                 }
 
                 XmlNode tagNode = doc.CreateNode(XmlNodeType.Element, TagName, "");
@@ -122,7 +122,7 @@ namespace DICOMHandler
                     tagAttr = doc.CreateAttribute("type");
                     tagAttr.Value = el.ValueRepresentation.ToString().Replace("VR_CODE_", "");
                     tagNode.Attributes.Append(tagAttr);
-                    tagNode.InnerText = TagTest;
+                    tagNode.InnerText = TagText;
                     if (InsertIndex == -1)
                     {
                         Alias.AppendChild(tagNode);
