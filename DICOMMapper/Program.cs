@@ -6,10 +6,10 @@ namespace DICOMMapper
     {
         static void Main(string[] args)
         {
-            DICOMMapperLib.DICOMMapping d = new DICOMMapperLib.DICOMMapping();
+            DICOMMapperLib.DICOMMapping mapping = new DICOMMapperLib.DICOMMapping();
             // Passes the path of the running executable; RunMapper reads its configuration file
             // from the same folder.
-            d.RunMapper(Environment.GetCommandLineArgs()[0]);
+            mapping.RunMapper(Environment.GetCommandLineArgs()[0]);
         }
     }
 }
