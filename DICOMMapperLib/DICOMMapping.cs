@@ -106,7 +106,7 @@ namespace DICOMMapperLib
             string confId = "1";
             try
             {
-                // A missing ConfigId setting throws on Value and is swallowed, leaving
+                // A missing ConfId setting throws on Value and is swallowed, leaving
                 // configuration "1".
                 confId = conf.AppSettings.Settings["ConfId"].Value;
             }
