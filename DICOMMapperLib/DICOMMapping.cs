@@ -106,7 +106,7 @@ namespace DICOMMapperLib
             string confId = "1";
             try
             {
-                // A missing ConfigId setting throws on Value and is swallowed, leaving
+                // A missing ConfId setting throws on Value and is swallowed, leaving
                 // configuration "1".
                 confId = conf.AppSettings.Settings["ConfId"].Value;
             }
@@ -191,12 +191,8 @@ namespace DICOMMapperLib
                     NotReadedAll = ProccessFiles(tbl, DefaultRootDir);
                     if (NotReadedAll)
                         IsProcessed = true;
-                    if (NotReadedAll)
-                        IsProcessed = true;
-                    if (NotReadedAll)
-                        IsProcessed = true;
                 }
-                while ((NotReadedAll));
+                while (NotReadedAll);
             }
             // True when at least one packet held records in any table.
             return IsProcessed;
@@ -258,7 +254,7 @@ namespace DICOMMapperLib
                 tbl.RelPathField,
                 StorageRootField_Full_Name,
                 LastID, 
-                0, PacketSize);
+                (int)MappingState.New, PacketSize);
 
             // An empty packet ends the caller's loop for this table.
             if (dt == null || dt.Rows.Count == 0)
