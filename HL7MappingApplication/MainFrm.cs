@@ -157,8 +157,7 @@ namespace HL7MappingApplication
             // mapping.
             fromMessageStructure.SetViewMode(MessageViewType.Mapper);
             LoadMainForm(true);
-            int msgRulesSize = messageRulesList.Width;
-            messageRulesList.ResizeAll(msgRulesSize);
+            messageRulesList.ResizeAll(messageRulesList.Width);
 
             this.messageStructure.Dock = System.Windows.Forms.DockStyle.Fill;
             this.fromMessageStructure.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -771,8 +770,7 @@ namespace HL7MappingApplication
                 messageRulesList.RestructureMessageControls();
             else
             {
-                int msgRulesSize = messageRulesList.Width;
-                messageRulesList.ResizeAll(msgRulesSize);
+                messageRulesList.ResizeAll(messageRulesList.Width);
             }
 		    // A missing table together with a bad outbound start point gives the DB, start point
 		    // and general rule messages, each on its own line.
@@ -1387,8 +1385,7 @@ namespace HL7MappingApplication
         /// </summary>
         private void MainFrm_Resize(object sender, System.EventArgs e)
         {
-            int msgRulesSize = messageRulesList.Width;
-            messageRulesList.ResizeAll(msgRulesSize);
+            messageRulesList.ResizeAll(messageRulesList.Width);
         }
 
         /// <summary>
@@ -1602,8 +1599,7 @@ namespace HL7MappingApplication
             if (MessageHandling.CurrentSource == StructureSource.DICOM && AppInfo.CurrentEventType == "")
             {                
                 messageRulesList.RestructureMessageControls();
-                int msgRulesSize = messageRulesList.Width;
-                messageRulesList.ResizeAll(msgRulesSize);
+                messageRulesList.ResizeAll(messageRulesList.Width);
             }
             _CurrentStructureView.SetCaptionLayout();
         }

@@ -149,8 +149,7 @@ namespace HL7MappingApplication.BL
            // Nothing is saved while no event type is selected.
            if (CurrentEventType != "")
            {
-               string EventType = MessageHandling.GetEventType();
-               AppInfo.CurrentRules.SaveRulesToLoadedXML(CurrentDirection, EventType, true);
+               AppInfo.CurrentRules.SaveRulesToLoadedXML(CurrentDirection, MessageHandling.GetEventType(), true);
            }
        }
 

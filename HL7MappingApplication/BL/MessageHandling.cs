@@ -102,8 +102,7 @@ namespace HL7MappingApplication.BL
                 XmlDocument MsgStructure = new XmlDocument();
                 if (EventType != null)
                 {
-                    string MsgStructString = myMsg.WriteMessageStructureToXML(EventType);
-                    MsgStructure.LoadXml(MsgStructString);
+                    MsgStructure.LoadXml(myMsg.WriteMessageStructureToXML(EventType));
                 }
                 return MsgStructure;
             }
