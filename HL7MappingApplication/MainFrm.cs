@@ -1394,15 +1394,15 @@ namespace HL7MappingApplication
         /// </summary>
         private void createTriggerToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            string ForeignKey = "";
-            string ForeignField = "";
-            string DummyStr = "";
-            if (!messageRulesList.GetStartPoint(ref ForeignKey, ref ForeignField, ref DummyStr))
+            string StartTable = "";
+            string StartField = "";
+            string MessTypeField = "";
+            if (!messageRulesList.GetStartPoint(ref StartTable, ref StartField, ref MessTypeField))
             {
                 AppInfo.ShowMessageForm(Properties.Resources.StartPointNotDefinedError, "Error", MessageMode.Error, false, false);
                 return;
             }
-            if (!DBService.IsStartPointValid(ForeignKey, ForeignField))
+            if (!DBService.IsStartPointValid(StartTable, StartField))
             {
                 AppInfo.ShowMessageForm(Properties.Resources.StartPointNotValid, "Error", MessageMode.Error, false, false);
                 return;
@@ -1410,19 +1410,19 @@ namespace HL7MappingApplication
             try
             {
                 bool CreateNew = true;
-                List<DAL.Trigger> TriggList = DAL.DBService.FindTriggersByTable(ForeignKey);
+                List<DAL.Trigger> TriggList = DAL.DBService.FindTriggersByTable(StartTable);
                 if (TriggList != null && TriggList.Count > 0)
-                    if (AppInfo.ShowMessageForm("One or more triggers are already defined for the table " + ForeignKey + ".\r\nDo you want to edit existing trigger?",
+                    if (AppInfo.ShowMessageForm("One or more triggers are already defined for the table " + StartTable + ".\r\nDo you want to edit existing trigger?",
                         "Create trigger", MessageMode.Question, true, false) == DialogResult.Yes)
                         CreateNew = false;
                 if (CreateNew)
                 {
-                    CreateTriggerForm frm = new CreateTriggerForm(ForeignKey, ForeignField, DummyStr);
+                    CreateTriggerForm frm = new CreateTriggerForm(StartTable, StartField, MessTypeField);
                     frm.ShowDialog();
                 }
                 else
                 {
-                    EditTriggerForm frm = new EditTriggerForm(ForeignKey, TriggList, true);
+                    EditTriggerForm frm = new EditTriggerForm(StartTable, TriggList, true);
                     frm.ShowDialog();
                 }
             }
@@ -1438,29 +1438,29 @@ namespace HL7MappingApplication
         /// </summary>
         private void deleteTriggerToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            string ForeignKey = "";
-            string ForeignField = "";
+            string StartTable = "";
+            string StartField = "";
             string DummyStr = "";
-            if (!messageRulesList.GetStartPoint(ref ForeignKey, ref ForeignField, ref DummyStr))
+            if (!messageRulesList.GetStartPoint(ref StartTable, ref StartField, ref DummyStr))
             {
                 AppInfo.ShowMessageForm(Properties.Resources.StartPointNotDefinedError, "Error", MessageMode.Error, false, false);
                 return;
             }
-            if (!DBService.IsStartPointValid(ForeignKey, ForeignField))
+            if (!DBService.IsStartPointValid(StartTable, StartField))
             {
                 AppInfo.ShowMessageForm(Properties.Resources.StartPointNotValid, "Error", MessageMode.Error, false, false);
                 return;
             }
             try
             {
-                List<DAL.Trigger> TriggList = DAL.DBService.FindTriggersByTable(ForeignKey);
+                List<DAL.Trigger> TriggList = DAL.DBService.FindTriggersByTable(StartTable);
                 if (TriggList == null || TriggList.Count == 0)
                 {
-                    AppInfo.ShowMessageForm("No trigger was defined for the table " + ForeignKey, "Delete queue trigger", MessageMode.OK, false, false);
+                    AppInfo.ShowMessageForm("No trigger was defined for the table " + StartTable, "Delete queue trigger", MessageMode.OK, false, false);
                 }
                 else
                 {
-                    EditTriggerForm frm = new EditTriggerForm(ForeignKey, TriggList, false);
+                    EditTriggerForm frm = new EditTriggerForm(StartTable, TriggList, false);
                     frm.ShowDialog();
                 }
             }
