@@ -250,25 +250,25 @@ namespace HL7MappingApplication.Components
             if (_TC.ColumnName == "mapping_state")
                 return;
 
-            MessageNodeInfo txt = null;
-            TreeNode TV = (TreeNode)e.Data.GetData(typeof(System.Windows.Forms.TreeNode));
-            if (TV == null)
+            MessageNodeInfo nodeInfo = null;
+            TreeNode node = (TreeNode)e.Data.GetData(typeof(System.Windows.Forms.TreeNode));
+            if (node == null)
                 return;
-            if (TV.Tag != null)
+            if (node.Tag != null)
             {
-                txt = TV.Tag as MessageNodeInfo;
+                nodeInfo = node.Tag as MessageNodeInfo;
 
                 if (MessageHandling.CurrentSource == StructureSource.DICOM)
-                    if (txt != null && txt.RuleInfo.MessageField == "DICOM")
+                    if (nodeInfo != null && nodeInfo.RuleInfo.MessageField == "DICOM")
                         return;
             }
 
             if (_msgNodeInfo != null)
             {
-                if (txt != null)
+                if (nodeInfo != null)
                 {
                     // Dropping the field that is already assigned changes nothing.
-                    if (_msgNodeInfo.TotalFielldIndex == txt.TotalFielldIndex)
+                    if (_msgNodeInfo.TotalFielldIndex == nodeInfo.TotalFielldIndex)
                         return;
                 }
                 // We cannot drop two different nodefinfo in the same field - must delete first
@@ -284,9 +284,9 @@ namespace HL7MappingApplication.Components
                 else
                     return;
             }
-            if (txt != null)
+            if (nodeInfo != null)
                 if (_parent.AddRuleParent != null)
-                    _parent.AddRuleParent(new MsgRule(txt.RuleInfo.Alias, txt.RuleInfo.Segment, txt.RuleInfo.MessageField, txt.RuleInfo.SequenceNum, txt.RuleInfo.Component, txt.RuleInfo.Repetition, txt.RuleInfo.SubComponent, _tblName, _TC.ColumnName, txt.RuleInfo.EventType, txt.RuleInfo.Comment), true, true, true, false);
+                    _parent.AddRuleParent(new MsgRule(nodeInfo.RuleInfo.Alias, nodeInfo.RuleInfo.Segment, nodeInfo.RuleInfo.MessageField, nodeInfo.RuleInfo.SequenceNum, nodeInfo.RuleInfo.Component, nodeInfo.RuleInfo.Repetition, nodeInfo.RuleInfo.SubComponent, _tblName, _TC.ColumnName, nodeInfo.RuleInfo.EventType, nodeInfo.RuleInfo.Comment), true, true, true, false);
 
             if (!_selected)
             {
