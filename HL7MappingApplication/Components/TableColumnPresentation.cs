@@ -102,13 +102,13 @@ namespace HL7MappingApplication.Components
         {
             // Rebuilds the removed rule's tooltip line with the same builder AddRule used, so it
             // can be cut out of the combined tooltip by exact text match.
-            string v = new MessageNodeInfo(0, 0, 0, "", "", rule.MessageField, rule.Alias, rule.Segment, 
+            string ruleLine = new MessageNodeInfo(0, 0, 0, "", "", rule.MessageField, rule.Alias, rule.Segment, 
                 rule.TableName, rule.TableField, rule.Comment, rule.SequenceNum, 
                 rule.Component, rule.Repetition,rule.SubComponent,
                 rule.EventType, "").BuildToolTipText(_parent.IsACKMapping, AppInfo.CurrentDirection);
 
             string txt = ttColumns.GetToolTip(_RulePnl);
-            txt = txt.Replace(v, "");
+            txt = txt.Replace(ruleLine, "");
             // Removing a line leaves a stray or doubled CRLF, e.g. "A\r\nB\r\nC" minus B gives
             // "A\r\n\r\nC", collapsed to "A\r\nC".
             if (txt.IndexOf("\r\n") == 0)
@@ -164,13 +164,13 @@ namespace HL7MappingApplication.Components
             _msgNodeInfo = nodInfo;
 
             string txt = _msgNodeInfo.BuildToolTipText(_parent.IsACKMapping, AppInfo.CurrentDirection);
-            string t = ttColumns.GetToolTip(_RulePnl);
-            string f = MessageHandling.GetRuleTextForTable(_msgNodeInfo);
-            string MessageField = t != "" ? "Many" : (_msgNodeInfo.RuleInfo.IsEntireMessageRule() ? _msgNodeInfo.RuleInfo.MessageField : f);
+            string toolTip = ttColumns.GetToolTip(_RulePnl);
+            string ruleText = MessageHandling.GetRuleTextForTable(_msgNodeInfo);
+            string MessageField = toolTip != "" ? "Many" : (_msgNodeInfo.RuleInfo.IsEntireMessageRule() ? _msgNodeInfo.RuleInfo.MessageField : ruleText);
 
             // Each rule adds one tooltip line, and a second rule switches the label to "Many".
-            t = t + (t != "" ? "\r\n" : "") + txt;
-            SetRuleColorAndText(HL7UIDefinitions.InUseColor, MessageField, t);
+            toolTip = toolTip + (toolTip != "" ? "\r\n" : "") + txt;
+            SetRuleColorAndText(HL7UIDefinitions.InUseColor, MessageField, toolTip);
             // FirstRule is set only by the first rule added and is cleared only when every rule is
             // removed.
             if (FirstRule == "")
