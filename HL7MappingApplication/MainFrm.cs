@@ -1684,8 +1684,8 @@ namespace HL7MappingApplication
         {
             try
             {
-                StreamReader tmp = System.IO.File.OpenText(System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "ZiKiTMapper.ttd"));
-                string sTmp;
+                StreamReader reader = System.IO.File.OpenText(System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "ZiKiTMapper.ttd"));
+                string line;
                 try
                 {
                     try
@@ -1693,49 +1693,49 @@ namespace HL7MappingApplication
                         int i = 0;
                         do
                         {
-                            sTmp = tmp.ReadLine();
-                            if (sTmp != null)
+                            line = reader.ReadLine();
+                            if (line != null)
                             {
                                 switch (i)
                                 {
                                     case 0:
-                                        if (sTmp == "true")
+                                        if (line == "true")
                                             this.WindowState = FormWindowState.Maximized;
                                         break;
                                     case 1:
-                                        if (sTmp != "-1")
-                                            if (sTmp == "-32000")
+                                        if (line != "-1")
+                                            if (line == "-32000")
                                                 this.Top = 100;
                                             else
-                                                this.Top = Convert.ToInt32(sTmp);
+                                                this.Top = Convert.ToInt32(line);
                                         break;
                                     case 2:
-                                        if (sTmp != "-1")
-                                            if (sTmp == "-32000")
+                                        if (line != "-1")
+                                            if (line == "-32000")
                                                 this.Left = 100;
                                             else
-                                                this.Left = Convert.ToInt32(sTmp);
+                                                this.Left = Convert.ToInt32(line);
                                         break;
                                     case 3:
-                                        if (sTmp != "-1")
-                                            this.Width = Convert.ToInt32(sTmp);
+                                        if (line != "-1")
+                                            this.Width = Convert.ToInt32(line);
                                         break;
                                     case 4:
-                                        if (sTmp != "-1")
-                                            this.Height = Convert.ToInt32(sTmp);
+                                        if (line != "-1")
+                                            this.Height = Convert.ToInt32(line);
                                         break;
                                     case 5:
-                                        if (sTmp != "-1")
-                                            spFirstlevel.SplitterDistance = Convert.ToInt32(sTmp);
+                                        if (line != "-1")
+                                            spFirstlevel.SplitterDistance = Convert.ToInt32(line);
                                         break;
                                     case 6:
-                                        if (sTmp != "-1")
-                                            spSecondLevel.SplitterDistance = Convert.ToInt32(sTmp);
+                                        if (line != "-1")
+                                            spSecondLevel.SplitterDistance = Convert.ToInt32(line);
                                         break;
                                     case 7:
-                                        if (sTmp != "-1")
+                                        if (line != "-1")
                                         {
-                                            fromMessageStructureSpitterPosition = Convert.ToInt32(sTmp);
+                                            fromMessageStructureSpitterPosition = Convert.ToInt32(line);
                                             // Only the visible view gets its splitter at once. The
                                             // hidden view picks up the stored value when
                                             // SetStructureViewType shows it.
@@ -1744,25 +1744,25 @@ namespace HL7MappingApplication
                                         }
                                         break;
                                     case 8:
-                                        if (sTmp != "-1")
+                                        if (line != "-1")
                                         {
-                                            fromMessageStructureSecondSpitterPosition = Convert.ToInt32(sTmp);
+                                            fromMessageStructureSecondSpitterPosition = Convert.ToInt32(line);
                                             if (fromMessageStructure.Visible)
                                                 fromMessageStructure.SetSecondSpitterPosition(fromMessageStructureSecondSpitterPosition);
                                         }
                                         break;
                                     case 9:
-                                        if (sTmp != "-1")
+                                        if (line != "-1")
                                         {
-                                            messageStructureSpitterPosition = Convert.ToInt32(sTmp);
+                                            messageStructureSpitterPosition = Convert.ToInt32(line);
                                             if (messageStructure.Visible)
                                                 messageStructure.SetSpitterPosition(messageStructureSpitterPosition);
                                         }
                                         break;
                                     case 10:
-                                        if (sTmp != "-1")
+                                        if (line != "-1")
                                         {
-                                            messageStructureSecondSpitterPosition = Convert.ToInt32(sTmp);
+                                            messageStructureSecondSpitterPosition = Convert.ToInt32(line);
                                             if (messageStructure.Visible)
                                                 messageStructure.SetSecondSpitterPosition(messageStructureSecondSpitterPosition);
                                         }
@@ -1770,7 +1770,7 @@ namespace HL7MappingApplication
                                 }
                                 i++;
                             }
-                        } while (sTmp != null);
+                        } while (line != null);
                     }
                     catch (Exception)
                     {
@@ -1778,7 +1778,7 @@ namespace HL7MappingApplication
                 }
                 finally
                 {
-                    tmp.Close();
+                    reader.Close();
                 }
             }
             catch (Exception)
