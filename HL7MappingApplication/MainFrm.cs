@@ -631,7 +631,7 @@ namespace HL7MappingApplication
                 {
                     AppInfo.CurrentEventType = NewType;
                     AppInfo.CurrentRules.ReadRulesFromLoadedXML(AppInfo.CurrentDirection, AppInfo.CurrentEventType);
-                    bool newFile = true;
+                    bool dropIfEmpty = true;
                     // NewOpenedFile is consumed here and reset, so it is attached to one event
                     // type only.
                     if (NewOpenedFile != "")
@@ -650,13 +650,13 @@ namespace HL7MappingApplication
                         if (!exists)
                         {
                             AppInfo.CurrentRules.OpenedFiles.Add(new OpenedMessageFile(NewOpenedFile, true));
-                            // newFile is false only when the path has just been added to the
+                            // dropIfEmpty is false only when the path has just been added to the
                             // opened files.
-                            newFile = false;
+                            dropIfEmpty = false;
                         }
                         NewOpenedFile = "";
                     }
-                    AppInfo.CurrentRules.SaveRulesToLoadedXML(AppInfo.CurrentDirection, AppInfo.CurrentEventType, newFile);
+                    AppInfo.CurrentRules.SaveRulesToLoadedXML(AppInfo.CurrentDirection, AppInfo.CurrentEventType, dropIfEmpty);
                     try
                     {
                         if (AppInfo.CurrentRules.Rules.Count > 0 && !AppInfo.CurrentEventType.Contains("ACK"))
