@@ -157,8 +157,7 @@ namespace HL7MappingApplication
             // mapping.
             fromMessageStructure.SetViewMode(MessageViewType.Mapper);
             LoadMainForm(true);
-            int msgRulesSize = messageRulesList.Width;
-            messageRulesList.ResizeAll(msgRulesSize);
+            messageRulesList.ResizeAll(messageRulesList.Width);
 
             this.messageStructure.Dock = System.Windows.Forms.DockStyle.Fill;
             this.fromMessageStructure.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -632,7 +631,7 @@ namespace HL7MappingApplication
                 {
                     AppInfo.CurrentEventType = NewType;
                     AppInfo.CurrentRules.ReadRulesFromLoadedXML(AppInfo.CurrentDirection, AppInfo.CurrentEventType);
-                    bool newFile = true;
+                    bool dropIfEmpty = true;
                     // NewOpenedFile is consumed here and reset, so it is attached to one event
                     // type only.
                     if (NewOpenedFile != "")
@@ -651,13 +650,13 @@ namespace HL7MappingApplication
                         if (!exists)
                         {
                             AppInfo.CurrentRules.OpenedFiles.Add(new OpenedMessageFile(NewOpenedFile, true));
-                            // newFile is false only when the path has just been added to the
+                            // dropIfEmpty is false only when the path has just been added to the
                             // opened files.
-                            newFile = false;
+                            dropIfEmpty = false;
                         }
                         NewOpenedFile = "";
                     }
-                    AppInfo.CurrentRules.SaveRulesToLoadedXML(AppInfo.CurrentDirection, AppInfo.CurrentEventType, newFile);
+                    AppInfo.CurrentRules.SaveRulesToLoadedXML(AppInfo.CurrentDirection, AppInfo.CurrentEventType, dropIfEmpty);
                     try
                     {
                         if (AppInfo.CurrentRules.Rules.Count > 0 && !AppInfo.CurrentEventType.Contains("ACK"))
@@ -771,8 +770,7 @@ namespace HL7MappingApplication
                 messageRulesList.RestructureMessageControls();
             else
             {
-                int msgRulesSize = messageRulesList.Width;
-                messageRulesList.ResizeAll(msgRulesSize);
+                messageRulesList.ResizeAll(messageRulesList.Width);
             }
 		    // A missing table together with a bad outbound start point gives the DB, start point
 		    // and general rule messages, each on its own line.
@@ -1387,8 +1385,7 @@ namespace HL7MappingApplication
         /// </summary>
         private void MainFrm_Resize(object sender, System.EventArgs e)
         {
-            int msgRulesSize = messageRulesList.Width;
-            messageRulesList.ResizeAll(msgRulesSize);
+            messageRulesList.ResizeAll(messageRulesList.Width);
         }
 
         /// <summary>
@@ -1397,15 +1394,15 @@ namespace HL7MappingApplication
         /// </summary>
         private void createTriggerToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            string ForeignKey = "";
-            string ForeignField = "";
-            string DummyStr = "";
-            if (!messageRulesList.GetStartPoint(ref ForeignKey, ref ForeignField, ref DummyStr))
+            string StartTable = "";
+            string StartField = "";
+            string MessTypeField = "";
+            if (!messageRulesList.GetStartPoint(ref StartTable, ref StartField, ref MessTypeField))
             {
                 AppInfo.ShowMessageForm(Properties.Resources.StartPointNotDefinedError, "Error", MessageMode.Error, false, false);
                 return;
             }
-            if (!DBService.IsStartPointValid(ForeignKey, ForeignField))
+            if (!DBService.IsStartPointValid(StartTable, StartField))
             {
                 AppInfo.ShowMessageForm(Properties.Resources.StartPointNotValid, "Error", MessageMode.Error, false, false);
                 return;
@@ -1413,19 +1410,19 @@ namespace HL7MappingApplication
             try
             {
                 bool CreateNew = true;
-                List<DAL.Trigger> TriggList = DAL.DBService.FindTriggersByTable(ForeignKey);
+                List<DAL.Trigger> TriggList = DAL.DBService.FindTriggersByTable(StartTable);
                 if (TriggList != null && TriggList.Count > 0)
-                    if (AppInfo.ShowMessageForm("One or more triggers are already defined for the table " + ForeignKey + ".\r\nDo you want to edit existing trigger?",
+                    if (AppInfo.ShowMessageForm("One or more triggers are already defined for the table " + StartTable + ".\r\nDo you want to edit existing trigger?",
                         "Create trigger", MessageMode.Question, true, false) == DialogResult.Yes)
                         CreateNew = false;
                 if (CreateNew)
                 {
-                    CreateTriggerForm frm = new CreateTriggerForm(ForeignKey, ForeignField, DummyStr);
+                    CreateTriggerForm frm = new CreateTriggerForm(StartTable, StartField, MessTypeField);
                     frm.ShowDialog();
                 }
                 else
                 {
-                    EditTriggerForm frm = new EditTriggerForm(ForeignKey, TriggList, true);
+                    EditTriggerForm frm = new EditTriggerForm(StartTable, TriggList, true);
                     frm.ShowDialog();
                 }
             }
@@ -1441,29 +1438,29 @@ namespace HL7MappingApplication
         /// </summary>
         private void deleteTriggerToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            string ForeignKey = "";
-            string ForeignField = "";
+            string StartTable = "";
+            string StartField = "";
             string DummyStr = "";
-            if (!messageRulesList.GetStartPoint(ref ForeignKey, ref ForeignField, ref DummyStr))
+            if (!messageRulesList.GetStartPoint(ref StartTable, ref StartField, ref DummyStr))
             {
                 AppInfo.ShowMessageForm(Properties.Resources.StartPointNotDefinedError, "Error", MessageMode.Error, false, false);
                 return;
             }
-            if (!DBService.IsStartPointValid(ForeignKey, ForeignField))
+            if (!DBService.IsStartPointValid(StartTable, StartField))
             {
                 AppInfo.ShowMessageForm(Properties.Resources.StartPointNotValid, "Error", MessageMode.Error, false, false);
                 return;
             }
             try
             {
-                List<DAL.Trigger> TriggList = DAL.DBService.FindTriggersByTable(ForeignKey);
+                List<DAL.Trigger> TriggList = DAL.DBService.FindTriggersByTable(StartTable);
                 if (TriggList == null || TriggList.Count == 0)
                 {
-                    AppInfo.ShowMessageForm("No trigger was defined for the table " + ForeignKey, "Delete queue trigger", MessageMode.OK, false, false);
+                    AppInfo.ShowMessageForm("No trigger was defined for the table " + StartTable, "Delete queue trigger", MessageMode.OK, false, false);
                 }
                 else
                 {
-                    EditTriggerForm frm = new EditTriggerForm(ForeignKey, TriggList, false);
+                    EditTriggerForm frm = new EditTriggerForm(StartTable, TriggList, false);
                     frm.ShowDialog();
                 }
             }
@@ -1602,8 +1599,7 @@ namespace HL7MappingApplication
             if (MessageHandling.CurrentSource == StructureSource.DICOM && AppInfo.CurrentEventType == "")
             {                
                 messageRulesList.RestructureMessageControls();
-                int msgRulesSize = messageRulesList.Width;
-                messageRulesList.ResizeAll(msgRulesSize);
+                messageRulesList.ResizeAll(messageRulesList.Width);
             }
             _CurrentStructureView.SetCaptionLayout();
         }
@@ -1688,8 +1684,8 @@ namespace HL7MappingApplication
         {
             try
             {
-                StreamReader tmp = System.IO.File.OpenText(System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "ZiKiTMapper.ttd"));
-                string sTmp;
+                StreamReader reader = System.IO.File.OpenText(System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "ZiKiTMapper.ttd"));
+                string line;
                 try
                 {
                     try
@@ -1697,49 +1693,49 @@ namespace HL7MappingApplication
                         int i = 0;
                         do
                         {
-                            sTmp = tmp.ReadLine();
-                            if (sTmp != null)
+                            line = reader.ReadLine();
+                            if (line != null)
                             {
                                 switch (i)
                                 {
                                     case 0:
-                                        if (sTmp == "true")
+                                        if (line == "true")
                                             this.WindowState = FormWindowState.Maximized;
                                         break;
                                     case 1:
-                                        if (sTmp != "-1")
-                                            if (sTmp == "-32000")
+                                        if (line != "-1")
+                                            if (line == "-32000")
                                                 this.Top = 100;
                                             else
-                                                this.Top = Convert.ToInt32(sTmp);
+                                                this.Top = Convert.ToInt32(line);
                                         break;
                                     case 2:
-                                        if (sTmp != "-1")
-                                            if (sTmp == "-32000")
+                                        if (line != "-1")
+                                            if (line == "-32000")
                                                 this.Left = 100;
                                             else
-                                                this.Left = Convert.ToInt32(sTmp);
+                                                this.Left = Convert.ToInt32(line);
                                         break;
                                     case 3:
-                                        if (sTmp != "-1")
-                                            this.Width = Convert.ToInt32(sTmp);
+                                        if (line != "-1")
+                                            this.Width = Convert.ToInt32(line);
                                         break;
                                     case 4:
-                                        if (sTmp != "-1")
-                                            this.Height = Convert.ToInt32(sTmp);
+                                        if (line != "-1")
+                                            this.Height = Convert.ToInt32(line);
                                         break;
                                     case 5:
-                                        if (sTmp != "-1")
-                                            spFirstlevel.SplitterDistance = Convert.ToInt32(sTmp);
+                                        if (line != "-1")
+                                            spFirstlevel.SplitterDistance = Convert.ToInt32(line);
                                         break;
                                     case 6:
-                                        if (sTmp != "-1")
-                                            spSecondLevel.SplitterDistance = Convert.ToInt32(sTmp);
+                                        if (line != "-1")
+                                            spSecondLevel.SplitterDistance = Convert.ToInt32(line);
                                         break;
                                     case 7:
-                                        if (sTmp != "-1")
+                                        if (line != "-1")
                                         {
-                                            fromMessageStructureSpitterPosition = Convert.ToInt32(sTmp);
+                                            fromMessageStructureSpitterPosition = Convert.ToInt32(line);
                                             // Only the visible view gets its splitter at once. The
                                             // hidden view picks up the stored value when
                                             // SetStructureViewType shows it.
@@ -1748,25 +1744,25 @@ namespace HL7MappingApplication
                                         }
                                         break;
                                     case 8:
-                                        if (sTmp != "-1")
+                                        if (line != "-1")
                                         {
-                                            fromMessageStructureSecondSpitterPosition = Convert.ToInt32(sTmp);
+                                            fromMessageStructureSecondSpitterPosition = Convert.ToInt32(line);
                                             if (fromMessageStructure.Visible)
                                                 fromMessageStructure.SetSecondSpitterPosition(fromMessageStructureSecondSpitterPosition);
                                         }
                                         break;
                                     case 9:
-                                        if (sTmp != "-1")
+                                        if (line != "-1")
                                         {
-                                            messageStructureSpitterPosition = Convert.ToInt32(sTmp);
+                                            messageStructureSpitterPosition = Convert.ToInt32(line);
                                             if (messageStructure.Visible)
                                                 messageStructure.SetSpitterPosition(messageStructureSpitterPosition);
                                         }
                                         break;
                                     case 10:
-                                        if (sTmp != "-1")
+                                        if (line != "-1")
                                         {
-                                            messageStructureSecondSpitterPosition = Convert.ToInt32(sTmp);
+                                            messageStructureSecondSpitterPosition = Convert.ToInt32(line);
                                             if (messageStructure.Visible)
                                                 messageStructure.SetSecondSpitterPosition(messageStructureSecondSpitterPosition);
                                         }
@@ -1774,7 +1770,7 @@ namespace HL7MappingApplication
                                 }
                                 i++;
                             }
-                        } while (sTmp != null);
+                        } while (line != null);
                     }
                     catch (Exception)
                     {
@@ -1782,7 +1778,7 @@ namespace HL7MappingApplication
                 }
                 finally
                 {
-                    tmp.Close();
+                    reader.Close();
                 }
             }
             catch (Exception)

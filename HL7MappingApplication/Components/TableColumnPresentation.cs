@@ -102,13 +102,13 @@ namespace HL7MappingApplication.Components
         {
             // Rebuilds the removed rule's tooltip line with the same builder AddRule used, so it
             // can be cut out of the combined tooltip by exact text match.
-            string v = new MessageNodeInfo(0, 0, 0, "", "", rule.MessageField, rule.Alias, rule.Segment, 
+            string ruleLine = new MessageNodeInfo(0, 0, 0, "", "", rule.MessageField, rule.Alias, rule.Segment, 
                 rule.TableName, rule.TableField, rule.Comment, rule.SequenceNum, 
                 rule.Component, rule.Repetition,rule.SubComponent,
                 rule.EventType, "").BuildToolTipText(_parent.IsACKMapping, AppInfo.CurrentDirection);
 
             string txt = ttColumns.GetToolTip(_RulePnl);
-            txt = txt.Replace(v, "");
+            txt = txt.Replace(ruleLine, "");
             // Removing a line leaves a stray or doubled CRLF, e.g. "A\r\nB\r\nC" minus B gives
             // "A\r\n\r\nC", collapsed to "A\r\nC".
             if (txt.IndexOf("\r\n") == 0)
@@ -164,13 +164,13 @@ namespace HL7MappingApplication.Components
             _msgNodeInfo = nodInfo;
 
             string txt = _msgNodeInfo.BuildToolTipText(_parent.IsACKMapping, AppInfo.CurrentDirection);
-            string t = ttColumns.GetToolTip(_RulePnl);
-            string f = MessageHandling.GetRuleTextForTable(_msgNodeInfo);
-            string MessageField = t != "" ? "Many" : (_msgNodeInfo.RuleInfo.IsEntireMessageRule() ? _msgNodeInfo.RuleInfo.MessageField : f);
+            string toolTip = ttColumns.GetToolTip(_RulePnl);
+            string ruleText = MessageHandling.GetRuleTextForTable(_msgNodeInfo);
+            string MessageField = toolTip != "" ? "Many" : (_msgNodeInfo.RuleInfo.IsEntireMessageRule() ? _msgNodeInfo.RuleInfo.MessageField : ruleText);
 
             // Each rule adds one tooltip line, and a second rule switches the label to "Many".
-            t = t + (t != "" ? "\r\n" : "") + txt;
-            SetRuleColorAndText(HL7UIDefinitions.InUseColor, MessageField, t);
+            toolTip = toolTip + (toolTip != "" ? "\r\n" : "") + txt;
+            SetRuleColorAndText(HL7UIDefinitions.InUseColor, MessageField, toolTip);
             // FirstRule is set only by the first rule added and is cleared only when every rule is
             // removed.
             if (FirstRule == "")
@@ -250,25 +250,25 @@ namespace HL7MappingApplication.Components
             if (_TC.ColumnName == "mapping_state")
                 return;
 
-            MessageNodeInfo txt = null;
-            TreeNode TV = (TreeNode)e.Data.GetData(typeof(System.Windows.Forms.TreeNode));
-            if (TV == null)
+            MessageNodeInfo nodeInfo = null;
+            TreeNode node = (TreeNode)e.Data.GetData(typeof(System.Windows.Forms.TreeNode));
+            if (node == null)
                 return;
-            if (TV.Tag != null)
+            if (node.Tag != null)
             {
-                txt = TV.Tag as MessageNodeInfo;
+                nodeInfo = node.Tag as MessageNodeInfo;
 
                 if (MessageHandling.CurrentSource == StructureSource.DICOM)
-                    if (txt != null && txt.RuleInfo.MessageField == "DICOM")
+                    if (nodeInfo != null && nodeInfo.RuleInfo.MessageField == "DICOM")
                         return;
             }
 
             if (_msgNodeInfo != null)
             {
-                if (txt != null)
+                if (nodeInfo != null)
                 {
                     // Dropping the field that is already assigned changes nothing.
-                    if (_msgNodeInfo.TotalFielldIndex == txt.TotalFielldIndex)
+                    if (_msgNodeInfo.TotalFielldIndex == nodeInfo.TotalFielldIndex)
                         return;
                 }
                 // We cannot drop two different nodefinfo in the same field - must delete first
@@ -284,9 +284,9 @@ namespace HL7MappingApplication.Components
                 else
                     return;
             }
-            if (txt != null)
+            if (nodeInfo != null)
                 if (_parent.AddRuleParent != null)
-                    _parent.AddRuleParent(new MsgRule(txt.RuleInfo.Alias, txt.RuleInfo.Segment, txt.RuleInfo.MessageField, txt.RuleInfo.SequenceNum, txt.RuleInfo.Component, txt.RuleInfo.Repetition, txt.RuleInfo.SubComponent, _tblName, _TC.ColumnName, txt.RuleInfo.EventType, txt.RuleInfo.Comment), true, true, true, false);
+                    _parent.AddRuleParent(new MsgRule(nodeInfo.RuleInfo.Alias, nodeInfo.RuleInfo.Segment, nodeInfo.RuleInfo.MessageField, nodeInfo.RuleInfo.SequenceNum, nodeInfo.RuleInfo.Component, nodeInfo.RuleInfo.Repetition, nodeInfo.RuleInfo.SubComponent, _tblName, _TC.ColumnName, nodeInfo.RuleInfo.EventType, nodeInfo.RuleInfo.Comment), true, true, true, false);
 
             if (!_selected)
             {
