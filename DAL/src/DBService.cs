@@ -475,7 +475,7 @@ namespace DAL
         /// <param name="ConfigDesc">The configuration description</param>
         static public void InsertFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string ConfigDesc)
         {
-            CurrentDBService.InsertONFIGURATIONValue(ConfId, ConfigKey, ConfigValue, ConfigDesc);
+            CurrentDBService.InsertCONFIGURATIONValue(ConfId, ConfigKey, ConfigValue, ConfigDesc);
         }
         /// <summary>
         /// Update a configuration key value
@@ -1115,7 +1115,7 @@ namespace DAL
             string LastId = CurrentDBService.GetCONFIGURATIONValue(ConfId, confKey, false);
             if (LastId == "")
             {
-                CurrentDBService.InsertONFIGURATIONValue(ConfId, confKey, "0", "Last ID processed by DICOM mapper");
+                CurrentDBService.InsertCONFIGURATIONValue(ConfId, confKey, "0", "Last ID processed by DICOM mapper");
                 return 0;
             }
             else

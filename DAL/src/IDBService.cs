@@ -59,7 +59,7 @@ namespace DAL
         void UpdateCONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string ConfigDesc);
         void DeleteConfigurationKey(string ConfId, string ConfigKey);
         void UpdateCONFIGURATIONValue(string ConfId, object Connection, string ConfigKey, string ConfigValue);
-        void InsertONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description);
+        void InsertCONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description);
         #endregion CONFIGURATION Functions
         #region QUEUE Functions
         DataTable IfQueueTableExists(string ConnectionString, string TableName);

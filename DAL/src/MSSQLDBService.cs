@@ -538,7 +538,7 @@ namespace DAL
                                     "' WHERE [Key]='" + EscapeSQL(ConfigKey) + "' AND [conf_id] = '" + EscapeSQL(ConfId) + "'", false);
         }
 
-        public void InsertONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
+        public void InsertCONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
         {
             if (ConfId == "")
                 this.ExecuteQuery("INSERT INTO CONFIGURATION ([Key],[Value],[Description]) VALUES ('" +

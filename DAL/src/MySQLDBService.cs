@@ -485,7 +485,7 @@ namespace DAL
             else
                 ExecuteQuery(conn, "UPDATE configuration set `Value`=? WHERE `Key`=? AND conf_id =?", false, new object[] { ConfigValue, ConfigKey, ConfId });
         }
-        public void InsertONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
+        public void InsertCONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
         {
             if (ConfId == "")
                 ExecuteQuery("INSERT INTO configuration (`Key`,`Value`,`Description`) VALUES (?,?,?)", false, new object[] { ConfigKey, ConfigValue, Description });

@@ -657,7 +657,7 @@ namespace DAL
         }
 
 
-        public void InsertONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
+        public void InsertCONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
         {
             if (ConfId == "")
                 ExecuteParameterQuery("INSERT INTO CONFIGURATION (Key,Value,Description) VALUES (@key,@value,@description)", TextParameter("@key", ConfigKey), TextParameter("@value", ConfigValue), TextParameter("@description", Description));
