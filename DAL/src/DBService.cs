@@ -473,7 +473,7 @@ namespace DAL
         /// <param name="ConfigKey">The name of the configuration key</param>
         /// <param name="ConfigValue">The configuration key value</param>
         /// <param name="ConfigDesc">The configuration description</param>
-        static public void InsertFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string ConfigDesc)
+        static public void InsertCONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string ConfigDesc)
         {
             CurrentDBService.InsertCONFIGURATIONValue(ConfId, ConfigKey, ConfigValue, ConfigDesc);
         }

@@ -817,7 +817,7 @@ namespace HL7ServiceConfiguration
                     MessageBox.Show("Such key name exists already!");
                     return;
                 }
-                DAL.DBService.InsertFIGURATIONValue(this.cbConfId.Text, this.txtConfKey.Text, this.txtConfValue.Text, this.txtConfDescription.Text);
+                DAL.DBService.InsertCONFIGURATIONValue(this.cbConfId.Text, this.txtConfKey.Text, this.txtConfValue.Text, this.txtConfDescription.Text);
             }
             else
             {

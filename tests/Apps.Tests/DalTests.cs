@@ -73,8 +73,8 @@ public class DalTests : DalTestBase
     public void ConfigurationKeysAreInsertedUpdatedAndDeleted(string Provider)
     {
         Open(Provider);
-        DBService.InsertFIGURATIONValue("2", "port", "104", "listening port");
-        DBService.InsertFIGURATIONValue("2", "dcm_last_id", "7", "mapper position");
+        DBService.InsertCONFIGURATIONValue("2", "port", "104", "listening port");
+        DBService.InsertCONFIGURATIONValue("2", "dcm_last_id", "7", "mapper position");
         Assert.Equal(new[] { "1", "2" }, DBService.GetCONFIGURATIONIds().OrderBy(i => i));
 
         DBService.UpdateCONFIGURATIONValue("2", "port", "11112", "DICOM port");
