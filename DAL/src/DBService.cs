@@ -48,11 +48,9 @@ namespace DAL
         /// <returns></returns>
         public static bool IsInitialCatalogEmpty(string ConnectionString, string ProviderName)
         {
-            bool bRes = false;
             IDBService ids = GetServiceByProvider(ConnectionString, ProviderName);
             ids.CloseConnection();
-            bRes = (ids.DataBaseName == "");
-            return bRes;
+            return (ids.DataBaseName == "");
         }
         // ---------------------------------------------------------
         // various DB-sepecific methods
@@ -520,9 +518,8 @@ namespace DAL
 
                 return GetServiceByProvider(ConnectionString, ProviderName).IfQueueTableExists(ConnectionString, QueueTableName);
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                string errmess = ex.Message;
             }
             return null;
         }

@@ -323,7 +323,7 @@ namespace DAL
             else
                 conn = this.GetGenericConnection() as DbConnection;
 
-            int NumRecords = this.ExecuteQuery(conn, SQLText, UseTransaction);
+            this.ExecuteQuery(conn, SQLText, UseTransaction);
 
             if ((!UseTransaction) || (trans == null))
             {
@@ -621,10 +621,9 @@ namespace DAL
         public void UpdateQueueRow(string QueueTableName, QueueRow rowToUpdate)
         {
             StringBuilder sbSQL = new StringBuilder();
-            string localQueueTableName = QueueTableName;
 
             sbSQL.AppendLine("SET DATEFORMAT dmy ");
-            sbSQL.AppendLine("UPDATE " + localQueueTableName + " SET ");
+            sbSQL.AppendLine("UPDATE " + QueueTableName + " SET ");
             sbSQL.AppendLine("que_update_date = getdate(), ");
             sbSQL.AppendLine("que_status = " + ((int)(rowToUpdate.Status)).ToString() + ", ");
             sbSQL.AppendLine("que_last_error_code = " + rowToUpdate.Last_error_code.ToString() + ", ");

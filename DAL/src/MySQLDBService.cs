@@ -254,7 +254,7 @@ namespace DAL
             {
                 conn = GetGenericConnection() as System.Data.Common.DbConnection;
             }
-            int i = ExecuteQuery(conn, SQLText, UseTransaction);
+            ExecuteQuery(conn, SQLText, UseTransaction);
             if (!UseTransaction || trans == null)
             {
                 CloseGenericConnection(conn);
@@ -381,8 +381,7 @@ namespace DAL
         public string BuildDateToSQL(System.DateTime dt)
         {
             //YYYY-MM-DD
-            string sDate = dt.ToString("yyyy-MM-dd");
-            return sDate;
+            return dt.ToString("yyyy-MM-dd");
         }
         public string BuildDateToSQLFromValues(string pDay, string pMonth, string pYear, string pHour, string pMinute, string pSecond)
         {
@@ -549,8 +548,7 @@ namespace DAL
         public void UpdateQueueRow(string QueueTableName, QueueRow rowToUpdate)
         {
             System.Text.StringBuilder sql = new System.Text.StringBuilder();
-            string tableName = QueueTableName;
-            sql.AppendLine("UPDATE " + tableName + " SET ");
+            sql.AppendLine("UPDATE " + QueueTableName + " SET ");
             sql.AppendLine("que_update_date = NOW(), ");
             sql.AppendLine("que_status = " + ((int)rowToUpdate.Status).ToString() + ", ");
             sql.AppendLine("que_last_error_code = " + rowToUpdate.Last_error_code.ToString() + ", ");

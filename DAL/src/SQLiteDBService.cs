@@ -285,7 +285,7 @@ namespace DAL
                 Connection.Open(); 
             }
             
-            int count = ExecuteQuery(Connection, SQLText, UseTransaction);
+            ExecuteQuery(Connection, SQLText, UseTransaction);
             
             if (!(UseTransaction && trans != null))
             {
@@ -533,16 +533,13 @@ namespace DAL
          public string BuildDateToSQL(DateTime dt)
          {
 
-             string res = dt.ToString("yyyy-MM-dd HH:mm:ss");
-
-             return res;
+             return dt.ToString("yyyy-MM-dd HH:mm:ss");
          }
 
          public string BuildDateToSQLFromValues(string pDay, string pMonth, string pYear, string pHour, string pMinute, string pSecond)
          {
              DateTime dt = new DateTime(Convert.ToInt32(pYear), Convert.ToInt32(pMonth), Convert.ToInt32(pDay),Convert.ToInt32(pHour),Convert.ToInt32(pMinute),pSecond!=""?Convert.ToInt32(pSecond):0);
-             string res = "\'" + dt.ToString("yyyy-MM-dd HH:mm:ss") + "\'";
-             return res;
+             return "\'" + dt.ToString("yyyy-MM-dd HH:mm:ss") + "\'";
          }
 
         public List<string> GetCONFIGURATIONIds()
@@ -705,7 +702,6 @@ namespace DAL
         public static bool IfBuiltInDataBase(string ConnStr, string AppPath)
         {
             SQLiteConnectionStringBuilder sb = new SQLiteConnectionStringBuilder(ConnStr);
-            string path = sb.DataSource;
             if (sb.DataSource == Path.Combine(AppPath, "DicomServer.db"))
                 return true;
             else if (sb.DataSource == "DicomServer.db")
@@ -758,9 +754,8 @@ namespace DAL
         public void UpdateQueueRow(string QueueTableName, QueueRow rowToUpdate)
         {
             StringBuilder sb = new StringBuilder();
-            string UpdTableName = QueueTableName;
 
-            sb.AppendLine("UPDATE " + UpdTableName + " SET ");
+            sb.AppendLine("UPDATE " + QueueTableName + " SET ");
             sb.AppendLine("que_update_date = datetime('now','localtime'), ");
             sb.AppendLine("que_status = " + ((int)rowToUpdate.Status).ToString() + ", ");
             sb.AppendLine("que_last_error_code = " + rowToUpdate.Last_error_code.ToString() + ", ");
