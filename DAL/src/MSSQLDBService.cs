@@ -346,7 +346,7 @@ namespace DAL
             int count = 1;
             for (i = 0; i < columns.Count; i++)
             {
-                tmpColumn = columns[i] as TableColumn;
+                tmpColumn = columns[i];
                 tmpValue = values[i];
                 if (tmpColumn.IsIdentity)
                 {

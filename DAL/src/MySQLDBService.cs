@@ -590,10 +590,10 @@ namespace DAL
             sql.AppendLine("?");
             sql.AppendLine(")"); ;
             ExecuteQuery(sql.ToString(), false, new object[] {
-                System.Convert.ToString(row.Event_type),
-                System.Convert.ToString(row.Start_table),
-                System.Convert.ToString(row.Start_field),
-                System.Convert.ToString(row.Data_type),
+                row.Event_type,
+                row.Start_table,
+                row.Start_field,
+                row.Data_type,
                 row.Last_error_message,
                 RemoteApplicationName,
                 RemoteApplicationFacility });

@@ -277,7 +277,7 @@ namespace DAL
             SQLiteConnection Connection;
             if (UseTransaction && trans != null)
             {
-                Connection = trans.Connection as SQLiteConnection;
+                Connection = trans.Connection;
             }
             else
             {
@@ -329,7 +329,7 @@ namespace DAL
             SQLiteConnection Connection;
             if (UseTransaction && trans != null)
             {
-                Connection = trans.Connection as SQLiteConnection;
+                Connection = trans.Connection;
             }
             else
             {
