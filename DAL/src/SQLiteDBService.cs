@@ -70,16 +70,16 @@ namespace DAL
 
         public DataTable GetTablesList()
         {
-            DataTable Temp = _connection.GetSchema("Tables");
-            DataTable Temp2 = _connection.GetSchema("Views");
+            DataTable TablesSchema = _connection.GetSchema("Tables");
+            DataTable ViewsSchema = _connection.GetSchema("Views");
 
             DataTable Table = new DataTable("Tables");
 
             Table.Columns.Add(new DataColumn("Name"));
 
-            if (Temp != null && Temp.Rows.Count > 0)
+            if (TablesSchema != null && TablesSchema.Rows.Count > 0)
             {
-                foreach (DataRow dr in Temp.Rows)
+                foreach (DataRow dr in TablesSchema.Rows)
                 {
                     if (dr["TABLE_TYPE"].ToString() != "SYSTEM_TABLE")
                     {
@@ -90,9 +90,9 @@ namespace DAL
                 }
             }
 
-            if (Temp2 != null && Temp2.Rows.Count > 0)
+            if (ViewsSchema != null && ViewsSchema.Rows.Count > 0)
             {
-                foreach (DataRow dr in Temp2.Rows)
+                foreach (DataRow dr in ViewsSchema.Rows)
                 {
                     DataRow NewRow = Table.NewRow();
                     NewRow["Name"] = dr["TABLE_NAME"].ToString();
@@ -108,7 +108,7 @@ namespace DAL
 
         public DataTable GetColumnsList()
         {
-            DataTable Temp = _connection.GetSchema("Columns");
+            DataTable ColumnsSchema = _connection.GetSchema("Columns");
 
             DataTable Table = new DataTable("Columns");
 
@@ -118,9 +118,9 @@ namespace DAL
             Table.Columns.Add(new DataColumn("IS_NULLABLE",typeof(bool)));
             Table.Columns.Add(new DataColumn("CHARACTER_MAXIMUM_LENGTH", typeof(int)));
 
-            if (Temp != null && Temp.Rows.Count > 0)
+            if (ColumnsSchema != null && ColumnsSchema.Rows.Count > 0)
             {
-                foreach (DataRow dr in Temp.Rows)
+                foreach (DataRow dr in ColumnsSchema.Rows)
                 {
                     DataRow NewRow = Table.NewRow();
                     NewRow["COLUMN_NAME"] = dr["COLUMN_NAME"].ToString();
@@ -140,7 +140,7 @@ namespace DAL
 
         public DataTable GetIdentitiesList(DataTable AllTables)
         {
-            DataTable Temp = _connection.GetSchema("Columns");
+            DataTable ColumnsSchema = _connection.GetSchema("Columns");
 
             DataTable Table = new DataTable("Identities");
 
@@ -148,9 +148,9 @@ namespace DAL
             Table.Columns.Add(new DataColumn("IdentityName"));
 
 
-            if (Temp != null && Temp.Rows.Count > 0)
+            if (ColumnsSchema != null && ColumnsSchema.Rows.Count > 0)
             {
-                foreach (DataRow dr in Temp.Rows)
+                foreach (DataRow dr in ColumnsSchema.Rows)
                 {
                    
                     if (Convert.ToBoolean(dr["AUTOINCREMENT"]))
@@ -172,7 +172,7 @@ namespace DAL
         }
         public DataTable GetAllForeignKeys()
         {
-            DataTable TempTable = _connection.GetSchema("ForeignKeys");
+            DataTable ForeignKeysSchema = _connection.GetSchema("ForeignKeys");
 
             DataTable Table = new DataTable("FKs");
 
@@ -182,9 +182,9 @@ namespace DAL
             Table.Columns.Add(new DataColumn("PK_Table"));
             Table.Columns.Add(new DataColumn("PK_Column"));
     
-            if (TempTable != null && TempTable.Rows.Count > 0)
+            if (ForeignKeysSchema != null && ForeignKeysSchema.Rows.Count > 0)
             {
-                foreach (DataRow dr in TempTable.Rows)
+                foreach (DataRow dr in ForeignKeysSchema.Rows)
                 {
 
                     DataRow NewRow = Table.NewRow();
@@ -453,8 +453,8 @@ namespace DAL
             object ret = -1;
             TableColumn col = null;
 
-            StringBuilder part1 = new StringBuilder();
-            StringBuilder part2 = new StringBuilder();
+            StringBuilder sbNames = new StringBuilder();
+            StringBuilder sbValues = new StringBuilder();
             
             int i = 1;
             string val;
@@ -469,11 +469,11 @@ namespace DAL
                 if(i > 1)
                 {
                     
-                    part1.AppendLine(",");
-                    part2.AppendLine(",");
+                    sbNames.AppendLine(",");
+                    sbValues.AppendLine(",");
                 }
                     
-                part1.Append(col.ColumnName);
+                sbNames.Append(col.ColumnName);
                 //binary as a blob literal
                 if (col.ColumnType.ToUpper().Contains("BLOB") || col.ColumnType.ToLower().Contains("binary"))
                 {
@@ -488,13 +488,13 @@ namespace DAL
                     }
                     
                 }
-                part2.Append(val);
+                sbValues.Append(val);
               
                 i++;
                 
             }
              
-               string SQL = "INSERT INTO " + TableName + " (" + part1.ToString() + ") \r\nVALUES\r\n (" + part2.ToString() + ")";
+               string SQL = "INSERT INTO " + TableName + " (" + sbNames.ToString() + ") \r\nVALUES\r\n (" + sbValues.ToString() + ")";
 
                SQLStr = SQL;
             
@@ -588,10 +588,10 @@ namespace DAL
                 else
                     dt = GetParameterTable("CONFIGURATION", "select * from CONFIGURATION WHERE Key=@key AND conf_id =@conf_id", TextParameter("@key", ConfigKey), TextParameter("@conf_id", ConfId));
 
-                DataRow Eq = (dt != null && dt.Rows.Count > 0) ? dt.Rows[0] : null;
-                if (Eq != null && Eq["Value"] != null)
+                DataRow row = (dt != null && dt.Rows.Count > 0) ? dt.Rows[0] : null;
+                if (row != null && row["Value"] != null)
                 {
-                    return Eq["Value"].ToString();
+                    return row["Value"].ToString();
                 }
                 else
                     if (CheckForNorExist == true)
