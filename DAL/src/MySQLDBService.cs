@@ -311,7 +311,7 @@ namespace DAL
         public object InsertRow(string TableName, bool HasIdentity, System.Collections.Generic.List<TableColumn> columns, System.Collections.Generic.List<string> values, bool IsUTF8, ref string SQLStr)
         {
             object oRet = -1;
-            TableColumn column = null; ;
+            TableColumn column = null;
             System.Text.StringBuilder sbcolumns = new System.Text.StringBuilder();
             System.Text.StringBuilder sbvalues = new System.Text.StringBuilder();
             int iColIndex = 1;
@@ -588,7 +588,7 @@ namespace DAL
             sql.AppendLine("?, ");
             sql.AppendLine("?, ");
             sql.AppendLine("?");
-            sql.AppendLine(")"); ;
+            sql.AppendLine(")");
             ExecuteQuery(sql.ToString(), false, new object[] {
                 row.Event_type,
                 row.Start_table,
