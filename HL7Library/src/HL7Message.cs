@@ -92,7 +92,7 @@ namespace HL7Library
                     // the structure is contains error
                     throw new ReadException(msg, StatusCode.SEG_MISSING, 0);
                 }
-                throw new ReadException(string.Concat("Event type " + evType) + ". Structure definition is not defined in msgRules file"
+                throw new ReadException("Event type " + evType + ". Structure definition is not defined in msgRules file"
                     , StatusCode.BAD_MSG_TYPE, 0);
             }
             // A structure that was found but carries errors is rejected with SEG_MISSING at
@@ -210,8 +210,7 @@ namespace HL7Library
 
         public void InsertSegment(string newSegment)
         {
-            HL7Segment s = new HL7Segment(newSegment);
-            _allSegments.Add(s);
+            _allSegments.Add(new HL7Segment(newSegment));
             // The inserted segment becomes the current one, so PutField and PutComponentN act on
             // it next.
             _CurrentSegmentIndex = _allSegments.Count - 1;
