@@ -135,28 +135,28 @@ namespace HL7Library
         private string FixMessageTextFromGUIOrFile(string MessText)
         {
             //if some text from gui or file use it instead of segment separator this code is used
-            string tmp = MessText.Replace("\r\n", "\r");
+            string fixedText = MessText.Replace("\r\n", "\r");
             StringBuilder builder = new StringBuilder();
-            for (int i = 0; i < tmp.Length; i++)
+            for (int i = 0; i < fixedText.Length; i++)
             {
-                if (tmp[i] == '\r') // uniquize '\r' if user add "empty line" to the end
+                if (fixedText[i] == '\r') // uniquize '\r' if user add "empty line" to the end
                 {
-                    if (i < tmp.Length-1 && tmp[i + 1]!='\r')
+                    if (i < fixedText.Length-1 && fixedText[i + 1]!='\r')
                        builder.Append("\r");
                 }
                 else
-                    builder.Append(tmp[i]);
+                    builder.Append(fixedText[i]);
             }
-            tmp = builder.ToString();
+            fixedText = builder.ToString();
             // The text always ends with CR, so the last segment is terminated; empty input stays
             // empty.
-            if (tmp.Length > 0 && tmp[tmp.Length - 1] != '\r')
-                tmp += "\r";
+            if (fixedText.Length > 0 && fixedText[fixedText.Length - 1] != '\r')
+                fixedText += "\r";
             // Every CR is turned into the configured separator, so the parser only ever splits on
             // that separator.
             if (_SegmentSeparator != "\r")
-               tmp = tmp.Replace("\r", _SegmentSeparator);
-            return tmp;
+               fixedText = fixedText.Replace("\r", _SegmentSeparator);
+            return fixedText;
         }
 
         public string ReadFirstSegm()
