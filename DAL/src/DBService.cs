@@ -48,11 +48,9 @@ namespace DAL
         /// <returns></returns>
         public static bool IsInitialCatalogEmpty(string ConnectionString, string ProviderName)
         {
-            bool bRes = false;
             IDBService ids = GetServiceByProvider(ConnectionString, ProviderName);
             ids.CloseConnection();
-            bRes = (ids.DataBaseName == "");
-            return bRes;
+            return (ids.DataBaseName == "");
         }
         // ---------------------------------------------------------
         // various DB-sepecific methods
@@ -473,9 +471,9 @@ namespace DAL
         /// <param name="ConfigKey">The name of the configuration key</param>
         /// <param name="ConfigValue">The configuration key value</param>
         /// <param name="ConfigDesc">The configuration description</param>
-        static public void InsertFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string ConfigDesc)
+        static public void InsertCONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string ConfigDesc)
         {
-            CurrentDBService.InsertONFIGURATIONValue(ConfId, ConfigKey, ConfigValue, ConfigDesc);
+            CurrentDBService.InsertCONFIGURATIONValue(ConfId, ConfigKey, ConfigValue, ConfigDesc);
         }
         /// <summary>
         /// Update a configuration key value
@@ -520,9 +518,8 @@ namespace DAL
 
                 return GetServiceByProvider(ConnectionString, ProviderName).IfQueueTableExists(ConnectionString, QueueTableName);
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                string errmess = ex.Message;
             }
             return null;
         }
@@ -1115,7 +1112,7 @@ namespace DAL
             string LastId = CurrentDBService.GetCONFIGURATIONValue(ConfId, confKey, false);
             if (LastId == "")
             {
-                CurrentDBService.InsertONFIGURATIONValue(ConfId, confKey, "0", "Last ID processed by DICOM mapper");
+                CurrentDBService.InsertCONFIGURATIONValue(ConfId, confKey, "0", "Last ID processed by DICOM mapper");
                 return 0;
             }
             else

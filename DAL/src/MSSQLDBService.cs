@@ -323,7 +323,7 @@ namespace DAL
             else
                 conn = this.GetGenericConnection() as DbConnection;
 
-            int NumRecords = this.ExecuteQuery(conn, SQLText, UseTransaction);
+            this.ExecuteQuery(conn, SQLText, UseTransaction);
 
             if ((!UseTransaction) || (trans == null))
             {
@@ -346,7 +346,7 @@ namespace DAL
             int count = 1;
             for (i = 0; i < columns.Count; i++)
             {
-                tmpColumn = columns[i] as TableColumn;
+                tmpColumn = columns[i];
                 tmpValue = values[i];
                 if (tmpColumn.IsIdentity)
                 {
@@ -538,7 +538,7 @@ namespace DAL
                                     "' WHERE [Key]='" + EscapeSQL(ConfigKey) + "' AND [conf_id] = '" + EscapeSQL(ConfId) + "'", false);
         }
 
-        public void InsertONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
+        public void InsertCONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
         {
             if (ConfId == "")
                 this.ExecuteQuery("INSERT INTO CONFIGURATION ([Key],[Value],[Description]) VALUES ('" +
@@ -621,10 +621,9 @@ namespace DAL
         public void UpdateQueueRow(string QueueTableName, QueueRow rowToUpdate)
         {
             StringBuilder sbSQL = new StringBuilder();
-            string localQueueTableName = QueueTableName;
 
             sbSQL.AppendLine("SET DATEFORMAT dmy ");
-            sbSQL.AppendLine("UPDATE " + localQueueTableName + " SET ");
+            sbSQL.AppendLine("UPDATE " + QueueTableName + " SET ");
             sbSQL.AppendLine("que_update_date = getdate(), ");
             sbSQL.AppendLine("que_status = " + ((int)(rowToUpdate.Status)).ToString() + ", ");
             sbSQL.AppendLine("que_last_error_code = " + rowToUpdate.Last_error_code.ToString() + ", ");

@@ -254,7 +254,7 @@ namespace DAL
             {
                 conn = GetGenericConnection() as System.Data.Common.DbConnection;
             }
-            int i = ExecuteQuery(conn, SQLText, UseTransaction);
+            ExecuteQuery(conn, SQLText, UseTransaction);
             if (!UseTransaction || trans == null)
             {
                 CloseGenericConnection(conn);
@@ -311,7 +311,7 @@ namespace DAL
         public object InsertRow(string TableName, bool HasIdentity, System.Collections.Generic.List<TableColumn> columns, System.Collections.Generic.List<string> values, bool IsUTF8, ref string SQLStr)
         {
             object oRet = -1;
-            TableColumn column = null; ;
+            TableColumn column = null;
             System.Text.StringBuilder sbcolumns = new System.Text.StringBuilder();
             System.Text.StringBuilder sbvalues = new System.Text.StringBuilder();
             int iColIndex = 1;
@@ -381,8 +381,7 @@ namespace DAL
         public string BuildDateToSQL(System.DateTime dt)
         {
             //YYYY-MM-DD
-            string sDate = dt.ToString("yyyy-MM-dd");
-            return sDate;
+            return dt.ToString("yyyy-MM-dd");
         }
         public string BuildDateToSQLFromValues(string pDay, string pMonth, string pYear, string pHour, string pMinute, string pSecond)
         {
@@ -485,7 +484,7 @@ namespace DAL
             else
                 ExecuteQuery(conn, "UPDATE configuration set `Value`=? WHERE `Key`=? AND conf_id =?", false, new object[] { ConfigValue, ConfigKey, ConfId });
         }
-        public void InsertONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
+        public void InsertCONFIGURATIONValue(string ConfId, string ConfigKey, string ConfigValue, string Description)
         {
             if (ConfId == "")
                 ExecuteQuery("INSERT INTO configuration (`Key`,`Value`,`Description`) VALUES (?,?,?)", false, new object[] { ConfigKey, ConfigValue, Description });
@@ -549,8 +548,7 @@ namespace DAL
         public void UpdateQueueRow(string QueueTableName, QueueRow rowToUpdate)
         {
             System.Text.StringBuilder sql = new System.Text.StringBuilder();
-            string tableName = QueueTableName;
-            sql.AppendLine("UPDATE " + tableName + " SET ");
+            sql.AppendLine("UPDATE " + QueueTableName + " SET ");
             sql.AppendLine("que_update_date = NOW(), ");
             sql.AppendLine("que_status = " + ((int)rowToUpdate.Status).ToString() + ", ");
             sql.AppendLine("que_last_error_code = " + rowToUpdate.Last_error_code.ToString() + ", ");
@@ -590,12 +588,12 @@ namespace DAL
             sql.AppendLine("?, ");
             sql.AppendLine("?, ");
             sql.AppendLine("?");
-            sql.AppendLine(")"); ;
+            sql.AppendLine(")");
             ExecuteQuery(sql.ToString(), false, new object[] {
-                System.Convert.ToString(row.Event_type),
-                System.Convert.ToString(row.Start_table),
-                System.Convert.ToString(row.Start_field),
-                System.Convert.ToString(row.Data_type),
+                row.Event_type,
+                row.Start_table,
+                row.Start_field,
+                row.Data_type,
                 row.Last_error_message,
                 RemoteApplicationName,
                 RemoteApplicationFacility });
