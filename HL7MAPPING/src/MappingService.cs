@@ -181,12 +181,12 @@ namespace HL7MAPPING
             {
                 //this format is result of formatting date time in query builder
                 //to format date for insert query
-                DateTime gender = DateTime.ParseExact(MsgDate, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
+                DateTime date = DateTime.ParseExact(MsgDate, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
 
                 // Only day, month, year, hour and minute are passed; with the yyyyMMdd format hour
                 // and minute are always 0.
-                return DBService.BuildDateToSQLFromValues(gender.Day.ToString(), gender.Month.ToString(), gender.Year.ToString(),
-                        gender.Hour.ToString(), gender.Minute.ToString(), "");
+                return DBService.BuildDateToSQLFromValues(date.Day.ToString(), date.Month.ToString(), date.Year.ToString(),
+                        date.Hour.ToString(), date.Minute.ToString(), "");
 
             }
             catch { }
