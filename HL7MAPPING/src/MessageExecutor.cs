@@ -1000,12 +1000,12 @@ namespace HL7MAPPING
 
         private bool FillProceedTableValuesFromDataRowsSet(ProceedTable te, string TblName, string WhereField, string WhereValue, ref HL7ToDBErrorInfo ErrInfo)
         {
-            string newPatient = "";
-            // newPatient receives the text that is reported when no row set is returned.
-            DataRowCollection rSet = DBService.GetDataRowsSet(TblName, WhereField, WhereValue, ref newPatient);
+            string errMess = "";
+            // errMess receives the text that is reported when no row set is returned.
+            DataRowCollection rSet = DBService.GetDataRowsSet(TblName, WhereField, WhereValue, ref errMess);
             if (rSet == null)
             {
-                ErrInfo.ErrorToDisplay += newPatient + " From " + TblName + " where " + WhereField + "=" + WhereValue;
+                ErrInfo.ErrorToDisplay += errMess + " From " + TblName + " where " + WhereField + "=" + WhereValue;
                 return false;
             }
             ProceedTableRow tr = null;
