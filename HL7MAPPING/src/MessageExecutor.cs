@@ -1020,25 +1020,25 @@ namespace HL7MAPPING
                     if (Curval != "" && Curval != "''" && !Curval.Contains("*"))
                     {
                         string firstColName = "";
-                        int FKIdx = -1;
+                        int identityIdx = -1;
                         for (int i = 0; i < tr.ProceededColumns.Count; i++)
                         {
                             if (tr.ProceededColumns[i].ColumnInfo.IsIdentity)
                             {
-                                FKIdx = i;
+                                identityIdx = i;
                                 break;
                             }
                         }
                         bool rowExists = false;
-                        if (FKIdx != -1)
+                        if (identityIdx != -1)
                         {
-                            // row[FKIdx] reads the data row by ordinal position. This relies on
+                            // row[identityIdx] reads the data row by ordinal position. This relies on
                             // the query returning columns in the same order as the ColumnsList
                             // used to build ProceededColumns.
-                            firstColName = row[FKIdx].ToString();
+                            firstColName = row[identityIdx].ToString();
                             foreach (ProceedTableRow ptr in te.ProceededRows)
                             {
-                                if (ptr.ProceededColumns[FKIdx].ColumnValue == firstColName)
+                                if (ptr.ProceededColumns[identityIdx].ColumnValue == firstColName)
                                 {
                                     rowExists = true;
                                     tr = ptr;
