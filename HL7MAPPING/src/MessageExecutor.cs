@@ -1019,7 +1019,7 @@ namespace HL7MAPPING
                     // an empty row is created, values are to be taken from DB
                     if (Curval != "" && Curval != "''" && !Curval.Contains("*"))
                     {
-                        string firstColName = "";
+                        string identityValue = "";
                         int identityIdx = -1;
                         for (int i = 0; i < tr.ProceededColumns.Count; i++)
                         {
@@ -1035,10 +1035,10 @@ namespace HL7MAPPING
                             // row[identityIdx] reads the data row by ordinal position. This relies on
                             // the query returning columns in the same order as the ColumnsList
                             // used to build ProceededColumns.
-                            firstColName = row[identityIdx].ToString();
+                            identityValue = row[identityIdx].ToString();
                             foreach (ProceedTableRow ptr in te.ProceededRows)
                             {
-                                if (ptr.ProceededColumns[identityIdx].ColumnValue == firstColName)
+                                if (ptr.ProceededColumns[identityIdx].ColumnValue == identityValue)
                                 {
                                     rowExists = true;
                                     tr = ptr;
