@@ -116,7 +116,7 @@ namespace HL7MAPPING
             }
         }        
 
-        public void SetFieldValue(string FieldName, string FieldValue, RulesDirection dir, bool MonthBeforeDay, bool ConvertXML)
+        public void SetFieldValue(string FieldName, string FieldValue, RulesDirection dir, bool DayBeforeMonth, bool ConvertXML)
         {
             string tmp_value = "";
 
@@ -138,7 +138,7 @@ namespace HL7MAPPING
                         if (dir == RulesDirection.Inbound)
                             tmp_value = FormatInboundDate(tmp_value);
                         else
-                            tmp_value = FormatOutboundDate(tmp_value, MonthBeforeDay, type);
+                            tmp_value = FormatOutboundDate(tmp_value, DayBeforeMonth, type);
                     }
 
                     // Inbound writes go to the value used for inserts, outbound writes go to the
@@ -243,7 +243,7 @@ namespace HL7MAPPING
                 MsgDate.Substring(8, 2), MsgDate.Substring(10, 2), "");
         }
 
-        private string FormatOutboundDate(string MsgDate, bool MonthBeforeDay, string fType)
+        private string FormatOutboundDate(string MsgDate, bool DayBeforeMonth, string fType)
         {
             if (MsgDate == "")
                 return "";
