@@ -39,12 +39,9 @@ namespace HL7MAPPING
         {            
             _proceededClmns = new List<ProceedTableColumn>();
 
-            ProceedTableColumn ptc = null;
-
             foreach (TableColumn tc in Clmns)
             {
-                ptc = new ProceedTableColumn(tc);
-                _proceededClmns.Add(ptc);
+                _proceededClmns.Add(new ProceedTableColumn(tc));
             }
         }
 
@@ -103,14 +100,11 @@ namespace HL7MAPPING
 
         public void SetFieldValue(string FieldName, string FieldValue)
         {
-            string newValue = "";
-
             foreach (ProceedTableColumn c in _proceededClmns)
             {
                 if (c.ColumnInfo.ColumnName.ToUpper() == FieldName.ToUpper())
                 {
-                    newValue = MessageExecutor.ConvertFromXMLFormat(FieldValue);
-                    c.ColumnValueForInboundMessage = newValue;
+                    c.ColumnValueForInboundMessage = MessageExecutor.ConvertFromXMLFormat(FieldValue);
                     return;
                 }
             }
