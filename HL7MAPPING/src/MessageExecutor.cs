@@ -673,19 +673,19 @@ namespace HL7MAPPING
                     {
                         if (rep.Length >= ent.Repetition)
                         {
-                            string[] tmp = rep[ent.Repetition - 1].Split('^');
-                            if (tmp.Length >= ent.Component)
+                            string[] repComp = rep[ent.Repetition - 1].Split('^');
+                            if (repComp.Length >= ent.Component)
                             {
                                 if (ent.SubComponent < 1)
 
                                     newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField,
-                                        tmp[ent.Component - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
+                                        repComp[ent.Component - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
                                 else
                                 {
-                                    string[] tmp2 = tmp[ent.Component - 1].Split('&');
-                                    if (tmp2.Length >= ent.SubComponent)
+                                    string[] subComp = repComp[ent.Component - 1].Split('&');
+                                    if (subComp.Length >= ent.SubComponent)
                                         newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField,
-                                            tmp2[ent.SubComponent - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
+                                            subComp[ent.SubComponent - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
                                 }
                             }
                         }
@@ -699,9 +699,9 @@ namespace HL7MAPPING
                             newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField, comp[ent.Component - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
                         else
                         {
-                            string[] tmp2 = comp[ent.Component - 1].Split('&');
-                            if (tmp2.Length >= ent.SubComponent)
-                                newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField, tmp2[ent.SubComponent - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
+                            string[] subComp = comp[ent.Component - 1].Split('&');
+                            if (subComp.Length >= ent.SubComponent)
+                                newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField, subComp[ent.SubComponent - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
                         }
                     }
                 }
