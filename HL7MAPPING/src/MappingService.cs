@@ -112,16 +112,16 @@ namespace HL7MAPPING
 
         public void SetFieldValue(string FieldName, string FieldValue, RulesDirection dir, bool DayBeforeMonth, bool ConvertXML)
         {
-            string tmp_value = "";
+            string value = "";
 
             foreach (ProceedTableColumn c in _proceededClmns)
             {
                 if (c.ColumnInfo.ColumnName.ToUpper() == FieldName.ToUpper())
                 {
                     if (ConvertXML)
-                        tmp_value = MessageExecutor.ConvertFromXMLFormat(FieldValue);
+                        value = MessageExecutor.ConvertFromXMLFormat(FieldValue);
                     else
-                        tmp_value = FieldValue;
+                        value = FieldValue;
 
                     //needs to handle each direction separately to conform with format to SQL and from SQL
                     string type = c.ColumnInfo.ColumnType.ToLower();
@@ -130,9 +130,9 @@ namespace HL7MAPPING
                     if ((type == "datetime" || type == "smalldatetime" || type == "date" || type == "time"))
                     {
                         if (dir == RulesDirection.Inbound)
-                            tmp_value = FormatInboundDate(tmp_value);
+                            value = FormatInboundDate(value);
                         else
-                            tmp_value = FormatOutboundDate(tmp_value, DayBeforeMonth, type);
+                            value = FormatOutboundDate(value, DayBeforeMonth, type);
                     }
 
                     // Inbound writes go to the value used for inserts, outbound writes go to the
@@ -140,11 +140,11 @@ namespace HL7MAPPING
                     // other.
                     if (dir == RulesDirection.Inbound)
                     {
-                        c.ColumnValueForInboundMessage = tmp_value;
+                        c.ColumnValueForInboundMessage = value;
                     }
                     else
                     {
-                        c.ColumnValue = tmp_value;
+                        c.ColumnValue = value;
                     }
 
                     return;
