@@ -1116,13 +1116,13 @@ namespace HL7MAPPING
         /// <param name="node">Children node</param>
         private void SetUsedAttributeToParentChain(XmlDocument msgXML, XmlNode node)
         {
-            XmlNode tmpNode = node.ParentNode;
-            while (tmpNode != null)
+            XmlNode ancestor = node.ParentNode;
+            while (ancestor != null)
             {
-                if (tmpNode.NodeType != XmlNodeType.Element || tmpNode.Attributes["used"] != null)
+                if (ancestor.NodeType != XmlNodeType.Element || ancestor.Attributes["used"] != null)
                     break;
-                AddAttribute(msgXML, "used", @"true", tmpNode);
-                tmpNode = tmpNode.ParentNode;
+                AddAttribute(msgXML, "used", @"true", ancestor);
+                ancestor = ancestor.ParentNode;
             }
         }
 
