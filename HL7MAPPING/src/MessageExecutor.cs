@@ -732,16 +732,16 @@ namespace HL7MAPPING
                 prTbl.ProceededRows.Add(new ProceedTableRow(tableEntry.ColumnsList));
                 if (prTbl.TableInfo.FKList.Count > 0)
                 {
-                    ProceedTable PrTmp = null;
+                    ProceedTable parentTable = null;
                     int CurPK = 0;
                     foreach (ForeignKey FK in prTbl.TableInfo.FKList)
                     {
-                        PrTmp = FindTableInProceedList(FK.ParentTableName);
-                        if (PrTmp != null)
+                        parentTable = FindTableInProceedList(FK.ParentTableName);
+                        if (parentTable != null)
                         {
-                            PrTmp.ToProceed = true;
-                            if (PrTmp.ProceededRows.Count > 0)
-                                CurPK = PrTmp.ProceededRows.Count - 1;
+                            parentTable.ToProceed = true;
+                            if (parentTable.ProceededRows.Count > 0)
+                                CurPK = parentTable.ProceededRows.Count - 1;
                             else
                                 CurPK = 0;
                             // The FK field gets "*" plus the index of the parent's last row. For
