@@ -733,7 +733,7 @@ namespace HL7MAPPING
                 if (prTbl.TableInfo.FKList.Count > 0)
                 {
                     ProceedTable parentTable = null;
-                    int CurPK = 0;
+                    int parentRowNum = 0;
                     foreach (ForeignKey FK in prTbl.TableInfo.FKList)
                     {
                         parentTable = FindTableInProceedList(FK.ParentTableName);
@@ -741,16 +741,16 @@ namespace HL7MAPPING
                         {
                             parentTable.ToProceed = true;
                             if (parentTable.ProceededRows.Count > 0)
-                                CurPK = parentTable.ProceededRows.Count - 1;
+                                parentRowNum = parentTable.ProceededRows.Count - 1;
                             else
-                                CurPK = 0;
+                                parentRowNum = 0;
                             // The FK field gets "*" plus the index of the parent's last row. For
                             // example, if the parent holds 3 rows the FK becomes "*2".
                             // ProceedMessage later turns this into the parent's real key. The
                             // parent is marked ToProceed so it is inserted even if none of its own
                             // fields came from the message.
                             prTbl.ProceededRows[prTbl.ProceededRows.Count - 1].
-                                SetFieldValue(FK.FK_field, "*" + CurPK);
+                                SetFieldValue(FK.FK_field, "*" + parentRowNum);
                         }
                     }
                 }
