@@ -826,10 +826,10 @@ namespace HL7MAPPING
                     return true;
                 else if (nType == NodeType.Segment) //It is segment
                 {
-                    ProceedTable TmpProceededTable = FindTableInProceedList(rule.TableName);
+                    ProceedTable segmentTable = FindTableInProceedList(rule.TableName);
                     foreach (XmlNode child in nod.ChildNodes)
                     {
-                        if (!ExecuteNodeFromMessageXML(DocElName, XPath, child, TmpProceededTable, messText, EvType, ref ErrInfo))
+                        if (!ExecuteNodeFromMessageXML(DocElName, XPath, child, segmentTable, messText, EvType, ref ErrInfo))
                             return false;
                     }
                 }
