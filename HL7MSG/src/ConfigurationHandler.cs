@@ -635,8 +635,7 @@ namespace HL7MSG
                     string ch = char.ConvertFromUtf32(decValue);
                     // The cast keeps only the low 16 bits of the value, so a code above 0xFFFF
                     // does not give its surrogate pair.
-                    char uppercaseAlphabetLetter = (char)decValue;
-                    Ret += uppercaseAlphabetLetter;
+                    Ret += (char)decValue;
                 }
             }
             return Ret;
