@@ -123,10 +123,10 @@ namespace HL7MSG
             X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
             store.Open(OpenFlags.ReadOnly);
 
-            X509Certificate2Enumerator num = store.Certificates.GetEnumerator();
-            while (num.MoveNext())
+            X509Certificate2Enumerator certEnum = store.Certificates.GetEnumerator();
+            while (certEnum.MoveNext())
             {
-                X509Certificate current = num.Current;
+                X509Certificate current = certEnum.Current;
                 if (current.Issuer != null)
                 {
                     m_certLst.Add(current.Issuer);
