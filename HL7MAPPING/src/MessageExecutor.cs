@@ -574,7 +574,6 @@ namespace HL7MAPPING
             //Proceed tables are used to find on XML proceed tables start from upper parent but if we use message from db - we should save data in reverse order
             if (_ProceedTables == null || _msgRules == null || _msgRules.UsedTables == null)
                 return false;
-            ProceedTable newTable = null;
             bool allParentsAreIn = false;
             // This works as a topological sort. On each pass, a table is added only when every
             // parent that also appears in UsedTables is already in the list. Parents that are not
@@ -599,8 +598,7 @@ namespace HL7MAPPING
                     if ((allParentsAreIn || noneAdded) && FindTableInProceedList(te.TableName) == null)
                     {
                         noneAdded = false;
-                        newTable = new ProceedTable(te, FromOutbound);
-                        _ProceedTables.Add(newTable);
+                        _ProceedTables.Add(new ProceedTable(te, FromOutbound));
                         // The break stops the pass as soon as the last table is added, so the
                         // while condition ends the loop without scanning the remaining entries.
                         if (_ProceedTables.Count == _msgRules.UsedTables.Count)
