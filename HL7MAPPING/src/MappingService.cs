@@ -39,12 +39,9 @@ namespace HL7MAPPING
         {            
             _proceededClmns = new List<ProceedTableColumn>();
 
-            ProceedTableColumn ptc = null;
-
             foreach (TableColumn tc in Clmns)
             {
-                ptc = new ProceedTableColumn(tc);
-                _proceededClmns.Add(ptc);
+                _proceededClmns.Add(new ProceedTableColumn(tc));
             }
         }
 
@@ -103,31 +100,28 @@ namespace HL7MAPPING
 
         public void SetFieldValue(string FieldName, string FieldValue)
         {
-            string newValue = "";
-
             foreach (ProceedTableColumn c in _proceededClmns)
             {
                 if (c.ColumnInfo.ColumnName.ToUpper() == FieldName.ToUpper())
                 {
-                    newValue = MessageExecutor.ConvertFromXMLFormat(FieldValue);
-                    c.ColumnValueForInboundMessage = newValue;
+                    c.ColumnValueForInboundMessage = MessageExecutor.ConvertFromXMLFormat(FieldValue);
                     return;
                 }
             }
         }        
 
-        public void SetFieldValue(string FieldName, string FieldValue, RulesDirection dir, bool MonthBeforeDay, bool ConvertXML)
+        public void SetFieldValue(string FieldName, string FieldValue, RulesDirection dir, bool DayBeforeMonth, bool ConvertXML)
         {
-            string tmp_value = "";
+            string value = "";
 
             foreach (ProceedTableColumn c in _proceededClmns)
             {
                 if (c.ColumnInfo.ColumnName.ToUpper() == FieldName.ToUpper())
                 {
                     if (ConvertXML)
-                        tmp_value = MessageExecutor.ConvertFromXMLFormat(FieldValue);
+                        value = MessageExecutor.ConvertFromXMLFormat(FieldValue);
                     else
-                        tmp_value = FieldValue;
+                        value = FieldValue;
 
                     //needs to handle each direction separately to conform with format to SQL and from SQL
                     string type = c.ColumnInfo.ColumnType.ToLower();
@@ -136,9 +130,9 @@ namespace HL7MAPPING
                     if ((type == "datetime" || type == "smalldatetime" || type == "date" || type == "time"))
                     {
                         if (dir == RulesDirection.Inbound)
-                            tmp_value = FormatInboundDate(tmp_value);
+                            value = FormatInboundDate(value);
                         else
-                            tmp_value = FormatOutboundDate(tmp_value, MonthBeforeDay, type);
+                            value = FormatOutboundDate(value, DayBeforeMonth, type);
                     }
 
                     // Inbound writes go to the value used for inserts, outbound writes go to the
@@ -146,11 +140,11 @@ namespace HL7MAPPING
                     // other.
                     if (dir == RulesDirection.Inbound)
                     {
-                        c.ColumnValueForInboundMessage = tmp_value;
+                        c.ColumnValueForInboundMessage = value;
                     }
                     else
                     {
-                        c.ColumnValue = tmp_value;
+                        c.ColumnValue = value;
                     }
 
                     return;
@@ -181,12 +175,12 @@ namespace HL7MAPPING
             {
                 //this format is result of formatting date time in query builder
                 //to format date for insert query
-                DateTime gender = DateTime.ParseExact(MsgDate, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
+                DateTime date = DateTime.ParseExact(MsgDate, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
 
                 // Only day, month, year, hour and minute are passed; with the yyyyMMdd format hour
                 // and minute are always 0.
-                return DBService.BuildDateToSQLFromValues(gender.Day.ToString(), gender.Month.ToString(), gender.Year.ToString(),
-                        gender.Hour.ToString(), gender.Minute.ToString(), "");
+                return DBService.BuildDateToSQLFromValues(date.Day.ToString(), date.Month.ToString(), date.Year.ToString(),
+                        date.Hour.ToString(), date.Minute.ToString(), "");
 
             }
             catch { }
@@ -243,7 +237,7 @@ namespace HL7MAPPING
                 MsgDate.Substring(8, 2), MsgDate.Substring(10, 2), "");
         }
 
-        private string FormatOutboundDate(string MsgDate, bool MonthBeforeDay, string fType)
+        private string FormatOutboundDate(string MsgDate, bool DayBeforeMonth, string fType)
         {
             if (MsgDate == "")
                 return "";

@@ -574,7 +574,6 @@ namespace HL7MAPPING
             //Proceed tables are used to find on XML proceed tables start from upper parent but if we use message from db - we should save data in reverse order
             if (_ProceedTables == null || _msgRules == null || _msgRules.UsedTables == null)
                 return false;
-            ProceedTable newTable = null;
             bool allParentsAreIn = false;
             // This works as a topological sort. On each pass, a table is added only when every
             // parent that also appears in UsedTables is already in the list. Parents that are not
@@ -599,8 +598,7 @@ namespace HL7MAPPING
                     if ((allParentsAreIn || noneAdded) && FindTableInProceedList(te.TableName) == null)
                     {
                         noneAdded = false;
-                        newTable = new ProceedTable(te, FromOutbound);
-                        _ProceedTables.Add(newTable);
+                        _ProceedTables.Add(new ProceedTable(te, FromOutbound));
                         // The break stops the pass as soon as the last table is added, so the
                         // while condition ends the loop without scanning the remaining entries.
                         if (_ProceedTables.Count == _msgRules.UsedTables.Count)
@@ -673,19 +671,19 @@ namespace HL7MAPPING
                     {
                         if (rep.Length >= ent.Repetition)
                         {
-                            string[] tmp = rep[ent.Repetition - 1].Split('^');
-                            if (tmp.Length >= ent.Component)
+                            string[] repComp = rep[ent.Repetition - 1].Split('^');
+                            if (repComp.Length >= ent.Component)
                             {
                                 if (ent.SubComponent < 1)
 
                                     newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField,
-                                        tmp[ent.Component - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
+                                        repComp[ent.Component - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
                                 else
                                 {
-                                    string[] tmp2 = tmp[ent.Component - 1].Split('&');
-                                    if (tmp2.Length >= ent.SubComponent)
+                                    string[] subComp = repComp[ent.Component - 1].Split('&');
+                                    if (subComp.Length >= ent.SubComponent)
                                         newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField,
-                                            tmp2[ent.SubComponent - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
+                                            subComp[ent.SubComponent - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
                                 }
                             }
                         }
@@ -699,9 +697,9 @@ namespace HL7MAPPING
                             newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField, comp[ent.Component - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
                         else
                         {
-                            string[] tmp2 = comp[ent.Component - 1].Split('&');
-                            if (tmp2.Length >= ent.SubComponent)
-                                newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField, tmp2[ent.SubComponent - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
+                            string[] subComp = comp[ent.Component - 1].Split('&');
+                            if (subComp.Length >= ent.SubComponent)
+                                newPrTbl.ProceededRows[newPrTbl.ProceededRows.Count - 1].SetFieldValue(ent.TableField, subComp[ent.SubComponent - 1], RulesDirection.Inbound, _DayBeforeMonth, true);
                         }
                     }
                 }
@@ -732,25 +730,25 @@ namespace HL7MAPPING
                 prTbl.ProceededRows.Add(new ProceedTableRow(tableEntry.ColumnsList));
                 if (prTbl.TableInfo.FKList.Count > 0)
                 {
-                    ProceedTable PrTmp = null;
-                    int CurPK = 0;
+                    ProceedTable parentTable = null;
+                    int parentRowNum = 0;
                     foreach (ForeignKey FK in prTbl.TableInfo.FKList)
                     {
-                        PrTmp = FindTableInProceedList(FK.ParentTableName);
-                        if (PrTmp != null)
+                        parentTable = FindTableInProceedList(FK.ParentTableName);
+                        if (parentTable != null)
                         {
-                            PrTmp.ToProceed = true;
-                            if (PrTmp.ProceededRows.Count > 0)
-                                CurPK = PrTmp.ProceededRows.Count - 1;
+                            parentTable.ToProceed = true;
+                            if (parentTable.ProceededRows.Count > 0)
+                                parentRowNum = parentTable.ProceededRows.Count - 1;
                             else
-                                CurPK = 0;
+                                parentRowNum = 0;
                             // The FK field gets "*" plus the index of the parent's last row. For
                             // example, if the parent holds 3 rows the FK becomes "*2".
                             // ProceedMessage later turns this into the parent's real key. The
                             // parent is marked ToProceed so it is inserted even if none of its own
                             // fields came from the message.
                             prTbl.ProceededRows[prTbl.ProceededRows.Count - 1].
-                                SetFieldValue(FK.FK_field, "*" + CurPK);
+                                SetFieldValue(FK.FK_field, "*" + parentRowNum);
                         }
                     }
                 }
@@ -826,10 +824,10 @@ namespace HL7MAPPING
                     return true;
                 else if (nType == NodeType.Segment) //It is segment
                 {
-                    ProceedTable TmpProceededTable = FindTableInProceedList(rule.TableName);
+                    ProceedTable segmentTable = FindTableInProceedList(rule.TableName);
                     foreach (XmlNode child in nod.ChildNodes)
                     {
-                        if (!ExecuteNodeFromMessageXML(DocElName, XPath, child, TmpProceededTable, messText, EvType, ref ErrInfo))
+                        if (!ExecuteNodeFromMessageXML(DocElName, XPath, child, segmentTable, messText, EvType, ref ErrInfo))
                             return false;
                     }
                 }
@@ -1000,12 +998,12 @@ namespace HL7MAPPING
 
         private bool FillProceedTableValuesFromDataRowsSet(ProceedTable te, string TblName, string WhereField, string WhereValue, ref HL7ToDBErrorInfo ErrInfo)
         {
-            string newPatient = "";
-            // newPatient receives the text that is reported when no row set is returned.
-            DataRowCollection rSet = DBService.GetDataRowsSet(TblName, WhereField, WhereValue, ref newPatient);
+            string errMess = "";
+            // errMess receives the text that is reported when no row set is returned.
+            DataRowCollection rSet = DBService.GetDataRowsSet(TblName, WhereField, WhereValue, ref errMess);
             if (rSet == null)
             {
-                ErrInfo.ErrorToDisplay += newPatient + " From " + TblName + " where " + WhereField + "=" + WhereValue;
+                ErrInfo.ErrorToDisplay += errMess + " From " + TblName + " where " + WhereField + "=" + WhereValue;
                 return false;
             }
             ProceedTableRow tr = null;
@@ -1019,26 +1017,26 @@ namespace HL7MAPPING
                     // an empty row is created, values are to be taken from DB
                     if (Curval != "" && Curval != "''" && !Curval.Contains("*"))
                     {
-                        string firstColName = "";
-                        int FKIdx = -1;
+                        string identityValue = "";
+                        int identityIdx = -1;
                         for (int i = 0; i < tr.ProceededColumns.Count; i++)
                         {
                             if (tr.ProceededColumns[i].ColumnInfo.IsIdentity)
                             {
-                                FKIdx = i;
+                                identityIdx = i;
                                 break;
                             }
                         }
                         bool rowExists = false;
-                        if (FKIdx != -1)
+                        if (identityIdx != -1)
                         {
-                            // row[FKIdx] reads the data row by ordinal position. This relies on
+                            // row[identityIdx] reads the data row by ordinal position. This relies on
                             // the query returning columns in the same order as the ColumnsList
                             // used to build ProceededColumns.
-                            firstColName = row[FKIdx].ToString();
+                            identityValue = row[identityIdx].ToString();
                             foreach (ProceedTableRow ptr in te.ProceededRows)
                             {
-                                if (ptr.ProceededColumns[FKIdx].ColumnValue == firstColName)
+                                if (ptr.ProceededColumns[identityIdx].ColumnValue == identityValue)
                                 {
                                     rowExists = true;
                                     tr = ptr;
@@ -1116,13 +1114,13 @@ namespace HL7MAPPING
         /// <param name="node">Children node</param>
         private void SetUsedAttributeToParentChain(XmlDocument msgXML, XmlNode node)
         {
-            XmlNode tmpNode = node.ParentNode;
-            while (tmpNode != null)
+            XmlNode ancestor = node.ParentNode;
+            while (ancestor != null)
             {
-                if (tmpNode.NodeType != XmlNodeType.Element || tmpNode.Attributes["used"] != null)
+                if (ancestor.NodeType != XmlNodeType.Element || ancestor.Attributes["used"] != null)
                     break;
-                AddAttribute(msgXML, "used", @"true", tmpNode);
-                tmpNode = tmpNode.ParentNode;
+                AddAttribute(msgXML, "used", @"true", ancestor);
+                ancestor = ancestor.ParentNode;
             }
         }
 
