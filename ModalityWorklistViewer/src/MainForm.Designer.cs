@@ -51,7 +51,7 @@ namespace ModalityWorklistViewer
             this.btnInsert = new CommonControls.HL7IconButton();
             this.btnDuplicate = new CommonControls.HL7IconButton();
             this.btnDelete = new CommonControls.HL7IconButton();
-            this.btnExportExcel = new CommonControls.HL7IconButton();
+            this.btnImportCsv = new CommonControls.HL7IconButton();
             this.dgvPatients = new CommonControls.HL7Grid();
             this.pnlAdvancedPatients = new System.Windows.Forms.Panel();
             this.pnlAdvOptionsPatients = new System.Windows.Forms.Panel();
@@ -499,7 +499,7 @@ namespace ModalityWorklistViewer
             this.pnlMWLPages.Controls.Add(this.btnInsert);
             this.pnlMWLPages.Controls.Add(this.btnDuplicate);
             this.pnlMWLPages.Controls.Add(this.btnDelete);
-            this.pnlMWLPages.Controls.Add(this.btnExportExcel);
+            this.pnlMWLPages.Controls.Add(this.btnImportCsv);
             this.pnlMWLPages.Size = new System.Drawing.Size(1173, 40);
             this.pnlMWLPages.Name = "pnlMWLPages";
             this.pnlMWLPages.Dock = System.Windows.Forms.DockStyle.Bottom;
@@ -555,13 +555,13 @@ namespace ModalityWorklistViewer
             this.btnDelete.Text = "Delete";
             this.btnDelete.Click += new System.EventHandler(this.btnDelete_Click);
             //
-            // btnExportExcel
+            // btnImportCsv
             //
-            this.btnExportExcel.Location = new System.Drawing.Point(296, 6);
-            this.btnExportExcel.Size = new System.Drawing.Size(110, 28);
-            this.btnExportExcel.Name = "btnExportExcel";
-            this.btnExportExcel.Text = "Import CSV...";
-            this.btnExportExcel.Click += new System.EventHandler(this.btnExportExcel_Click);
+            this.btnImportCsv.Location = new System.Drawing.Point(296, 6);
+            this.btnImportCsv.Size = new System.Drawing.Size(110, 28);
+            this.btnImportCsv.Name = "btnImportCsv";
+            this.btnImportCsv.Text = "Import CSV...";
+            this.btnImportCsv.Click += new System.EventHandler(this.btnImportCsv_Click);
             //
             // dgvPatients
             //

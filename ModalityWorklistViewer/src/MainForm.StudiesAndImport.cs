@@ -298,7 +298,7 @@ namespace ModalityWorklistViewer
             }
         }
 
-        private void btnExportExcel_Click(object sender, EventArgs e)
+        private void btnImportCsv_Click(object sender, EventArgs e)
         {
             if (ofd.ShowDialog() == DialogResult.OK)
             {

@@ -192,7 +192,7 @@ namespace ModalityWorklistViewer
         private SaveFileDialog sfdZip;
         private HL7IconButton btnRestoreConfiguration;
         private OpenFileDialog ofdZip;
-        private HL7IconButton btnExportExcel;
+        private HL7IconButton btnImportCsv;
         private OpenFileDialog ofd;
 
         private bool _PatientsFirstTime = true;

@@ -335,7 +335,7 @@ public class WorklistTests : IDisposable
             WithWindow(form =>
             {
                 Find<HL7ComboBox>(form, "cbStatus").SelectedItem = "EVERYTHING";
-                List<string> seen = Answering(() => Click(form, "btnExportExcel"), ChooseFile(form, "ofd", csv));
+                List<string> seen = Answering(() => Click(form, "btnImportCsv"), ChooseFile(form, "ofd", csv));
                 Assert.Equal(": Invalid file structure (columns amount) in row\r\nonly,three,fields", seen[1]);
                 Assert.Equal(": 2 rows were imported", seen[2]);
                 List<MWLEntry> entries = Rows<MWLEntry>(Find<HL7Grid>(form, "dgvMain"));
