@@ -477,7 +477,7 @@ namespace ModalityWorklistViewer
 
             DCXUID rzdcx_UID_Create = new DCXUID();
 
-            string InstitutionCode = rzdcx_UID_Create.CreateUID(UID_TYPE.UID_TYPE_STUDY);
+            string StudyInstanceUID = rzdcx_UID_Create.CreateUID(UID_TYPE.UID_TYPE_STUDY);
             Random r = _AccNoRandom;
             // Random.Next excludes its upper bound. This joins a 7 to 9 digit number with a 6
             // digit number, giving a 13 to 15 digit accession number.
@@ -499,13 +499,13 @@ namespace ModalityWorklistViewer
             string ReferringPhysicianName = "";
             string RequestingPhysician = "";
 
-            string ProcedureCode = "";
+            string ProcedureDescription = "";
 
             string Modality = "";
             string ScheduledStationAETitle = "";
 
             string PerformingPhysician = "";
-            string CurrentState = "";
+            string StepDescription = "";
 
             string wt = "";
             string sz = "";
@@ -542,7 +542,7 @@ namespace ModalityWorklistViewer
                         }
                         break;
                     case "requestedproceduredescription":
-                        ProcedureCode = sep[i];
+                        ProcedureDescription = sep[i];
                         break;
                     case "modality":
                         Modality = sep[i];
@@ -592,7 +592,7 @@ namespace ModalityWorklistViewer
                         PerformingPhysician = sep[i];
                         break;
                     case "scheduledprocedurestepdescription":
-                        CurrentState = sep[i];
+                        StepDescription = sep[i];
                         break;
                     default:
                         break;
@@ -692,8 +692,8 @@ namespace ModalityWorklistViewer
             string ErrMess=string.Empty;
 
             MWLEntry mwlEntry = new MWLEntry( buildPatientName(FirstName, LastName), PatientID, TelNo, Address, AccNo, birthDateTime, Gender,
-                                              RequestingService, ReferringPhysicianName, RequestingPhysician, InstitutionCode, ProcedureCode,
-                                              Modality, ScheduledStationAETitle, consultDateTime, PerformingPhysician, CurrentState, weight, size);
+                                              RequestingService, ReferringPhysicianName, RequestingPhysician, StudyInstanceUID, ProcedureDescription,
+                                              Modality, ScheduledStationAETitle, consultDateTime, PerformingPhysician, StepDescription, weight, size);
 
             if (!_Browser_DAL.InsertNewMWLRows(mwlEntry, false, ref ErrMess))
             {
