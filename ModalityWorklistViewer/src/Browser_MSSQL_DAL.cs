@@ -33,8 +33,8 @@ namespace ModalityWorklistViewer
 
         public override void UpdateDBWithNewObjects(string SQLText)
         {
-            SqlCommand comwl = new SqlCommand(SQLText, SQLDataLayer.OpenSQLConnection(_ConnStr));
-            comwl.ExecuteNonQuery();
+            SqlCommand command = new SqlCommand(SQLText, SQLDataLayer.OpenSQLConnection(_ConnStr));
+            command.ExecuteNonQuery();
         }
 
         public override bool InsertNewMWLRows(MWLEntry newEntry, bool IsDuplicate, ref string ErrMess)
@@ -271,9 +271,9 @@ namespace ModalityWorklistViewer
 
         protected override string BuildDateToSQL(DateTime dt)
         {
-            string timestra = dt.Day.ToString() + "/" + dt.Month.ToString() + "/" + dt.Year.ToString() +" "+ dt.Hour.ToString()+":"+dt.Minute; 
-            timestra = "convert(DATETIME,'" + timestra + "',103)";
-            return timestra;
+            string datetime = dt.Day.ToString() + "/" + dt.Month.ToString() + "/" + dt.Year.ToString() +" "+ dt.Hour.ToString()+":"+dt.Minute; 
+            datetime = "convert(DATETIME,'" + datetime + "',103)";
+            return datetime;
         }
 
         public override List<string> GetProcedureDescriptions()
@@ -310,63 +310,63 @@ namespace ModalityWorklistViewer
             sb.AppendLine("pps_start_datetime, pps_end_datetime, performed_station_ae_title, pps_status, ");
             sb.AppendLine("pps_desc");
             sb.AppendLine("FROM WORKLIST_VIEW");
-            string wheu = string.Empty;
+            string where = string.Empty;
             if (searchParams.InternalId != string.Empty)
             {
-                wheu = "(patId = '" + searchParams.InternalId.Replace("'", "''") + "')";
+                where = "(patId = '" + searchParams.InternalId.Replace("'", "''") + "')";
             }
             if (searchParams.AccessionNumber != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(accession_number LIKE '%" + searchParams.AccessionNumber.Replace("'", "''") + "%')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(accession_number LIKE '%" + searchParams.AccessionNumber.Replace("'", "''") + "%')";
             }
             if (searchParams.PatientName != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(patient_name LIKE '%" + searchParams.PatientName.Replace("'", "''") + "%')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(patient_name LIKE '%" + searchParams.PatientName.Replace("'", "''") + "%')";
             }
             if (searchParams.PatientId != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(patient_id LIKE '%" + searchParams.PatientId.Replace("'", "''") + "%')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(patient_id LIKE '%" + searchParams.PatientId.Replace("'", "''") + "%')";
             }
             if (searchParams.ScheduledStationAETitle != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(scheduled_station_ae_title LIKE '%" + searchParams.ScheduledStationAETitle.Replace("'", "''") + "%')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(scheduled_station_ae_title LIKE '%" + searchParams.ScheduledStationAETitle.Replace("'", "''") + "%')";
             }
             if (searchParams.RequestedProcedureDescription != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(req_proc_desc LIKE '%" + searchParams.RequestedProcedureDescription.Replace("'", "''") + "%')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(req_proc_desc LIKE '%" + searchParams.RequestedProcedureDescription.Replace("'", "''") + "%')";
             }
             if (searchParams.Modality != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(modality = '" + searchParams.Modality.Replace("'", "''") + "')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(modality = '" + searchParams.Modality.Replace("'", "''") + "')";
             }
             if (searchParams.status != string.Empty && searchParams.status != "EVERYTHING")
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                if (searchParams.status == "AWAITING") wheu = wheu + "(pps_status IS NULL)";
-                else wheu = wheu + "(pps_status = '" + searchParams.status.Replace("'", "''") + "')";
+                if (where != string.Empty) where = where + " AND ";
+                if (searchParams.status == "AWAITING") where = where + "(pps_status IS NULL)";
+                else where = where + "(pps_status = '" + searchParams.status.Replace("'", "''") + "')";
             }
             if (searchParams.IsFromDate || searchParams.IsToDate)
             {
                 if (searchParams.IsFromDate)
                 {
-                    if (wheu != string.Empty) wheu = wheu + " AND ";
-                    wheu = wheu + "(start_date_time >= '" + searchParams.FromDate.ToString("dd/MM/yyyy 00:00:00") + "')";
+                    if (where != string.Empty) where = where + " AND ";
+                    where = where + "(start_date_time >= '" + searchParams.FromDate.ToString("dd/MM/yyyy 00:00:00") + "')";
                 }
                 if (searchParams.IsToDate)
                 {
-                    if (wheu != string.Empty) wheu = wheu + " AND ";
-                    wheu = wheu + "(start_date_time <= '" + searchParams.ToDate.ToString("dd/MM/yyyy 23:59:00") + "')";
+                    if (where != string.Empty) where = where + " AND ";
+                    where = where + "(start_date_time <= '" + searchParams.ToDate.ToString("dd/MM/yyyy 23:59:00") + "')";
                 }
             }
             else if (searchParams.Period != SearchPeriod.None)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
+                if (where != string.Empty) where = where + " AND ";
                 Int32 DaysBack = 0;
                 switch (searchParams.Period)
                 {
@@ -382,10 +382,10 @@ namespace ModalityWorklistViewer
                 }
                 DateTime toDay = DateTime.Now;
                 DateTime fromDay = toDay.AddDays(-DaysBack);
-                wheu = wheu + "(start_date_time <= '" + toDay.ToString("dd/MM/yyyy 23:59:00") + "')";
-                wheu = wheu + "AND (start_date_time >= '" + fromDay.ToString("dd/MM/yyyy 00:00:00") + "')";
+                where = where + "(start_date_time <= '" + toDay.ToString("dd/MM/yyyy 23:59:00") + "')";
+                where = where + "AND (start_date_time >= '" + fromDay.ToString("dd/MM/yyyy 00:00:00") + "')";
             }
-            if (wheu != string.Empty) sb.AppendLine("WHERE " + wheu + " ");
+            if (where != string.Empty) sb.AppendLine("WHERE " + where + " ");
             sb.AppendLine("ORDER BY patient_name");
             return new MWLList(SQLDataLayer.GetTable("MWL", sb.ToString()));
         }
@@ -397,50 +397,50 @@ namespace ModalityWorklistViewer
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("SET DATEFORMAT dmy ");
             sb.AppendLine("SELECT * FROM CFIND_STUDY_VIEW");
-            string wheu = string.Empty;
+            string where = string.Empty;
             if (searchParams.AccessionNumber != string.Empty)
             {
-                wheu = "(accession_number LIKE '%" + searchParams.AccessionNumber.Replace("'", "''") + "%')";
+                where = "(accession_number LIKE '%" + searchParams.AccessionNumber.Replace("'", "''") + "%')";
             }
             if (searchParams.PatientName != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(PatientName LIKE '%" + searchParams.PatientName.Replace("'", "''") + "%')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(PatientName LIKE '%" + searchParams.PatientName.Replace("'", "''") + "%')";
             }
             if (searchParams.PatientId != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(PatientID LIKE '%" + searchParams.PatientId.Replace("'", "''") + "%')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(PatientID LIKE '%" + searchParams.PatientId.Replace("'", "''") + "%')";
             }
             if (searchParams.IsPatientBirthDate)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(PatientBirthDate = '" + searchParams.PatientBirthDate.ToString("yyyyMMdd") + "')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(PatientBirthDate = '" + searchParams.PatientBirthDate.ToString("yyyyMMdd") + "')";
             }
             if (searchParams.PatientSex != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(PatientSex = '" + searchParams.PatientSex.Replace("'", "''") + "')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(PatientSex = '" + searchParams.PatientSex.Replace("'", "''") + "')";
             }
             if (searchParams.Modality != string.Empty)
             {
-                if (wheu != string.Empty) wheu = wheu + " AND ";
-                wheu = wheu + "(ModalitiesInStudy LIKE '%" + searchParams.Modality.Replace("'", "''") + "%')";
+                if (where != string.Empty) where = where + " AND ";
+                where = where + "(ModalitiesInStudy LIKE '%" + searchParams.Modality.Replace("'", "''") + "%')";
             }
             if (searchParams.IsFromDate || searchParams.IsToDate)
             {
                 if (searchParams.IsFromDate)
                 {
-                    if (wheu != string.Empty) wheu = wheu + " AND ";
-                    wheu = wheu + "(StudyDate >= '" + searchParams.FromDate.ToString("yyyyMMdd") + "')";
+                    if (where != string.Empty) where = where + " AND ";
+                    where = where + "(StudyDate >= '" + searchParams.FromDate.ToString("yyyyMMdd") + "')";
                 }
                 if (searchParams.IsToDate)
                 {
-                    if (wheu != string.Empty) wheu = wheu + " AND ";
-                    wheu = wheu + "(StudyDate <= '" + searchParams.ToDate.ToString("yyyyMMdd") + "')";
+                    if (where != string.Empty) where = where + " AND ";
+                    where = where + "(StudyDate <= '" + searchParams.ToDate.ToString("yyyyMMdd") + "')";
                 }
             }
-            if (wheu != string.Empty) sb.AppendLine("WHERE " + wheu + " ");
+            if (where != string.Empty) sb.AppendLine("WHERE " + where + " ");
             sb.AppendLine("ORDER BY PatientName");
             return new StudiesList(SQLDataLayer.GetTable("Studies", sb.ToString()));
         }
@@ -450,35 +450,35 @@ namespace ModalityWorklistViewer
             SQLDataLayer.ConnectionString = _ConnStr;
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("SET DATEFORMAT dmy ");
-            string wheu1 = string.Empty;
-            string wheu2 = string.Empty;
+            string where = string.Empty;
+            string where_N = string.Empty;
             if (searchParams.PatientName != string.Empty)
             {
-                wheu1 = wheu1 + "(PatientName LIKE '%" + searchParams.PatientName.Replace("'", "''") + "%')";
-                wheu2 = wheu2 + "(patient_name LIKE '%" + searchParams.PatientName.Replace("'", "''") + "%')";
+                where = where + "(PatientName LIKE '%" + searchParams.PatientName.Replace("'", "''") + "%')";
+                where_N = where_N + "(patient_name LIKE '%" + searchParams.PatientName.Replace("'", "''") + "%')";
             }
             if (searchParams.PatientId != string.Empty)
             {
-                if (wheu1 != string.Empty)
+                if (where != string.Empty)
                 {
-                    wheu1 = wheu1 + " AND ";
-                    wheu2 = wheu2 + " AND ";
+                    where = where + " AND ";
+                    where_N = where_N + " AND ";
                 }
-                wheu1 = wheu1 + "(PatientID LIKE '%" + searchParams.PatientId.Replace("'", "''") + "%')";
-                wheu2 = wheu2 + "(patient_id LIKE '%" + searchParams.PatientId.Replace("'", "''") + "%')";
+                where = where + "(PatientID LIKE '%" + searchParams.PatientId.Replace("'", "''") + "%')";
+                where_N = where_N + "(patient_id LIKE '%" + searchParams.PatientId.Replace("'", "''") + "%')";
             }
             if ((searchParams.PatientOrigin == Origin.All ||
                 searchParams.PatientOrigin == Origin.DICOM_FILES))
             {
                 sb.AppendLine("SELECT *, -1 as PatId, 'DICOM_FILES' as PatientOrigin FROM CFIND_PATIENT_VIEW ");
-                if (wheu1 != string.Empty) sb.AppendLine("WHERE " + wheu1 + " ");
+                if (where != string.Empty) sb.AppendLine("WHERE " + where + " ");
             }
             if ((searchParams.PatientOrigin == Origin.All ||
                 searchParams.PatientOrigin == Origin.N_PATIENT))
             {
                 if (searchParams.PatientOrigin == Origin.All) sb.AppendLine("Union");
                 sb.AppendLine(@" Select patient_name as PatientName, patient_id as PatientID, sex as PatientSex, CAST(FORMAT(birth_date,'yyyyMMdd', 'en-US') AS char(8)) AS PatientBirthDate, id as PatId, 'N_PATIENT' as PatientOrigin From N_PATIENT");
-                if (wheu2 != string.Empty) sb.AppendLine("WHERE " + wheu2 + " ");
+                if (where_N != string.Empty) sb.AppendLine("WHERE " + where_N + " ");
             }
             sb.AppendLine("ORDER BY PatientName,PatientOrigin");
             return new PatientsList(SQLDataLayer.GetTable("Patients", sb.ToString()), searchParams.PatientOrigin == Origin.All);
