@@ -555,8 +555,8 @@ namespace ModalityWorklistViewer
         public override PatientsList GetPatientsList(PatientSearchParemeters searchParams)
         {
             ODBCDataLayer.ConnectionString = _ConnectionSt;
-            StringBuilder getAllStudiesSql = new StringBuilder();
-            getAllStudiesSql.AppendLine("SET DATEFORMAT dmy ");
+            StringBuilder getAllPatientsSql = new StringBuilder();
+            getAllPatientsSql.AppendLine("SET DATEFORMAT dmy ");
             string whereCondition = string.Empty;
             // The same filters are built twice, once with view column names and once with
             // N_PATIENT column names.
@@ -579,23 +579,23 @@ namespace ModalityWorklistViewer
             if(searchParams.PatientOrigin == Origin.All || searchParams.PatientOrigin==Origin.DICOM_FILES)
             {
                 // View rows get PatId -1, since they have no N_PATIENT row.
-                getAllStudiesSql.AppendLine("SELECT *, -1 as PatId, 'DICOM_FILES' as PatientOrigin FROM CFIND_PATIENT_VIEW ");
+                getAllPatientsSql.AppendLine("SELECT *, -1 as PatId, 'DICOM_FILES' as PatientOrigin FROM CFIND_PATIENT_VIEW ");
                 if (whereCondition != string.Empty)
-                    getAllStudiesSql.AppendLine("WHERE " + whereCondition + " ");
+                    getAllPatientsSql.AppendLine("WHERE " + whereCondition + " ");
             }
             if (searchParams.PatientOrigin == Origin.All || searchParams.PatientOrigin == Origin.N_PATIENT)
             {
                 if (searchParams.PatientOrigin == Origin.All)
-                    getAllStudiesSql.AppendLine("Union");
+                    getAllPatientsSql.AppendLine("Union");
                 // The birth date is formatted as yyyyMMdd so it matches the DICOM view's string
                 // format.
-                getAllStudiesSql.AppendLine(" Select patient_name as PatientName, patient_id as PatientID, sex as PatientSex, CAST(FORMAT(birth_date,'yyyyMMdd', 'en-US') AS char(8)) AS PatientBirthDate, id as PatId, 'N_PATIENT' as PatientOrigin From N_PATIENT");
+                getAllPatientsSql.AppendLine(" Select patient_name as PatientName, patient_id as PatientID, sex as PatientSex, CAST(FORMAT(birth_date,'yyyyMMdd', 'en-US') AS char(8)) AS PatientBirthDate, id as PatId, 'N_PATIENT' as PatientOrigin From N_PATIENT");
                 if (whereConditionDB != string.Empty)
-                    getAllStudiesSql.AppendLine("WHERE " + whereConditionDB + " ");
+                    getAllPatientsSql.AppendLine("WHERE " + whereConditionDB + " ");
             }
-            getAllStudiesSql.AppendLine("ORDER BY PatientName,PatientOrigin");
+            getAllPatientsSql.AppendLine("ORDER BY PatientName,PatientOrigin");
             // The second argument is true only when both sources are merged.
-            return new PatientsList(ODBCDataLayer.GetTable("Patients", getAllStudiesSql.ToString()),searchParams.PatientOrigin==Origin.All);
+            return new PatientsList(ODBCDataLayer.GetTable("Patients", getAllPatientsSql.ToString()),searchParams.PatientOrigin==Origin.All);
         }
 
         /// <summary>
