@@ -155,12 +155,12 @@ namespace ModalityWorklistViewer
                 SbQuery.Clear();
                 // Row id of the service request just inserted; it links the requested procedure to
                 // it.
-                String PrmFormInternalId = db.LastInsertRowId.ToString();
+                String ServReqId = db.LastInsertRowId.ToString();
                 SbQuery.AppendLine("INSERT INTO REQUESTED_PROCEDURE ");
                 SbQuery.AppendLine("(study_instance_uid,req_proc_desc,service_request_id) VALUES ");
                 SbQuery.AppendLine("('" + SqlText(newEntry.StudyInstanceUid) + "'," +
                                             "'" + newEntry.ReqProcDesc.Replace("'", "`") + "'," +
-                                                    PrmFormInternalId + ") ");
+                                                    ServReqId + ") ");
                 execute_non_query(SbQuery.ToString(), ref Res, ref ErrMess);
 
                 SbQuery.Clear();
