@@ -144,8 +144,8 @@ namespace ModalityWorklistViewer
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="Studies">All Datarows of a patient, each represents a study</param>
-        public PatientsList(DataTable Studies, bool AllSources)
+        /// <param name="Patients">All Datarows of the patients query, each represents a patient</param>
+        public PatientsList(DataTable Patients, bool AllSources)
         {
             // Rows are processed in table order, and the list keeps that order apart from the
             // replacements below.
@@ -153,7 +153,7 @@ namespace ModalityWorklistViewer
 
             PatientEntry newEntry = null;
             PatientEntry previousEntry = null;
-            foreach (DataRow dr in Studies.Rows)
+            foreach (DataRow dr in Patients.Rows)
             {
                 newEntry = new PatientEntry(dr);
                 // Replacement happens only when all sources are shown and the row comes from the
