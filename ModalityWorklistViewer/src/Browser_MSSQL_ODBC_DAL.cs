@@ -605,8 +605,7 @@ namespace ModalityWorklistViewer
         /// <returns></returns>
         public override DataRow GetPatientById(int PatId)
         {
-            DataRow patDetails = ODBCDataLayer.GetOneDataRow("N_PATIENT", "id", PatId.ToString());
-            return patDetails;
+            return ODBCDataLayer.GetOneDataRow("N_PATIENT", "id", PatId.ToString());
         }
 
         /// <summary>

@@ -236,9 +236,7 @@ namespace ModalityWorklistViewer
             {
                 try
                 {
-                    StorageType storage_type = StorageType.MWL;
-
-                    ConfigStorageHandler.ZipConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, sfdZip.FileName, storage_type);
+                    ConfigStorageHandler.ZipConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, sfdZip.FileName, StorageType.MWL);
                 }
                 catch (Exception ex)
                 {
@@ -281,11 +279,9 @@ namespace ModalityWorklistViewer
             {
                 try
                 {
-                    StorageType storage_type = StorageType.MWL;
-
                     // The application restarts only after a successful restore, so the restored
                     // configuration is loaded at startup.
-                    if (ConfigStorageHandler.RestoreConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, ofdZip.FileName, storage_type))
+                    if (ConfigStorageHandler.RestoreConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, ofdZip.FileName, StorageType.MWL))
                     {
                         Application.Restart();
                     }
@@ -478,10 +474,9 @@ namespace ModalityWorklistViewer
             DCXUID rzdcx_UID_Create = new DCXUID();
 
             string StudyInstanceUID = rzdcx_UID_Create.CreateUID(UID_TYPE.UID_TYPE_STUDY);
-            Random r = _AccNoRandom;
             // Random.Next excludes its upper bound. This joins a 7 to 9 digit number with a 6
             // digit number, giving a 13 to 15 digit accession number.
-            string AccNo = r.Next(1000000, 999999999).ToString() + r.Next(100000, 999999).ToString();
+            string AccNo = _AccNoRandom.Next(1000000, 999999999).ToString() + _AccNoRandom.Next(100000, 999999).ToString();
 
             string FirstName = "";
             string LastName = "";
