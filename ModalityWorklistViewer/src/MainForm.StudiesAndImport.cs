@@ -166,7 +166,7 @@ namespace ModalityWorklistViewer
 
             // Rounds up so a partial page counts. 45 entries at 20 per page gives 3 pages, and 0
             // entries gives 0 pages.
-            _TotalStudiesPageCount = (int)Math.Ceiling((decimal)_AllStudiesEntries.Count / (decimal)_PageStudiesSize);
+            _TotalStudiesPageCount = (int)Math.Ceiling((decimal)_AllStudiesEntries.Count / _PageStudiesSize);
 
             // The paging controls are hidden when everything fits on one page.
             bool vis = (_TotalStudiesPageCount > 1);

@@ -358,7 +358,7 @@ namespace ModalityWorklistViewer
 
         private void btnInsert_Click(object sender, EventArgs e)
         {
-            EditForm oEditForm = new EditForm(_Browser_DAL, (MWLEntry)null, false );
+            EditForm oEditForm = new EditForm(_Browser_DAL, null, false );
             if (oEditForm.ShowDialog() == DialogResult.OK)
             {
                 LoadList();
@@ -762,7 +762,7 @@ namespace ModalityWorklistViewer
 
         private void btnCreatePatient_Click(object sender, EventArgs e)
         {
-            PatientForm oPatientForm = new PatientForm(_Browser_DAL, (PatientEntry)null);
+            PatientForm oPatientForm = new PatientForm(_Browser_DAL, null);
             if (oPatientForm.ShowDialog() == DialogResult.OK)
             {
                 LoadPatientsList();
