@@ -313,7 +313,7 @@ namespace ModalityWorklistViewer
                 StationNameEdit.Text = string.Empty;
 
                 comboBoxModality.SelectedIndex = 0;
-                cbPeriod.SelectedIndex = 0;
+                cbPeriod.SelectedIndex = (int)SearchPeriod.None;
 
                 checkDateFrom.Checked = false;
                 checkDateTo.Checked = false;

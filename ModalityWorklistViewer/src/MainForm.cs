@@ -308,7 +308,7 @@ namespace ModalityWorklistViewer
 
             // Index 1 is the default for both the period and the status, and the clear button
             // restores the period to index 1 as well.
-            cbPeriod.SelectedIndex = 1;
+            cbPeriod.SelectedIndex = (int)SearchPeriod.Today;
             cbStatus.SelectedIndex = 1;
         }
 
@@ -438,7 +438,7 @@ namespace ModalityWorklistViewer
             PatNameEdit.Text = string.Empty;
             StationNameEdit.Text = string.Empty;
             comboBoxModality.SelectedIndex = 0;
-            cbPeriod.SelectedIndex = 1;
+            cbPeriod.SelectedIndex = (int)SearchPeriod.Today;
             checkDateFrom.Checked = false;
             checkDateTo.Checked = false;
             dateStartDate.Value = DateTime.Now;
@@ -472,7 +472,7 @@ namespace ModalityWorklistViewer
             {
                 if (_PatientsFirstTime)
                 {
-                    cbPatientOrigin.SelectedIndex = 1;
+                    cbPatientOrigin.SelectedIndex = (int)Origin.DICOM_FILES;
                     LoadPatientsList();
                     _PatientsFirstTime = false;
                 }
@@ -543,7 +543,7 @@ namespace ModalityWorklistViewer
             }
             else
             {
-                cbPeriod.SelectedIndex = 0;
+                cbPeriod.SelectedIndex = (int)SearchPeriod.None;
             }
 
             try
