@@ -125,7 +125,7 @@ namespace ModalityWorklistViewer
             this.clmReqProcId = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.clmShedStepId = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.clmPatientName = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.clmInternalId = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.clmPatientId = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.clmPatientBirthDate = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.clmPatientSex = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.clmAccessionNumber = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -241,7 +241,7 @@ namespace ModalityWorklistViewer
             this.clmReqProcId,
             this.clmShedStepId,
             this.clmPatientName,
-            this.clmInternalId,
+            this.clmPatientId,
             this.clmPatientBirthDate,
             this.clmPatientSex,
             this.clmAccessionNumber,
@@ -1201,12 +1201,12 @@ namespace ModalityWorklistViewer
             this.clmPatientName.Name = "clmPatientName";
             this.clmPatientName.Width = 150;
             //
-            // clmInternalId
+            // clmPatientId
             //
-            this.clmInternalId.DataPropertyName = "PatientId";
-            this.clmInternalId.HeaderText = "Patient ID";
-            this.clmInternalId.Name = "clmInternalId";
-            this.clmInternalId.Width = 90;
+            this.clmPatientId.DataPropertyName = "PatientId";
+            this.clmPatientId.HeaderText = "Patient ID";
+            this.clmPatientId.Name = "clmPatientId";
+            this.clmPatientId.Width = 90;
             //
             // clmPatientBirthDate
             //

@@ -78,7 +78,7 @@ namespace ModalityWorklistViewer
         private DataGridViewTextBoxColumn clmReqProcId;
         private DataGridViewTextBoxColumn clmShedStepId;
         private DataGridViewTextBoxColumn clmPatientName;
-        private DataGridViewTextBoxColumn clmInternalId;
+        private DataGridViewTextBoxColumn clmPatientId;
         private DataGridViewTextBoxColumn clmPatientBirthDate;
         private DataGridViewTextBoxColumn clmPatientSex;
         private DataGridViewTextBoxColumn clmAccessionNumber;
