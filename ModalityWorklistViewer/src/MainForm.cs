@@ -78,7 +78,7 @@ namespace ModalityWorklistViewer
         private DataGridViewTextBoxColumn clmReqProcId;
         private DataGridViewTextBoxColumn clmShedStepId;
         private DataGridViewTextBoxColumn clmPatientName;
-        private DataGridViewTextBoxColumn clmInternalId;
+        private DataGridViewTextBoxColumn clmPatientId;
         private DataGridViewTextBoxColumn clmPatientBirthDate;
         private DataGridViewTextBoxColumn clmPatientSex;
         private DataGridViewTextBoxColumn clmAccessionNumber;
@@ -192,7 +192,7 @@ namespace ModalityWorklistViewer
         private SaveFileDialog sfdZip;
         private HL7IconButton btnRestoreConfiguration;
         private OpenFileDialog ofdZip;
-        private HL7IconButton btnExportExcel;
+        private HL7IconButton btnImportCsv;
         private OpenFileDialog ofd;
 
         private bool _PatientsFirstTime = true;
@@ -308,7 +308,7 @@ namespace ModalityWorklistViewer
 
             // Index 1 is the default for both the period and the status, and the clear button
             // restores the period to index 1 as well.
-            cbPeriod.SelectedIndex = 1;
+            cbPeriod.SelectedIndex = (int)SearchPeriod.Today;
             cbStatus.SelectedIndex = 1;
         }
 
@@ -358,7 +358,7 @@ namespace ModalityWorklistViewer
 
         private void btnInsert_Click(object sender, EventArgs e)
         {
-            EditForm oEditForm = new EditForm(_Browser_DAL, (MWLEntry)null, false );
+            EditForm oEditForm = new EditForm(_Browser_DAL, null, false );
             if (oEditForm.ShowDialog() == DialogResult.OK)
             {
                 LoadList();
@@ -438,7 +438,7 @@ namespace ModalityWorklistViewer
             PatNameEdit.Text = string.Empty;
             StationNameEdit.Text = string.Empty;
             comboBoxModality.SelectedIndex = 0;
-            cbPeriod.SelectedIndex = 1;
+            cbPeriod.SelectedIndex = (int)SearchPeriod.Today;
             checkDateFrom.Checked = false;
             checkDateTo.Checked = false;
             dateStartDate.Value = DateTime.Now;
@@ -472,7 +472,7 @@ namespace ModalityWorklistViewer
             {
                 if (_PatientsFirstTime)
                 {
-                    cbPatientOrigin.SelectedIndex = 1;
+                    cbPatientOrigin.SelectedIndex = (int)Origin.DICOM_FILES;
                     LoadPatientsList();
                     _PatientsFirstTime = false;
                 }
@@ -543,7 +543,7 @@ namespace ModalityWorklistViewer
             }
             else
             {
-                cbPeriod.SelectedIndex = 0;
+                cbPeriod.SelectedIndex = (int)SearchPeriod.None;
             }
 
             try
@@ -762,7 +762,7 @@ namespace ModalityWorklistViewer
 
         private void btnCreatePatient_Click(object sender, EventArgs e)
         {
-            PatientForm oPatientForm = new PatientForm(_Browser_DAL, (PatientEntry)null);
+            PatientForm oPatientForm = new PatientForm(_Browser_DAL, null);
             if (oPatientForm.ShowDialog() == DialogResult.OK)
             {
                 LoadPatientsList();

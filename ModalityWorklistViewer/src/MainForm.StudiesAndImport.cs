@@ -166,7 +166,7 @@ namespace ModalityWorklistViewer
 
             // Rounds up so a partial page counts. 45 entries at 20 per page gives 3 pages, and 0
             // entries gives 0 pages.
-            _TotalStudiesPageCount = (int)Math.Ceiling((decimal)_AllStudiesEntries.Count / (decimal)_PageStudiesSize);
+            _TotalStudiesPageCount = (int)Math.Ceiling((decimal)_AllStudiesEntries.Count / _PageStudiesSize);
 
             // The paging controls are hidden when everything fits on one page.
             bool vis = (_TotalStudiesPageCount > 1);
@@ -236,9 +236,7 @@ namespace ModalityWorklistViewer
             {
                 try
                 {
-                    StorageType storage_type = StorageType.MWL;
-
-                    ConfigStorageHandler.ZipConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, sfdZip.FileName, storage_type);
+                    ConfigStorageHandler.ZipConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, sfdZip.FileName, StorageType.MWL);
                 }
                 catch (Exception ex)
                 {
@@ -281,11 +279,9 @@ namespace ModalityWorklistViewer
             {
                 try
                 {
-                    StorageType storage_type = StorageType.MWL;
-
                     // The application restarts only after a successful restore, so the restored
                     // configuration is loaded at startup.
-                    if (ConfigStorageHandler.RestoreConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, ofdZip.FileName, storage_type))
+                    if (ConfigStorageHandler.RestoreConfigsAndDefinitions(AppDomain.CurrentDomain.BaseDirectory, ofdZip.FileName, StorageType.MWL))
                     {
                         Application.Restart();
                     }
@@ -298,7 +294,7 @@ namespace ModalityWorklistViewer
             }
         }
 
-        private void btnExportExcel_Click(object sender, EventArgs e)
+        private void btnImportCsv_Click(object sender, EventArgs e)
         {
             if (ofd.ShowDialog() == DialogResult.OK)
             {
@@ -317,7 +313,7 @@ namespace ModalityWorklistViewer
                 StationNameEdit.Text = string.Empty;
 
                 comboBoxModality.SelectedIndex = 0;
-                cbPeriod.SelectedIndex = 0;
+                cbPeriod.SelectedIndex = (int)SearchPeriod.None;
 
                 checkDateFrom.Checked = false;
                 checkDateTo.Checked = false;
@@ -477,11 +473,10 @@ namespace ModalityWorklistViewer
 
             DCXUID rzdcx_UID_Create = new DCXUID();
 
-            string InstitutionCode = rzdcx_UID_Create.CreateUID(UID_TYPE.UID_TYPE_STUDY);
-            Random r = _AccNoRandom;
+            string StudyInstanceUID = rzdcx_UID_Create.CreateUID(UID_TYPE.UID_TYPE_STUDY);
             // Random.Next excludes its upper bound. This joins a 7 to 9 digit number with a 6
             // digit number, giving a 13 to 15 digit accession number.
-            string AccNo = r.Next(1000000, 999999999).ToString() + r.Next(100000, 999999).ToString();
+            string AccNo = _AccNoRandom.Next(1000000, 999999999).ToString() + _AccNoRandom.Next(100000, 999999).ToString();
 
             string FirstName = "";
             string LastName = "";
@@ -499,13 +494,13 @@ namespace ModalityWorklistViewer
             string ReferringPhysicianName = "";
             string RequestingPhysician = "";
 
-            string ProcedureCode = "";
+            string ProcedureDescription = "";
 
             string Modality = "";
             string ScheduledStationAETitle = "";
 
             string PerformingPhysician = "";
-            string CurrentState = "";
+            string StepDescription = "";
 
             string wt = "";
             string sz = "";
@@ -542,7 +537,7 @@ namespace ModalityWorklistViewer
                         }
                         break;
                     case "requestedproceduredescription":
-                        ProcedureCode = sep[i];
+                        ProcedureDescription = sep[i];
                         break;
                     case "modality":
                         Modality = sep[i];
@@ -592,7 +587,7 @@ namespace ModalityWorklistViewer
                         PerformingPhysician = sep[i];
                         break;
                     case "scheduledprocedurestepdescription":
-                        CurrentState = sep[i];
+                        StepDescription = sep[i];
                         break;
                     default:
                         break;
@@ -692,8 +687,8 @@ namespace ModalityWorklistViewer
             string ErrMess=string.Empty;
 
             MWLEntry mwlEntry = new MWLEntry( buildPatientName(FirstName, LastName), PatientID, TelNo, Address, AccNo, birthDateTime, Gender,
-                                              RequestingService, ReferringPhysicianName, RequestingPhysician, InstitutionCode, ProcedureCode,
-                                              Modality, ScheduledStationAETitle, consultDateTime, PerformingPhysician, CurrentState, weight, size);
+                                              RequestingService, ReferringPhysicianName, RequestingPhysician, StudyInstanceUID, ProcedureDescription,
+                                              Modality, ScheduledStationAETitle, consultDateTime, PerformingPhysician, StepDescription, weight, size);
 
             if (!_Browser_DAL.InsertNewMWLRows(mwlEntry, false, ref ErrMess))
             {
