@@ -25,7 +25,7 @@ namespace HL7ServiceConfiguration
         private string DicomConnStr { get { return connectionStringControl1.txtDicomStr.Text; } set { connectionStringControl1.txtDicomStr.Text = value; } }
         public bool Minim;
 
-        private Process Pr;
+        private Process WizardProcess;
         private bool FromCBClicked;
         private string AppDataUDLPath;
         private int InitLeft, InitTop;
@@ -623,16 +623,16 @@ namespace HL7ServiceConfiguration
             {
                 AppDataUDLPath = Application.StartupPath + @"\Service.udl";
                 // A wizard the user has closed is not killed (Kill throws on an exited process).
-                if (Pr != null)
+                if (WizardProcess != null)
                 {
                     tmr.Stop();
-                    if (!Pr.HasExited)
-                        Pr.Kill();
-                    Pr = null;
+                    if (!WizardProcess.HasExited)
+                        WizardProcess.Kill();
+                    WizardProcess = null;
                 }
-                Pr = new Process();
-                Pr.StartInfo.FileName = AppDataUDLPath;
-                Pr.Start();
+                WizardProcess = new Process();
+                WizardProcess.StartInfo.FileName = AppDataUDLPath;
+                WizardProcess.Start();
                 tmr.Start();
             }
             catch (Exception er)

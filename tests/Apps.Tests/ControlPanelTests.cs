@@ -329,9 +329,9 @@ public class ControlPanelTests : IDisposable
         Assert.Equal("MySQL_odbc", connection.ResolveSQLProvider());
         // The wizard opens again after the user closed it
         Call(form, "StartWizard");
-        Get<Process>(form, "Pr").WaitForExit();
+        Get<Process>(form, "WizardProcess").WaitForExit();
         Call(form, "StartWizard");
-        Get<Process>(form, "Pr").WaitForExit();
+        Get<Process>(form, "WizardProcess").WaitForExit();
         Assert.Equal(new[] { "opened", "opened" }, File.ReadAllLines("wizard.txt"));
         form.Dispose();
     }
