@@ -688,7 +688,7 @@ namespace HL7ServiceConfiguration
 
 		#region Help Menu Stuff
         
-		private void aboutHL7SenderToolStripMenuItem_Click(object sender, System.EventArgs e)
+		private void aboutToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
 			About aboutBox = new About();
 			aboutBox.ShowDialog();

@@ -95,7 +95,7 @@ namespace HL7ServiceConfiguration
             this.userManualToolStripMenuItem = new ToolStripMenuItem();
             this.supportPortalToolStripMenuItem = new ToolStripMenuItem();
             this.registerToolStripMenuItem = new ToolStripMenuItem();
-            this.aboutHL7SenderToolStripMenuItem = new ToolStripMenuItem();
+            this.aboutToolStripMenuItem = new ToolStripMenuItem();
             this.toolExitStripMenuItem = new ToolStripMenuItem();
             this.contextMenu = new ContextMenuStrip(this.components);
             this.toolStripMenuItemStart = new ToolStripMenuItem();
@@ -407,15 +407,15 @@ namespace HL7ServiceConfiguration
             this.userManualToolStripMenuItem,
             this.supportPortalToolStripMenuItem,
             this.registerToolStripMenuItem,
-            this.aboutHL7SenderToolStripMenuItem});
+            this.aboutToolStripMenuItem});
             this.userManualToolStripMenuItem.Text = "User manual";
             this.userManualToolStripMenuItem.Click += new System.EventHandler(this.userManualToolStripMenuItem_Click);
             this.supportPortalToolStripMenuItem.Text = "Support portal";
             this.supportPortalToolStripMenuItem.Click += new System.EventHandler(this.supportPortalToolStripMenuItem_Click);
             this.registerToolStripMenuItem.Text = "Register";
             this.registerToolStripMenuItem.Click += new System.EventHandler(this.registerToolStripMenuItem_Click);
-            this.aboutHL7SenderToolStripMenuItem.Text = "About";
-            this.aboutHL7SenderToolStripMenuItem.Click += new System.EventHandler(this.aboutHL7SenderToolStripMenuItem_Click);
+            this.aboutToolStripMenuItem.Text = "About";
+            this.aboutToolStripMenuItem.Click += new System.EventHandler(this.aboutToolStripMenuItem_Click);
             this.toolExitStripMenuItem.Text = "Exit";
             this.toolExitStripMenuItem.Click += new System.EventHandler(this.toolExitStripMenuItem_Click);
             // 

@@ -176,7 +176,7 @@ namespace HL7ServiceConfiguration
         private CommonControls.HL7MainMenu msMain;
         private ToolStripMenuItem startHL7ToolStripMenuItem;
         private ToolStripMenuItem helpToolStripMenuItem;
-        private ToolStripMenuItem aboutHL7SenderToolStripMenuItem;
+        private ToolStripMenuItem aboutToolStripMenuItem;
         private ToolStripMenuItem registerToolStripMenuItem;
         private ToolStripMenuItem startDICOMToolStripMenuItem;
         private ToolStripMenuItem toolSaveStripMenuItem;

@@ -490,7 +490,7 @@ public class ControlPanelTests : IDisposable
         Click(form, "restoreHL7ServiceConfigurationToolStripMenuItem_Click");
         Assert.Equal("Start DALVONEX ObtaTor HL7 Service", during);
         Assert.Equal("Stop DALVONEX ObtaTor HL7 Service", hl7.Text);
-        Click(form, "aboutHL7SenderToolStripMenuItem_Click");
+        Click(form, "aboutToolStripMenuItem_Click");
         Assert.Contains(Dialogs, dialog => dialog is About);
         form.Dispose();
 
