@@ -669,12 +669,12 @@ namespace HL7ServiceConfiguration
 			OpenFileForEdit("segDefs", this.cbMessageConfiguratuionVersions.Text);
 		}
 
-		private void button2_Click(object sender, System.EventArgs e)
+		private void btnOpenAppMsgRulesInNotepad_Click(object sender, System.EventArgs e)
 		{
 			OpenFileForEdit("msgRules", this.cbAppMessageConfiguratuionVersions.Text);
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void btnOpenAppSegDefsInNotepad_Click(object sender, System.EventArgs e)
 		{
 			OpenFileForEdit("segDefs", this.cbAppMessageConfiguratuionVersions.Text);
 			

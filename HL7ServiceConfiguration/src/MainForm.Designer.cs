@@ -239,8 +239,8 @@ namespace HL7ServiceConfiguration
             this.btnBrowseAppMappingFile = new CommonControls.HL7IconButton();
             this.label30 = new Label();
             this.cbAppMessageConfiguratuionVersions = new CommonControls.HL7ComboBox();
-            this.button2 = new CommonControls.HL7IconButton();
-            this.button1 = new CommonControls.HL7IconButton();
+            this.btnOpenAppMsgRulesInNotepad = new CommonControls.HL7IconButton();
+            this.btnOpenAppSegDefsInNotepad = new CommonControls.HL7IconButton();
             this.chbUseDefault = new CheckBox();
             this.btnSaveRemoteApplication = new CommonControls.HL7IconButton();
             this.btnClearData = new CommonControls.HL7IconButton();
@@ -600,10 +600,10 @@ namespace HL7ServiceConfiguration
             this.btnBrowseAppMappingFile.Click += new System.EventHandler(this.btnBrowseAppMappingFile_Click);
             PlaceRow(this.panel5, this.label30, "Version", this.cbAppMessageConfiguratuionVersions, 8, 222, 100, 100);
             this.cbAppMessageConfiguratuionVersions.DropDownStyle = ComboBoxStyle.DropDownList;
-            Place(this.panel5, this.button2, 216, 221, 80, "msgRules");
-            this.button2.Click += new System.EventHandler(this.button2_Click);
-            Place(this.panel5, this.button1, 300, 221, 80, "segDefs");
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            Place(this.panel5, this.btnOpenAppMsgRulesInNotepad, 216, 221, 80, "msgRules");
+            this.btnOpenAppMsgRulesInNotepad.Click += new System.EventHandler(this.btnOpenAppMsgRulesInNotepad_Click);
+            Place(this.panel5, this.btnOpenAppSegDefsInNotepad, 300, 221, 80, "segDefs");
+            this.btnOpenAppSegDefsInNotepad.Click += new System.EventHandler(this.btnOpenAppSegDefsInNotepad_Click);
             Place(this.panel5, this.chbUseDefault, 392, 222, 330, "Use the default rules when none is found");
             Place(this.panel5, this.btnSaveRemoteApplication, 740, 288, 90, "Add");
             this.btnSaveRemoteApplication.Click += new System.EventHandler(this.btnSaveRemoteApplication_Click);

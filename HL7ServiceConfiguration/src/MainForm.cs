@@ -161,8 +161,8 @@ namespace HL7ServiceConfiguration
         private ToolStripMenuItem toolStripMenuItemStopDICOM;
         private CommonControls.HL7IconButton btnOpenMsgRulesInNotepad;
         private CommonControls.HL7IconButton btnOpenSegDefsInNotepad;
-        private CommonControls.HL7IconButton button1;
-        private CommonControls.HL7IconButton button2;
+        private CommonControls.HL7IconButton btnOpenAppSegDefsInNotepad;
+        private CommonControls.HL7IconButton btnOpenAppMsgRulesInNotepad;
         private Panel panel5;
         private CommonControls.HL7IconButton btnSelectReceivedFolder;
         private CommonControls.HL7IconButton btnBrowseMappingFile;
