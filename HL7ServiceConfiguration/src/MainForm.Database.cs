@@ -444,12 +444,11 @@ namespace HL7ServiceConfiguration
                 MessageBox.Show("Please enter all values");
                 return;
             }
-            int int_val;
             try
             {
                 // Only checks that the port parses as an int; the range is not limited here, and
-                // the text, not int_val, is what gets stored.
-                int_val = Convert.ToInt32(txtAppPort.Text);
+                // the text is what gets stored.
+                Convert.ToInt32(txtAppPort.Text);
             }
             catch (Exception)
             {
