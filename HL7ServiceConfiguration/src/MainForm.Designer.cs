@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 
 namespace HL7ServiceConfiguration
@@ -531,8 +532,8 @@ namespace HL7ServiceConfiguration
             Place(this.pnlHL7, this.label32, 680, 10, 270, "TLS").Font = captionFont;
             Place(this.pnlHL7, this.chbUseTLS, 680, 36, 270, "Use TLS");
             Place(this.pnlHL7, this.gbCertStore, 680, 64, 270, "Certificate store").Height = 48;
-            Place(this.gbCertStore, this.rbCurrentUser, 10, 18, 110, "Current user").Tag = 1;
-            Place(this.gbCertStore, this.rbLocalMachine, 130, 18, 120, "Local machine").Tag = 2;
+            Place(this.gbCertStore, this.rbCurrentUser, 10, 18, 110, "Current user").Tag = (int)StoreLocation.CurrentUser;
+            Place(this.gbCertStore, this.rbLocalMachine, 130, 18, 120, "Local machine").Tag = (int)StoreLocation.LocalMachine;
             this.rbCurrentUser.Click += new System.EventHandler(this.rbCurrentUser_Click);
             this.rbLocalMachine.Click += new System.EventHandler(this.rbLocalMachine_Click);
             Place(this.pnlHL7, this.label33, 680, 120, 270, "Server certificate (thumbprint)");

@@ -303,7 +303,7 @@ namespace HL7ServiceConfiguration
 
 
 
-        private int _CurrentCertStore = 2; // LocalMachine
+        private int _CurrentCertStore = (int)StoreLocation.LocalMachine;
         public MainForm(bool FirstRun, string EvalMessage)
         {
             InitializeComponent();
