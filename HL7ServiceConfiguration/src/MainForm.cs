@@ -667,7 +667,7 @@ namespace HL7ServiceConfiguration
                 // on construction for an unknown name, but reading Status throws when the service
                 // does not exist, which lands in the catch.
                 controller = new ServiceController("HL7Service");
-                ServiceControllerStatus SCS = controller.Status;
+                ServiceControllerStatus status = controller.Status;
             }
             catch (Exception)
             {
