@@ -181,8 +181,8 @@ namespace HL7ServiceConfiguration
                 System.IO.File.WriteAllText(batPath, text);
                 // The cmd window stays open after the script ends, so WaitForExit only returns
                 // once someone closes it.
-                string startInfo = string.Format("{0} \"{1}\"", "/k", batPath); //k will leave open the command window for debugging and a manual exit
-                Process install = Process.Start("cmd", startInfo);
+                string arguments = string.Format("{0} \"{1}\"", "/k", batPath); //k will leave open the command window for debugging and a manual exit
+                Process install = Process.Start("cmd", arguments);
                 install.WaitForExit();
                 install.Close();
             }
