@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 
 namespace HL7ServiceConfiguration
@@ -95,7 +96,7 @@ namespace HL7ServiceConfiguration
             this.userManualToolStripMenuItem = new ToolStripMenuItem();
             this.supportPortalToolStripMenuItem = new ToolStripMenuItem();
             this.registerToolStripMenuItem = new ToolStripMenuItem();
-            this.aboutHL7SenderToolStripMenuItem = new ToolStripMenuItem();
+            this.aboutToolStripMenuItem = new ToolStripMenuItem();
             this.toolExitStripMenuItem = new ToolStripMenuItem();
             this.contextMenu = new ContextMenuStrip(this.components);
             this.toolStripMenuItemStart = new ToolStripMenuItem();
@@ -239,8 +240,8 @@ namespace HL7ServiceConfiguration
             this.btnBrowseAppMappingFile = new CommonControls.HL7IconButton();
             this.label30 = new Label();
             this.cbAppMessageConfiguratuionVersions = new CommonControls.HL7ComboBox();
-            this.button2 = new CommonControls.HL7IconButton();
-            this.button1 = new CommonControls.HL7IconButton();
+            this.btnOpenAppMsgRulesInNotepad = new CommonControls.HL7IconButton();
+            this.btnOpenAppSegDefsInNotepad = new CommonControls.HL7IconButton();
             this.chbUseDefault = new CheckBox();
             this.btnSaveRemoteApplication = new CommonControls.HL7IconButton();
             this.btnClearData = new CommonControls.HL7IconButton();
@@ -407,15 +408,15 @@ namespace HL7ServiceConfiguration
             this.userManualToolStripMenuItem,
             this.supportPortalToolStripMenuItem,
             this.registerToolStripMenuItem,
-            this.aboutHL7SenderToolStripMenuItem});
+            this.aboutToolStripMenuItem});
             this.userManualToolStripMenuItem.Text = "User manual";
             this.userManualToolStripMenuItem.Click += new System.EventHandler(this.userManualToolStripMenuItem_Click);
             this.supportPortalToolStripMenuItem.Text = "Support portal";
             this.supportPortalToolStripMenuItem.Click += new System.EventHandler(this.supportPortalToolStripMenuItem_Click);
             this.registerToolStripMenuItem.Text = "Register";
             this.registerToolStripMenuItem.Click += new System.EventHandler(this.registerToolStripMenuItem_Click);
-            this.aboutHL7SenderToolStripMenuItem.Text = "About";
-            this.aboutHL7SenderToolStripMenuItem.Click += new System.EventHandler(this.aboutHL7SenderToolStripMenuItem_Click);
+            this.aboutToolStripMenuItem.Text = "About";
+            this.aboutToolStripMenuItem.Click += new System.EventHandler(this.aboutToolStripMenuItem_Click);
             this.toolExitStripMenuItem.Text = "Exit";
             this.toolExitStripMenuItem.Click += new System.EventHandler(this.toolExitStripMenuItem_Click);
             // 
@@ -531,8 +532,8 @@ namespace HL7ServiceConfiguration
             Place(this.pnlHL7, this.label32, 680, 10, 270, "TLS").Font = captionFont;
             Place(this.pnlHL7, this.chbUseTLS, 680, 36, 270, "Use TLS");
             Place(this.pnlHL7, this.gbCertStore, 680, 64, 270, "Certificate store").Height = 48;
-            Place(this.gbCertStore, this.rbCurrentUser, 10, 18, 110, "Current user").Tag = 1;
-            Place(this.gbCertStore, this.rbLocalMachine, 130, 18, 120, "Local machine").Tag = 2;
+            Place(this.gbCertStore, this.rbCurrentUser, 10, 18, 110, "Current user").Tag = (int)StoreLocation.CurrentUser;
+            Place(this.gbCertStore, this.rbLocalMachine, 130, 18, 120, "Local machine").Tag = (int)StoreLocation.LocalMachine;
             this.rbCurrentUser.Click += new System.EventHandler(this.rbCurrentUser_Click);
             this.rbLocalMachine.Click += new System.EventHandler(this.rbLocalMachine_Click);
             Place(this.pnlHL7, this.label33, 680, 120, 270, "Server certificate (thumbprint)");
@@ -600,10 +601,10 @@ namespace HL7ServiceConfiguration
             this.btnBrowseAppMappingFile.Click += new System.EventHandler(this.btnBrowseAppMappingFile_Click);
             PlaceRow(this.panel5, this.label30, "Version", this.cbAppMessageConfiguratuionVersions, 8, 222, 100, 100);
             this.cbAppMessageConfiguratuionVersions.DropDownStyle = ComboBoxStyle.DropDownList;
-            Place(this.panel5, this.button2, 216, 221, 80, "msgRules");
-            this.button2.Click += new System.EventHandler(this.button2_Click);
-            Place(this.panel5, this.button1, 300, 221, 80, "segDefs");
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            Place(this.panel5, this.btnOpenAppMsgRulesInNotepad, 216, 221, 80, "msgRules");
+            this.btnOpenAppMsgRulesInNotepad.Click += new System.EventHandler(this.btnOpenAppMsgRulesInNotepad_Click);
+            Place(this.panel5, this.btnOpenAppSegDefsInNotepad, 300, 221, 80, "segDefs");
+            this.btnOpenAppSegDefsInNotepad.Click += new System.EventHandler(this.btnOpenAppSegDefsInNotepad_Click);
             Place(this.panel5, this.chbUseDefault, 392, 222, 330, "Use the default rules when none is found");
             Place(this.panel5, this.btnSaveRemoteApplication, 740, 288, 90, "Add");
             this.btnSaveRemoteApplication.Click += new System.EventHandler(this.btnSaveRemoteApplication_Click);

@@ -25,7 +25,7 @@ namespace HL7ServiceConfiguration
         private string DicomConnStr { get { return connectionStringControl1.txtDicomStr.Text; } set { connectionStringControl1.txtDicomStr.Text = value; } }
         public bool Minim;
 
-        private Process Pr;
+        private Process WizardProcess;
         private bool FromCBClicked;
         private string AppDataUDLPath;
         private int InitLeft, InitTop;
@@ -161,8 +161,8 @@ namespace HL7ServiceConfiguration
         private ToolStripMenuItem toolStripMenuItemStopDICOM;
         private CommonControls.HL7IconButton btnOpenMsgRulesInNotepad;
         private CommonControls.HL7IconButton btnOpenSegDefsInNotepad;
-        private CommonControls.HL7IconButton button1;
-        private CommonControls.HL7IconButton button2;
+        private CommonControls.HL7IconButton btnOpenAppSegDefsInNotepad;
+        private CommonControls.HL7IconButton btnOpenAppMsgRulesInNotepad;
         private Panel panel5;
         private CommonControls.HL7IconButton btnSelectReceivedFolder;
         private CommonControls.HL7IconButton btnBrowseMappingFile;
@@ -176,7 +176,7 @@ namespace HL7ServiceConfiguration
         private CommonControls.HL7MainMenu msMain;
         private ToolStripMenuItem startHL7ToolStripMenuItem;
         private ToolStripMenuItem helpToolStripMenuItem;
-        private ToolStripMenuItem aboutHL7SenderToolStripMenuItem;
+        private ToolStripMenuItem aboutToolStripMenuItem;
         private ToolStripMenuItem registerToolStripMenuItem;
         private ToolStripMenuItem startDICOMToolStripMenuItem;
         private ToolStripMenuItem toolSaveStripMenuItem;
@@ -303,7 +303,7 @@ namespace HL7ServiceConfiguration
 
 
 
-        private int _CurrentCertStore = 2; // LocalMachine
+        private int _CurrentCertStore = (int)StoreLocation.LocalMachine;
         public MainForm(bool FirstRun, string EvalMessage)
         {
             InitializeComponent();
@@ -623,16 +623,16 @@ namespace HL7ServiceConfiguration
             {
                 AppDataUDLPath = Application.StartupPath + @"\Service.udl";
                 // A wizard the user has closed is not killed (Kill throws on an exited process).
-                if (Pr != null)
+                if (WizardProcess != null)
                 {
                     tmr.Stop();
-                    if (!Pr.HasExited)
-                        Pr.Kill();
-                    Pr = null;
+                    if (!WizardProcess.HasExited)
+                        WizardProcess.Kill();
+                    WizardProcess = null;
                 }
-                Pr = new Process();
-                Pr.StartInfo.FileName = AppDataUDLPath;
-                Pr.Start();
+                WizardProcess = new Process();
+                WizardProcess.StartInfo.FileName = AppDataUDLPath;
+                WizardProcess.Start();
                 tmr.Start();
             }
             catch (Exception er)
@@ -667,7 +667,7 @@ namespace HL7ServiceConfiguration
                 // on construction for an unknown name, but reading Status throws when the service
                 // does not exist, which lands in the catch.
                 controller = new ServiceController("HL7Service");
-                ServiceControllerStatus SCS = controller.Status;
+                ServiceControllerStatus status = controller.Status;
             }
             catch (Exception)
             {

@@ -329,9 +329,9 @@ public class ControlPanelTests : IDisposable
         Assert.Equal("MySQL_odbc", connection.ResolveSQLProvider());
         // The wizard opens again after the user closed it
         Call(form, "StartWizard");
-        Get<Process>(form, "Pr").WaitForExit();
+        Get<Process>(form, "WizardProcess").WaitForExit();
         Call(form, "StartWizard");
-        Get<Process>(form, "Pr").WaitForExit();
+        Get<Process>(form, "WizardProcess").WaitForExit();
         Assert.Equal(new[] { "opened", "opened" }, File.ReadAllLines("wizard.txt"));
         form.Dispose();
     }
@@ -490,7 +490,7 @@ public class ControlPanelTests : IDisposable
         Click(form, "restoreHL7ServiceConfigurationToolStripMenuItem_Click");
         Assert.Equal("Start DALVONEX ObtaTor HL7 Service", during);
         Assert.Equal("Stop DALVONEX ObtaTor HL7 Service", hl7.Text);
-        Click(form, "aboutHL7SenderToolStripMenuItem_Click");
+        Click(form, "aboutToolStripMenuItem_Click");
         Assert.Contains(Dialogs, dialog => dialog is About);
         form.Dispose();
 

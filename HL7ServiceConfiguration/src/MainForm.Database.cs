@@ -444,12 +444,11 @@ namespace HL7ServiceConfiguration
                 MessageBox.Show("Please enter all values");
                 return;
             }
-            int int_val;
             try
             {
                 // Only checks that the port parses as an int; the range is not limited here, and
-                // the text, not int_val, is what gets stored.
-                int_val = Convert.ToInt32(txtAppPort.Text);
+                // the text is what gets stored.
+                Convert.ToInt32(txtAppPort.Text);
             }
             catch (Exception)
             {
@@ -669,12 +668,12 @@ namespace HL7ServiceConfiguration
 			OpenFileForEdit("segDefs", this.cbMessageConfiguratuionVersions.Text);
 		}
 
-		private void button2_Click(object sender, System.EventArgs e)
+		private void btnOpenAppMsgRulesInNotepad_Click(object sender, System.EventArgs e)
 		{
 			OpenFileForEdit("msgRules", this.cbAppMessageConfiguratuionVersions.Text);
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void btnOpenAppSegDefsInNotepad_Click(object sender, System.EventArgs e)
 		{
 			OpenFileForEdit("segDefs", this.cbAppMessageConfiguratuionVersions.Text);
 			
@@ -688,7 +687,7 @@ namespace HL7ServiceConfiguration
 
 		#region Help Menu Stuff
         
-		private void aboutHL7SenderToolStripMenuItem_Click(object sender, System.EventArgs e)
+		private void aboutToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
 			About aboutBox = new About();
 			aboutBox.ShowDialog();
