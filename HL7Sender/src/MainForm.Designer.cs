@@ -27,7 +27,7 @@ namespace HL7Sender
             this.saveAsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveAsHL7V2XMLToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.sendMessageToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.sendAsHL7V2XMLToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.cPOERISSimulatorToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.aboutHL7SenderToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -107,7 +107,7 @@ namespace HL7Sender
             this.msMain.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.openHL7FileToolStripMenuItem,
             this.sendMessageToolStripMenuItem,
-            this.toolStripMenuItem1,
+            this.sendAsHL7V2XMLToolStripMenuItem,
             this.cPOERISSimulatorToolStripMenuItem,
             this.helpToolStripMenuItem});
             this.msMain.Location = new System.Drawing.Point(0, 0);
@@ -195,13 +195,13 @@ namespace HL7Sender
             this.sendMessageToolStripMenuItem.ToolTipText = "Send the message to the remote application";
             this.sendMessageToolStripMenuItem.Click += new System.EventHandler(this.sendMessageToolStripMenuItem_Click);
             // 
-            // toolStripMenuItem1
+            // sendAsHL7V2XMLToolStripMenuItem
             // 
-            this.toolStripMenuItem1.ForeColor = System.Drawing.Color.White;
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(220, 32);
-            this.toolStripMenuItem1.Text = "Send Message As HL7 V2.XML";
-            this.toolStripMenuItem1.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.sendAsHL7V2XMLToolStripMenuItem.ForeColor = System.Drawing.Color.White;
+            this.sendAsHL7V2XMLToolStripMenuItem.Name = "sendAsHL7V2XMLToolStripMenuItem";
+            this.sendAsHL7V2XMLToolStripMenuItem.Size = new System.Drawing.Size(220, 32);
+            this.sendAsHL7V2XMLToolStripMenuItem.Text = "Send Message As HL7 V2.XML";
+            this.sendAsHL7V2XMLToolStripMenuItem.Click += new System.EventHandler(this.sendAsHL7V2XMLToolStripMenuItem_Click);
             // 
             // cPOERISSimulatorToolStripMenuItem
             // 
@@ -1081,7 +1081,7 @@ namespace HL7Sender
         private System.Windows.Forms.Label label47;
         private System.Windows.Forms.ToolStripMenuItem saveAsHL7V2XMLToolStripMenuItem;
         private System.Windows.Forms.SaveFileDialog sfdAsV2;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem sendAsHL7V2XMLToolStripMenuItem;
         private System.Windows.Forms.TextBox txtSegmentSeparator;
         private System.Windows.Forms.Label label19;
         private CommonControls.MessageView messageEditor;

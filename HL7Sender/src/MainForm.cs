@@ -1449,7 +1449,7 @@ namespace HL7Sender
             }
         }
 
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void sendAsHL7V2XMLToolStripMenuItem_Click(object sender, EventArgs e)
         {
             SendHL7Message(asXMLV2: true);
         }

@@ -314,7 +314,7 @@ public class SenderTests : IDisposable
                 Find<CheckBox>(form, "chbConnOpened").Checked = true;
                 Answering(() => Find<Button>(form, "buttonOpenConn").PerformClick());
                 Assert.Contains("Connection opened", Find<TextBox>(form, "txtLog").Text);
-                Click(form, "toolStripMenuItem1");
+                Click(form, "sendAsHL7V2XMLToolStripMenuItem");
                 Click(form, "sendMessageToolStripMenuItem");
                 Assert.StartsWith("<ADT_A01 xmlns=\"urn:hl7-org:v2xml\"><MSH>", listener.Texts[0]);
                 Assert.Contains("<MSH.3><HD.1>ObtaTorSender</HD.1></MSH.3>", listener.Texts[0]);
