@@ -20,7 +20,7 @@ namespace HL7Sender
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
             this.msMain = new CommonControls.HL7MainMenu();
-            this.openHL7FileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.NewMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.openHL7FileToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.saveToHL7FileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -105,7 +105,7 @@ namespace HL7Sender
             this.msMain.BackColor = System.Drawing.Color.FromArgb(9, 40, 68);
             this.msMain.Font = new System.Drawing.Font("Arial", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
             this.msMain.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.openHL7FileToolStripMenuItem,
+            this.fileToolStripMenuItem,
             this.sendMessageToolStripMenuItem,
             this.sendAsHL7V2XMLToolStripMenuItem,
             this.cPOERISSimulatorToolStripMenuItem,
@@ -118,18 +118,18 @@ namespace HL7Sender
             this.msMain.TabIndex = 0;
             this.msMain.Text = "menuStrip1";
             // 
-            // openHL7FileToolStripMenuItem
+            // fileToolStripMenuItem
             // 
-            this.openHL7FileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.NewMenuItem,
             this.openHL7FileToolStripMenuItem1,
             this.saveToHL7FileToolStripMenuItem,
             this.saveAsToolStripMenuItem,
             this.saveAsHL7V2XMLToolStripMenuItem});
-            this.openHL7FileToolStripMenuItem.ForeColor = System.Drawing.Color.White;
-            this.openHL7FileToolStripMenuItem.Name = "openHL7FileToolStripMenuItem";
-            this.openHL7FileToolStripMenuItem.Size = new System.Drawing.Size(43, 32);
-            this.openHL7FileToolStripMenuItem.Text = "File";
+            this.fileToolStripMenuItem.ForeColor = System.Drawing.Color.White;
+            this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
+            this.fileToolStripMenuItem.Size = new System.Drawing.Size(43, 32);
+            this.fileToolStripMenuItem.Text = "File";
             // 
             // NewMenuItem
             // 
@@ -1032,7 +1032,7 @@ namespace HL7Sender
         #endregion
 
         private CommonControls.HL7MainMenu msMain;
-        private System.Windows.Forms.ToolStripMenuItem openHL7FileToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem openHL7FileToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem saveToHL7FileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem sendMessageToolStripMenuItem;
