@@ -22,7 +22,7 @@ namespace HL7Sender
             this.msMain = new CommonControls.HL7MainMenu();
             this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.NewMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.openHL7FileToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.openHL7FileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveToHL7FileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveAsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveAsHL7V2XMLToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -122,7 +122,7 @@ namespace HL7Sender
             // 
             this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.NewMenuItem,
-            this.openHL7FileToolStripMenuItem1,
+            this.openHL7FileToolStripMenuItem,
             this.saveToHL7FileToolStripMenuItem,
             this.saveAsToolStripMenuItem,
             this.saveAsHL7V2XMLToolStripMenuItem});
@@ -142,16 +142,16 @@ namespace HL7Sender
             this.NewMenuItem.Text = "New";
             this.NewMenuItem.Click += new System.EventHandler(this.NewMenuItem_Click);
             // 
-            // openHL7FileToolStripMenuItem1
+            // openHL7FileToolStripMenuItem
             // 
-            this.openHL7FileToolStripMenuItem1.AutoSize = false;
-            this.openHL7FileToolStripMenuItem1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this.openHL7FileToolStripMenuItem1.Font = new System.Drawing.Font("Arial", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
-            this.openHL7FileToolStripMenuItem1.Name = "openHL7FileToolStripMenuItem1";
-            this.openHL7FileToolStripMenuItem1.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.O;
-            this.openHL7FileToolStripMenuItem1.Size = new System.Drawing.Size(212, 26);
-            this.openHL7FileToolStripMenuItem1.Text = "Open";
-            this.openHL7FileToolStripMenuItem1.Click += new System.EventHandler(this.openHL7FileToolStripMenuItem1_Click);
+            this.openHL7FileToolStripMenuItem.AutoSize = false;
+            this.openHL7FileToolStripMenuItem.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.openHL7FileToolStripMenuItem.Font = new System.Drawing.Font("Arial", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.openHL7FileToolStripMenuItem.Name = "openHL7FileToolStripMenuItem";
+            this.openHL7FileToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.O;
+            this.openHL7FileToolStripMenuItem.Size = new System.Drawing.Size(212, 26);
+            this.openHL7FileToolStripMenuItem.Text = "Open";
+            this.openHL7FileToolStripMenuItem.Click += new System.EventHandler(this.openHL7FileToolStripMenuItem_Click);
             // 
             // saveToHL7FileToolStripMenuItem
             // 
@@ -1033,7 +1033,7 @@ namespace HL7Sender
 
         private CommonControls.HL7MainMenu msMain;
         private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem openHL7FileToolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem openHL7FileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem saveToHL7FileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem sendMessageToolStripMenuItem;
         private System.Windows.Forms.Label label2;

@@ -263,7 +263,7 @@ namespace HL7Sender
             }
         }
 
-        private void openHL7FileToolStripMenuItem1_Click(object sender, EventArgs e)
+        private void openHL7FileToolStripMenuItem_Click(object sender, EventArgs e)
         {
             if (CheckEditingStatus() == DialogResult.Cancel)
             {

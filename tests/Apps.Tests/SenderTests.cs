@@ -219,13 +219,13 @@ public class SenderTests : IDisposable
         WithSender(null, form =>
         {
             Field<OpenFileDialog>(form, "ofd").FileName = hl7;
-            Click(form, "openHL7FileToolStripMenuItem1");
+            Click(form, "openHL7FileToolStripMenuItem");
             Assert.Equal(Adt, Text(form));
             Assert.Equal("ObtaTor Sender  - adt.hl7", form.Text);
             Assert.Equal("ADT^A01: valid", Find<Label>(form, "lblStatus").Text);
 
             Field<OpenFileDialog>(form, "ofd").FileName = xml;
-            Click(form, "openHL7FileToolStripMenuItem1");
+            Click(form, "openHL7FileToolStripMenuItem");
             Assert.Equal(Adt.Replace("MSG00001", "FROMXML"), Text(form));
 
             MessageView editor = Field<MessageView>(form, "messageEditor");
@@ -272,7 +272,7 @@ public class SenderTests : IDisposable
             Field<SaveFileDialog>(form, "sfd").FileName = utf8;
             Click(form, "saveAsToolStripMenuItem");
             Field<OpenFileDialog>(form, "ofd").FileName = utf8;
-            Click(form, "openHL7FileToolStripMenuItem1");
+            Click(form, "openHL7FileToolStripMenuItem");
             Assert.Equal(Adt.Replace("Doe^John", "Müller^Jörg"), Text(form));
 
             Click(form, "NewMenuItem");
