@@ -663,14 +663,14 @@ namespace HL7Sender
                     tcp_client.ReceiveTimeout = _ReceiveTimeout;
                     if (chbUseTLS.Checked)
                     {
-                        Certificator certificateValidationCallback = new Certificator(txtClientCertificate.Text, _CurrentCertStore, false, "");
-                        if (!certificateValidationCallback.ServerCertificateFound)
+                        Certificator certificator = new Certificator(txtClientCertificate.Text, _CurrentCertStore, false, "");
+                        if (!certificator.ServerCertificateFound)
                         {
                             // Without the certificate no TLS connection is attempted, and the
                             // plain socket opened above is discarded by the failure path.
                             throw (new Exception("HL7 certificate not found"));
                         }
-                        connection = new TLSClientConnecion(tcp_client, certificateValidationCallback, false, "");
+                        connection = new TLSClientConnecion(tcp_client, certificator, false, "");
                     }
                     else
                     {
