@@ -576,13 +576,13 @@ namespace HL7Sender
             if (msg.GetMessageType().Contains("ACK"))      // ResponseMessageType have to be ACK
             {
                 // we have ACK message so check its MSA segment
-                string str;
-                str = msg.ReadFirstSegm();
+                string segmentName;
+                segmentName = msg.ReadFirstSegm();
                 // The segment readers return "" past the last segment. An ACK without an MSA
                 // segment falls through and is returned as success.
-                while (str != "")
+                while (segmentName != "")
                 {
-                    if (str == "MSA")
+                    if (segmentName == "MSA")
                     {
                         // "AA" in MSA-1 is the HL7 application-accept code. Any other code logs
                         // MSA-3 and counts as a failure.
@@ -594,7 +594,7 @@ namespace HL7Sender
                         txtLog.Text += "ACK was recieved, but with error: \r\n" + messageContent + "\r\n";
                         return null;
                     }
-                    str = msg.ReadNextSegment();
+                    segmentName = msg.ReadNextSegment();
                 }
             }
             else
