@@ -328,8 +328,7 @@ namespace HL7Sender
                 messageEditor.LoadMessage(HL7MessageText, PathToVers, MsgVers, ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()), chbUTF8.Checked, true, false);
                 saveAsToolStripMenuItem.Enabled = true;
                 saveToHL7FileToolStripMenuItem.Enabled = true;
-                FileInfo fi = new FileInfo(FilePath);
-                this.Text = "ObtaTor Sender  - " + fi.Name;
+                this.Text = "ObtaTor Sender  - " + new FileInfo(FilePath).Name;
             }
             catch (Exception ex)
             {
@@ -567,8 +566,7 @@ namespace HL7Sender
                 // The first segment of the sent message is read so that its field 10 can identify
                 // the unanswered message in the log.
                 _messagesToSend[msgIdx].ReadFirstSegm();
-                string messageContr = _messagesToSend[msgIdx].ReadFieldValue(10);
-                txtLog.Text += "No ACK was recieved in response to outbound message: " + messageContr + "\r\n";    // to log window
+                txtLog.Text += "No ACK was recieved in response to outbound message: " + _messagesToSend[msgIdx].ReadFieldValue(10) + "\r\n";    // to log window
                 return null;
             }
 
@@ -590,8 +588,7 @@ namespace HL7Sender
                         {
                             return msg;
                         }
-                        string messageContent = msg.ReadFieldValue(3);
-                        txtLog.Text += "ACK was recieved, but with error: \r\n" + messageContent + "\r\n";
+                        txtLog.Text += "ACK was recieved, but with error: \r\n" + msg.ReadFieldValue(3) + "\r\n";
                         return null;
                     }
                     segmentName = msg.ReadNextSegment();
@@ -832,7 +829,6 @@ namespace HL7Sender
             {
                 XmlDocument xDoc = new XmlDocument();
                 IFlavor flavor = FlavorFactory.CreateFlavor(PathToVers, MsgVers, ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()));
-                String MessageContent = string.Empty;
                 string[] messages = messageEditor.GetAllMessagesText();
                 string MesageSet = string.Empty;
                 if (messages != null)
@@ -841,8 +837,7 @@ namespace HL7Sender
                     {
                         IMessage message = flavor.CreateMessage();
                         message.Read(strMessage);
-                        MessageContent = message.WriteXML();
-                        MesageSet += MessageContent;
+                        MesageSet += message.WriteXML();
                     }
                 }
                 // Several messages are wrapped in one root element because an XML document allows
@@ -880,8 +875,7 @@ namespace HL7Sender
                         return;
                     }
                     CurrentFilePath = sfd.FileName;                             //Save FileName
-		    FileInfo fi1 = new FileInfo(CurrentFilePath);
-		    this.Text = "ObtaTor Sender  - " + fi1.Name;
+		    this.Text = "ObtaTor Sender  - " + new FileInfo(CurrentFilePath).Name;
                     // Clearing RISStarted stops later plain saves from forcing Save As again.
                     RISStarted = false;
                 }
@@ -936,12 +930,9 @@ namespace HL7Sender
         #region "Load_Save_Configuration"
         private void LoadMsgVersions()
         {
-            string[] files = Directory.GetFiles(PathToVers, "msgRules.*");
-            FileInfo fi;
-            foreach (string file in files)
+            foreach (string file in Directory.GetFiles(PathToVers, "msgRules.*"))
             {
-                fi = new FileInfo(file);
-                cbMessageConfiguratuionVersions.Items.Add(fi.Extension);
+                cbMessageConfiguratuionVersions.Items.Add(new FileInfo(file).Extension);
             }
         }
 
@@ -1272,8 +1263,7 @@ namespace HL7Sender
                 // This is set before opening the template so later saves and close prompts use
                 // Save As.
                 RISStarted = true;
-                string RISTemplate = RisForm.AccessibleDescription + "_Template.hl7";
-                OpenHL7MessageFromFile(Path.Combine(PathToVers, RISTemplate));
+                OpenHL7MessageFromFile(Path.Combine(PathToVers, RisForm.AccessibleDescription + "_Template.hl7"));
                 foreach (RISSimulatorInfo riss in _RISList.Items)
                 {
                     if (riss.Value != string.Empty)
@@ -1421,7 +1411,6 @@ namespace HL7Sender
             {
                 XmlDocument xmd = new XmlDocument();
                 IMessage message;
-                String MessageContent = string.Empty;
                 string[] messages = messageEditor.GetAllMessagesText();
                 string MesageSet = string.Empty;
                 if (messages != null)
@@ -1430,8 +1419,7 @@ namespace HL7Sender
                     {
                         message = _xMess.Flavor.CreateMessage();
                         message.Read(strMessage);
-                        MessageContent = _xMess.HL7XMLV2(message).OuterXml;
-                        MesageSet += MessageContent;
+                        MesageSet += _xMess.HL7XMLV2(message).OuterXml;
                     }
                 }
                 if (messages.Length > 1)
