@@ -678,22 +678,22 @@ namespace HL7Sender
                 }
                 catch (ArgumentNullException e)
                 {
-                    MessageBox.Show(e.ParamName, e.ParamName + " is not between MinPort and MaxPort.: " + e.Message.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(e.ParamName, e.ParamName + " is not between MinPort and MaxPort.: " + e.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     txtLog.Text += "Error: " + e.Message + "\r\n";
                 }
                 catch (ArgumentOutOfRangeException e)
                 {
-                    MessageBox.Show(e.ParamName, e.ParamName + " is out of range: " + e.Message.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(e.ParamName, e.ParamName + " is out of range: " + e.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     txtLog.Text += "Error: " + e.Message + "\r\n";
                 }
                 catch (ObjectDisposedException e)
                 {
-                    MessageBox.Show(e.ObjectName, e.ObjectName + "  has been closed: " + e.Message.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(e.ObjectName, e.ObjectName + "  has been closed: " + e.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     txtLog.Text += "Error: " + e.Message + "\r\n";
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("An error occurred while connecting: " + ex.Message.ToString(), "ObtaTor Sender error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("An error occurred while connecting: " + ex.Message, "ObtaTor Sender error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     txtLog.Text += "Error: " + ex.Message + "\r\n";
                 }
             }
