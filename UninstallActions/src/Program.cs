@@ -58,16 +58,16 @@ namespace UninstallActions
                     CopyFileToBackup("built_in_mapping.HL7KIT");
                     CopyFileToBackup("DicomServer.db");
                     CopyFileToBackup("DICOMDefinitions.xml");
-                    string[] TxtFiles;
-                    TxtFiles = Directory.GetFiles(_CurrentFolder, "msgRules.*");
-                    foreach (string FileName in TxtFiles)
+                    string[] FoundFiles;
+                    FoundFiles = Directory.GetFiles(_CurrentFolder, "msgRules.*");
+                    foreach (string FileName in FoundFiles)
                     {
                         // Only the name is passed, because CopyFileToBackup joins it with the
                         // current folder again. The pattern matches every extension of msgRules.
                         CopyFileToBackup(new FileInfo(FileName).Name);
                     }
-                    TxtFiles = Directory.GetFiles(_CurrentFolder, "segDefs.*");
-                    foreach (string FileName in TxtFiles)
+                    FoundFiles = Directory.GetFiles(_CurrentFolder, "segDefs.*");
+                    foreach (string FileName in FoundFiles)
                     {
                         CopyFileToBackup(new FileInfo(FileName).Name);
                     }
@@ -84,8 +84,8 @@ namespace UninstallActions
                         {
                             Directory.CreateDirectory(_BackupFolder);
                         }
-                        TxtFiles = Directory.GetFiles(_CurrentFolder, "*.*");
-                        foreach (string FileName in TxtFiles)
+                        FoundFiles = Directory.GetFiles(_CurrentFolder, "*.*");
+                        foreach (string FileName in FoundFiles)
                         {
                             CopyFileToBackup(new FileInfo(FileName).Name);
                         }
