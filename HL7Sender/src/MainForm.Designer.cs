@@ -20,14 +20,14 @@ namespace HL7Sender
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
             this.msMain = new CommonControls.HL7MainMenu();
-            this.openHL7FileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.NewMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.openHL7FileToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.openHL7FileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveToHL7FileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveAsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveAsHL7V2XMLToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.sendMessageToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.sendAsHL7V2XMLToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.cPOERISSimulatorToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.aboutHL7SenderToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -105,9 +105,9 @@ namespace HL7Sender
             this.msMain.BackColor = System.Drawing.Color.FromArgb(9, 40, 68);
             this.msMain.Font = new System.Drawing.Font("Arial", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
             this.msMain.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.openHL7FileToolStripMenuItem,
+            this.fileToolStripMenuItem,
             this.sendMessageToolStripMenuItem,
-            this.toolStripMenuItem1,
+            this.sendAsHL7V2XMLToolStripMenuItem,
             this.cPOERISSimulatorToolStripMenuItem,
             this.helpToolStripMenuItem});
             this.msMain.Location = new System.Drawing.Point(0, 0);
@@ -118,18 +118,18 @@ namespace HL7Sender
             this.msMain.TabIndex = 0;
             this.msMain.Text = "menuStrip1";
             // 
-            // openHL7FileToolStripMenuItem
+            // fileToolStripMenuItem
             // 
-            this.openHL7FileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.NewMenuItem,
-            this.openHL7FileToolStripMenuItem1,
+            this.openHL7FileToolStripMenuItem,
             this.saveToHL7FileToolStripMenuItem,
             this.saveAsToolStripMenuItem,
             this.saveAsHL7V2XMLToolStripMenuItem});
-            this.openHL7FileToolStripMenuItem.ForeColor = System.Drawing.Color.White;
-            this.openHL7FileToolStripMenuItem.Name = "openHL7FileToolStripMenuItem";
-            this.openHL7FileToolStripMenuItem.Size = new System.Drawing.Size(43, 32);
-            this.openHL7FileToolStripMenuItem.Text = "File";
+            this.fileToolStripMenuItem.ForeColor = System.Drawing.Color.White;
+            this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
+            this.fileToolStripMenuItem.Size = new System.Drawing.Size(43, 32);
+            this.fileToolStripMenuItem.Text = "File";
             // 
             // NewMenuItem
             // 
@@ -142,16 +142,16 @@ namespace HL7Sender
             this.NewMenuItem.Text = "New";
             this.NewMenuItem.Click += new System.EventHandler(this.NewMenuItem_Click);
             // 
-            // openHL7FileToolStripMenuItem1
+            // openHL7FileToolStripMenuItem
             // 
-            this.openHL7FileToolStripMenuItem1.AutoSize = false;
-            this.openHL7FileToolStripMenuItem1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this.openHL7FileToolStripMenuItem1.Font = new System.Drawing.Font("Arial", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
-            this.openHL7FileToolStripMenuItem1.Name = "openHL7FileToolStripMenuItem1";
-            this.openHL7FileToolStripMenuItem1.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.O;
-            this.openHL7FileToolStripMenuItem1.Size = new System.Drawing.Size(212, 26);
-            this.openHL7FileToolStripMenuItem1.Text = "Open";
-            this.openHL7FileToolStripMenuItem1.Click += new System.EventHandler(this.openHL7FileToolStripMenuItem1_Click);
+            this.openHL7FileToolStripMenuItem.AutoSize = false;
+            this.openHL7FileToolStripMenuItem.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.openHL7FileToolStripMenuItem.Font = new System.Drawing.Font("Arial", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.openHL7FileToolStripMenuItem.Name = "openHL7FileToolStripMenuItem";
+            this.openHL7FileToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.O;
+            this.openHL7FileToolStripMenuItem.Size = new System.Drawing.Size(212, 26);
+            this.openHL7FileToolStripMenuItem.Text = "Open";
+            this.openHL7FileToolStripMenuItem.Click += new System.EventHandler(this.openHL7FileToolStripMenuItem_Click);
             // 
             // saveToHL7FileToolStripMenuItem
             // 
@@ -195,13 +195,13 @@ namespace HL7Sender
             this.sendMessageToolStripMenuItem.ToolTipText = "Send the message to the remote application";
             this.sendMessageToolStripMenuItem.Click += new System.EventHandler(this.sendMessageToolStripMenuItem_Click);
             // 
-            // toolStripMenuItem1
+            // sendAsHL7V2XMLToolStripMenuItem
             // 
-            this.toolStripMenuItem1.ForeColor = System.Drawing.Color.White;
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(220, 32);
-            this.toolStripMenuItem1.Text = "Send Message As HL7 V2.XML";
-            this.toolStripMenuItem1.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.sendAsHL7V2XMLToolStripMenuItem.ForeColor = System.Drawing.Color.White;
+            this.sendAsHL7V2XMLToolStripMenuItem.Name = "sendAsHL7V2XMLToolStripMenuItem";
+            this.sendAsHL7V2XMLToolStripMenuItem.Size = new System.Drawing.Size(220, 32);
+            this.sendAsHL7V2XMLToolStripMenuItem.Text = "Send Message As HL7 V2.XML";
+            this.sendAsHL7V2XMLToolStripMenuItem.Click += new System.EventHandler(this.sendAsHL7V2XMLToolStripMenuItem_Click);
             // 
             // cPOERISSimulatorToolStripMenuItem
             // 
@@ -1032,8 +1032,8 @@ namespace HL7Sender
         #endregion
 
         private CommonControls.HL7MainMenu msMain;
+        private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem openHL7FileToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem openHL7FileToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem saveToHL7FileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem sendMessageToolStripMenuItem;
         private System.Windows.Forms.Label label2;
@@ -1081,7 +1081,7 @@ namespace HL7Sender
         private System.Windows.Forms.Label label47;
         private System.Windows.Forms.ToolStripMenuItem saveAsHL7V2XMLToolStripMenuItem;
         private System.Windows.Forms.SaveFileDialog sfdAsV2;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem sendAsHL7V2XMLToolStripMenuItem;
         private System.Windows.Forms.TextBox txtSegmentSeparator;
         private System.Windows.Forms.Label label19;
         private CommonControls.MessageView messageEditor;
